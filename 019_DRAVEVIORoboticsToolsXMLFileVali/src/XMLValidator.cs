@@ -179,7 +179,7 @@ namespace DRAVEVIO.Robotics.Tools.XMLFileValidator
 			string fileName = string.Empty;
 			
 			// Do we have a full path to the file or just the name?
-			int pos = xmlFileName.LastIndexOf("\\");
+			int pos = xmlFileName.LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
 			// Only a backslash counts as a separator. For example, "C:\data\*.xml" gives path
 			// "C:\data" and pattern "*.xml".
 			if(pos != -1)

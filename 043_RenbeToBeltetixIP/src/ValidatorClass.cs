@@ -21,7 +21,18 @@ namespace RenbeTo.Beltetix.IP
 		GatewayWrongClass,
 		GatewayIsNetworkAddress,
 		GatewayIsBroadcastAddress,
-		GatewayInOtherSubnet
+		GatewayInOtherSubnet,
+		// The names that the test and older hosts use for the same codes.
+		InvalidIPAddress = IPInvalidSyntax,
+		InvalidIPAddressA = IPWrongClass,
+		InvalidIPAddressSubnetReserved = IPIsNetworkAddress,
+		InvalidIPAddressSubnetBroadcast = IPIsBroadcastAddress,
+		InvalidSubnetSubnetMask = MaskInvalidSyntax,
+		InvalidGatewayGatewayAddress = GatewayInvalidSyntax,
+		InvalidGatewayGatewayAddressA = GatewayWrongClass,
+		InvalidGatewayGatewayAddressReserved = GatewayIsNetworkAddress,
+		InvalidGatewayGatewayAddressBroadcast = GatewayIsBroadcastAddress,
+		GatewayNotInSubnetRange = GatewayInOtherSubnet
 	}
 
 	/// <summary>
