@@ -171,6 +171,7 @@ namespace DDIWrapper
             catch (Exception ex) 
             {
                 Error(GetType(), ex.Message, ex);
+                iRetCode = (int) DDIErr.ERR_ACCESS_TO_DEVICE_FAILED;
             }
             // Only the low 28 bits are returned, e.g. 0xA0001234 becomes 0x00001234. sLastStatus
             // still shows the full driver code in hex.
@@ -379,7 +380,7 @@ namespace DDIWrapper
                     // The buffer is pinned so the GC cannot move it while the driver reads it. The
                     // pin is released in the finally block after the driver call.
                     var iPtr = GetIPtr(tmpBuffer, 0, ref gCHSnd);
-                    mxiAcc.msgBlk = iPtr.ToInt32();
+                    mxiAcc.msgBlk = iPtr;
 
                     iRetCode = DDI_MXI_SndMessage(hHandle, mxiAcc);
                 }
@@ -397,6 +398,7 @@ namespace DDIWrapper
             catch (Exception e)
             {
                 Error(GetType(), e.Message, e);
+                iRetCode = (int) DDIErr.ERR_ACCESS_TO_DEVICE_FAILED;
             }
             finally
             {
@@ -432,7 +434,7 @@ namespace DDIWrapper
 
                     // call driver to read latest message
                     var iPtr = GetIPtr(tmpBuffer, 0, ref gCHRcv);
-                    mxiAcc.msgBlk = iPtr.ToInt32();
+                    mxiAcc.msgBlk = iPtr;
 
                     iRetCode = DDI_MXI_RcvMessage(hHandle, mxiAcc);
                     if (iRetCode == 0)
@@ -478,6 +480,7 @@ namespace DDIWrapper
             catch (Exception e)
             {
                 Error(GetType(), e.Message, e);
+                iRetCode = (int) DDIErr.ERR_ACCESS_TO_DEVICE_FAILED;
             }
             finally
             {
@@ -619,7 +622,7 @@ namespace DDIWrapper
                 for (int i = 0; i < parameters.Length; i++)
                 {
                     // Word 1 gives the four parameter words that follow: slot, 0, parameter id, 0.
-                    var request = new[] { (ushort)0x0041, (ushort)0x0004, slotNumber, (ushort)0x0000, parameters[i], (ushort)0x0000 };
+                    var request = new[] { (ushort)0x0081, (ushort)0x0004, slotNumber, (ushort)0x0000, parameters[i], (ushort)0x0000 };
                     var retCode = SendMessage(request, ref rcvMsg);
                     // Word 0 must be reply code 0x8081 and word 6 must be zero, or the reply is
                     // not used.
@@ -729,7 +732,7 @@ namespace DDIWrapper
                 ushort[] rcvMsg = null;
                 for (int i = 0; i < parameters.Length; i++)
                 {
-                    var request = new[] { (ushort)0x0041, (ushort)0x0004, slotNumber, (ushort)0x0000, parameters[i], (ushort)0x0000 };
+                    var request = new[] { (ushort)0x0081, (ushort)0x0004, slotNumber, (ushort)0x0000, parameters[i], (ushort)0x0000 };
                     var retCode = SendMessage(request, ref rcvMsg);
                     if (rcvMsg != null && rcvMsg[6] == 0 && rcvMsg[0] == 0x8081)
                     {
@@ -810,7 +813,7 @@ namespace DDIWrapper
             try
             {
                 ushort[] rcvMsg = null;
-                var request = new ushort[] { 0x0041, 0x0004, 0x0000, 0x0000, 0x0018, 0x0000 };
+                var request = new ushort[] { 0x0081, 0x0004, 0x0000, 0x0000, 0x0018, 0x0000 };
                 request[2] = slotNumber;
                 var retCode = SendMessage(request, ref rcvMsg);
                 // If no reply arrived, rcvMsg is still null. The exception is caught and null is

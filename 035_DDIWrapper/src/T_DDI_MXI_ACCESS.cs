@@ -19,7 +19,7 @@ namespace DDIWrapper
         [FieldOffset(4)]
 		public Int16 DDIUserID;                // UserID des DDI- Interbus- Moduls.
         [FieldOffset(6)]
-		public Int32 msgBlk;                   // Message Dienst Nr.
+		public IntPtr msgBlk;                   // Message Dienst Nr.
        
     }
     #endregion

@@ -46,6 +46,7 @@ namespace DDIWrapper.DataTypes
                 returnString = InternalGetString(t.Assembly, System.Threading.Thread.CurrentThread.CurrentUICulture, s);
                 t = t.BaseType;
             } while ((returnString == null) && (t != typeof(Object)));
+            if (returnString == null) ErrorCodes.TryGetValue(errorNr, out returnString);
             return returnString;
         }
         /// <summary>
