@@ -262,7 +262,10 @@ namespace DRAVEVIO.Robotics.Tps.Taf
 		Jogging = 1,
 		RapidData = 2,
 		BackUpRestore = 3,
-		LogOff = 4
+		LogOff = 4,
+		Rapid = RapidEditor,
+		BackupAndRestore = BackUpRestore,
+		UAS = LogOff
 	}
 	public interface ITpsViewActivation
 	{
