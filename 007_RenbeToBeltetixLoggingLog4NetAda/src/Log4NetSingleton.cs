@@ -21,7 +21,7 @@ namespace RenbeTo.Beltetix.Logging.Log4NetAdapter
             string assemblyLocation = Assembly.GetAssembly(typeof(Log4NetSingleton)).Location;
             // Cuts at the last backslash and appends the file name, e.g. C:\app\Adapter.dll
             // becomes C:\app\log4net.config.
-            assemblyLocation = assemblyLocation.Remove(assemblyLocation.LastIndexOf('\\')) + "\\log4net.config";
+            assemblyLocation = Path.Combine(Path.GetDirectoryName(assemblyLocation), "log4net.config");
 
             //Initialize and Configure the Logger
             log4net.Config.XmlConfigurator.Configure(new System.IO.FileInfo(assemblyLocation));

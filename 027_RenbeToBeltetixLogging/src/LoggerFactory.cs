@@ -89,12 +89,12 @@ namespace RenbeTo.Beltetix.Logging
                 try
                 {
                     string assemblyPath = typeof(RenbeTo.Beltetix.Logging.LoggerFactory).Assembly.Location;
-                    assemblyPath = assemblyPath.Remove(assemblyPath.LastIndexOf('\\'))+"\\Log4NetAdapter.dll";
+                    assemblyPath = Path.Combine(Path.GetDirectoryName(assemblyPath), "Log4NetAdapter.dll");
 
                     string log4NetPath = typeof(RenbeTo.Beltetix.Logging.LoggerFactory).Assembly.Location;
                     // Both paths share the same directory, so the separator index taken from the
                     // adapter path also cuts this one at the directory.
-                    log4NetPath = log4NetPath.Remove(assemblyPath.LastIndexOf('\\'))+"\\log4net.dll";
+                    log4NetPath = Path.Combine(Path.GetDirectoryName(log4NetPath), "log4net.dll");
 
                     // Both the adapter and log4net must sit next to this assembly; otherwise
                     // logging stays disabled.
