@@ -8,6 +8,15 @@ namespace DRAVEVIO.Robotics.Dcl
     {
         SXTPU,
         SXTPU2,
-        SXTPU3
+        SXTPU3,
+        // The spellings used by the start arguments and the views. SmartTpu3 is the SxTPU3 that the
+        // pendant runs on, so the pendant platform is that one too.
+        SxTPU10 = SXTPU,
+        SxTPU20 = SXTPU2,
+        SxTPU30 = SXTPU3,
+        SmartTpu3 = SXTPU3,
+        PendantPlatform = SXTPU3,
+        PCInterface,
+        JIM
     }
 }

@@ -10,7 +10,8 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
         Once = 1,
         Forever = -1,
         Undefined = -2,
-        AsIs = -3
+        AsIs = -3,
+        NotAvailable = Undefined
     }
   
 }

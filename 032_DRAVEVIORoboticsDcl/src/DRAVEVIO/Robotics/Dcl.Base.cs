@@ -80,7 +80,11 @@ namespace DRAVEVIO.Robotics.Dcl
 		public enum ConversionRuleFromHRes2Exception
 		{
 			Unexpected2Internal,
-			Unexpected2General
+			Unexpected2General,
+			// The names of the ConversionRule setting: CheckOutStatus is the strict rule, Default
+			// the rule that ConversionRule starts with.
+			CheckOutStatus = Unexpected2Internal,
+			Default = Unexpected2General
 		}
 
 		/// <summary>
@@ -1300,6 +1304,19 @@ namespace DRAVEVIO.Robotics.Dcl
 		//-----------------------------------------------------------------------------
 		public static void GenerateException(object obj, string method, Exception exception)
 		{
+			GenerateException(obj, method, exception, (string[])null);
+		}
+
+		/**
+		* @brief as GenerateException(obj, method, exception), first trying to free memory for an
+		* out of memory exception when bHandleOutOfMemoryExc is true, as HandleException does.
+		*/
+		//-----------------------------------------------------------------------------
+		public static void GenerateException(object obj, string method, Exception exception, bool bHandleOutOfMemoryExc)
+		{
+			if(bHandleOutOfMemoryExc && exception is System.OutOfMemoryException)
+				HandleOutOfMemoryException(true, exception);
+
 			GenerateException(obj, method, exception, (string[])null);
 		}
 
