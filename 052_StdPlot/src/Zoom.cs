@@ -198,8 +198,8 @@ namespace StdPlot
             int zoomBottom = zoomHeight;
             int tmpY = zoomTop;
 
-            double top = getXCordinate(zoomTop);
-            double bottom = getXCordinate(zoomBottom);
+            double top = getYCordinate(zoomTop);
+            double bottom = getYCordinate(zoomBottom);
 
             if (bottom - top > _globalScale.maxYmax - _globalScale.minYmin)
             {
