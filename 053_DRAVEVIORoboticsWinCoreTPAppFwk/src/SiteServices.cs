@@ -28,7 +28,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 			_suspendTPAppControlLaunch = false;
 		}
 
-		private void ShutDown()
+		internal void ShutDown()
 		{
 			try
 			{

@@ -141,7 +141,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 					{
 						// With no arguments the configuration file is taken from the directory the
 						// executing assembly was loaded from.
-						appConfigFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "/TpsConfiguration.xml";
+						appConfigFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "/TpsConfiguration.xml";
 					}
 					else
 					{
@@ -167,7 +167,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 						else
 						{
 							NetTrace.Write("[Taf] Unexpected Platform '{0}' - SxTPU2 assumed\n", args[1]);
-							DclBase.Platform = DevicePlatform.SxTPU30;;
+							DclBase.Platform = DevicePlatform.SxTPU20;
 						}
 					}
 					else
