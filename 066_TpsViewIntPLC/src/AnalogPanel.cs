@@ -197,9 +197,9 @@ namespace TpsViewIntPLC
                 {
                   IncreaseValue(field);
                 }
-                else if (args.X > field.Bounds.X + ClickWidth * 2)
+                else if (args.X > field.Bounds.X + ClickWidth)
                 {
-                  if (args.X < field.Bounds.X + FrameWidth - ClickWidth * 2)
+                  if (args.X < field.Bounds.X + FrameWidth - ClickWidth)
                   {
                     SetZeroValue(field);
                   }

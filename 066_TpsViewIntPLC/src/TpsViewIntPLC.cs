@@ -66,7 +66,6 @@ namespace TpsViewIntPLC {
             this.resources = new TpsResourceManager("TpsViewIntPLC.strings", TafAssembly.Load("TpsViewIntPLCTexts.dll"));
             this.InitializeComponent();
 
-            this.roleBox.SelectedIndex = 0;
             this.roleBox.Items.Add(ApplicationRole.Master);
             this.roleBox.Items.Add(ApplicationRole.Slave);
             // The handler is already attached, so this runs RoleBox_SelectedIndexChanged before
@@ -242,10 +241,6 @@ namespace TpsViewIntPLC {
             // 
             // tabView
             // 
-            this.tabView.Controls.Add(this.slot1Tab);
-            this.tabView.Controls.Add(this.slot2Tab);
-            this.tabView.Controls.Add(this.slot3Tab);
-            this.tabView.Controls.Add(this.mainTab);
             this.tabView.Font = TpsFont.Font12b;
             this.tabView.ImageList = this.tabImages;
             this.tabView.Location = new System.Drawing.Point(0, 25);
@@ -323,15 +318,15 @@ namespace TpsViewIntPLC {
                 return;
             }
 
-            // A tab beyond the panels that were created has nothing to show. The selection goes
-            // back to the last accepted tab, e.g. with 2 panels, choosing tab 3 reverts.
-            if (page > ioPanels.Count) {
+            // A slot tab with no panel behind it has nothing to show. The selection goes
+            // back to the last accepted tab, e.g. with an empty slot 3, choosing tab 3 reverts.
+            if (!this.ioPanels.Exists(p => (int)p.Slot == page)) {
                 this.tabView.SelectedIndex = _tabSelect;
                 return;
             }
             cpuPanel.EventsEnabled = false;
             for (int i = 0; i < this.ioPanels.Count; i++) {
-                this.ioPanels[i].EventsEnabled = (i == (page - 1));
+                this.ioPanels[i].EventsEnabled = ((int)this.ioPanels[i].Slot == page);
             }
             _tabSelect = page;
         }
@@ -471,13 +466,13 @@ namespace TpsViewIntPLC {
                 }
             }
 
-            // The first Count slot tabs are enabled and the rest disabled, e.g. 2 panels enable
-            // tabs 1 and 2 and disable tab 3.
+            // The tabs of the slots with a panel are enabled and the rest disabled, e.g. panels in
+            // slots 1 and 3 enable tabs 1 and 3 and disable tab 2.
             for (int i = 1; i <= this.ioPanels.Count; i++) {
-                this.tabView.TabPages[i].Enabled = true;
+                this.tabView.TabPages[(int)this.ioPanels[i - 1].Slot].Enabled = true;
             }
-            for (int i = this.ioPanels.Count + 1; i <= TpsViewIntPLC.MaxIOModules; i++) {
-                this.tabView.TabPages[i].Enabled = false;
+            for (int i = 1; i <= TpsViewIntPLC.MaxIOModules; i++) {
+                this.tabView.TabPages[i].Enabled = this.ioPanels.Exists(p => (int)p.Slot == i);
             }
         }
 
@@ -516,7 +511,7 @@ namespace TpsViewIntPLC {
                 return;
             }
             for (int i = 0; i < this.ioPanels.Count; i++) {
-                this.ioPanels[i].EventsEnabled = (i == (this.tabView.SelectedIndex - 1));
+                this.ioPanels[i].EventsEnabled = ((int)this.ioPanels[i].Slot == this.tabView.SelectedIndex);
             }
         }
 
