@@ -12,10 +12,27 @@ namespace DRAVEVIO.Robotics.Diagnostics
 	{
 		private static ArrayList _objects = new ArrayList();
 
+		/// <summary>
+		/// The list is pruned of collected entries whenever it reaches this size, which then
+		/// doubles the live count, so event arguments added all day do not pile up.
+		/// </summary>
+		private static int _pruneAt = 1024;
+
 		public static void Add(object obj)
 		{
 			lock (_objects.SyncRoot)
 			{
+				if (_objects.Count >= _pruneAt)
+				{
+					for (int x = _objects.Count - 1; x >= 0; x--)
+					{
+						if (!((WeakReference) _objects[x]).IsAlive)
+						{
+							_objects.RemoveAt(x);
+						}
+					}
+					_pruneAt = Math.Max(1024, 2 * _objects.Count);
+				}
 				_objects.Add(new WeakReference(obj));
 			}
 		}
