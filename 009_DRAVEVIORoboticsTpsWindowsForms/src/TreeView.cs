@@ -629,7 +629,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 					if(_treeView.SelectedNode!=null&&_treeView.SelectedNode.Equals(node))
 					{
-						if(this._imgList!=null&&_nSelectedImageIndex>0&&_nSelectedImageIndex<_imgList.Images.Count)
+						if(this._imgList!=null&&_nSelectedImageIndex>=0&&_nSelectedImageIndex<_imgList.Images.Count)
 						{
 							Image img=_imgList.Images[this._nSelectedImageIndex];
 							int nImageTop=(int)(this._nNodeHeight-img.Height)/2; 
