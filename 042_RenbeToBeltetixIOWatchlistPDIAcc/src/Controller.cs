@@ -96,6 +96,21 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// Returns connection error messages
         public string ConnectionErrorMessage { get { return this.connectionErrorMessage; } }
 
+        public Controller()
+        {
+            this.ctrlConnController = new CTRLCONNLib.ControllerClass();
+            this.ctrlConnController.BusReady += ctrlConnController_BusReady;
+            this.ctrlConnController.BusError += ctrlConnController_BusError;
+            this.ctrlConnController.BusActive += ctrlConnController_BusActive;
+            this.ctrlConnController.BusRun += ctrlConnController_BusRun;
+            this.ctrlConnController.SysfailSet += ctrlConnController_SysfailSet;
+            this.ctrlConnController.SysfailReset += ctrlConnController_SysfailReset;
+            this.ctrlConnController.Online += controller_Online;
+            this.ctrlConnController.Offline += controller_Offline;
+            this.ctrlConnController.NoConnection += controller_NoConnection;
+            this.ctrlConnController.ConnectionReleased += controller_ConnectionReleased;
+        }
+
         private void ctrlConnController_BusReady()
         {
             // Only BusRun sets run. Ready, Error and Active all count as not running.

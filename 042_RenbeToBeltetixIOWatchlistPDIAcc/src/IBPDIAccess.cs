@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Runtime.InteropServices;
 
-using RenbeTo.Beltetix.AxLogger;
 using RenbeTo.Beltetix.Misc;
 using System.Collections.Generic;
 using CTRLCONNLib;
@@ -98,7 +97,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// is accepted only when word 2 is 0 and word 1 exceeds 5; word 6 holds the data byte count
         /// and data follows from word 7, high byte first.
         /// </summary>
-        public static bool ReadPDO(Controller controller, ushort remoteBus, ushort localBus, ushort pdIndex, ushort dataLengthBits, ushort bytePos, ushort bitPos, bool isDefaultPDI, out ulong value)
+        public static bool ReadPDO(CTRLCONNLib.Controller controller, ushort remoteBus, ushort localBus, ushort pdIndex, ushort dataLengthBits, ushort bytePos, ushort bitPos, bool isDefaultPDI, out ulong value)
         {
             value = 0;
 
@@ -199,7 +198,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// <param name="value">The new value the process data item is set to.</param>
         /// <param name="data">The process image data.</param>
         /// <returns>True if the process image data could be written.</returns>
-        public static bool WriteDTI(Controller controller, ushort byteOffset, byte bitOffset, byte dataLengthBits, ulong value, byte[] data)
+        public static bool WriteDTI(CTRLCONNLib.Controller controller, ushort byteOffset, byte bitOffset, byte dataLengthBits, ulong value, byte[] data)
         {
             if (data != null) {
                 byte[] newData;
@@ -209,7 +208,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
             return false;
         }
 
-        public static bool WriteDTI(Controller controller, ushort byteOffset, byte[] data)
+        public static bool WriteDTI(CTRLCONNLib.Controller controller, ushort byteOffset, byte[] data)
         {
             byte[] tmp = data;
             short consFlag = 0;
@@ -222,7 +221,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
             return controller.DTI_WriteData((short)data.Length, (short)byteOffset, consFlag, ref tmp) == 1;
         }
 
-        public static bool ReadDTI(Controller controller, ushort byteOffset, ulong dataLengthBits, short dataConsistency, out byte[] data)
+        public static bool ReadDTI(CTRLCONNLib.Controller controller, ushort byteOffset, ulong dataLengthBits, short dataConsistency, out byte[] data)
         {
             data = null;
             // Bits rounded up to bytes: 20 bits read 3 bytes.
@@ -305,7 +304,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// The reserved size on the programming device is only 125 words. So this method
         /// determines the necessary packages.
         /// </summary>
-        public static bool ReadMPM(Controller controller, ushort totalDataLengthBytes, ushort currentOffsetByte, ushort bufferSizeByte, ref byte[] targetData, ushort targetDataOffset)
+        public static bool ReadMPM(CTRLCONNLib.Controller controller, ushort totalDataLengthBytes, ushort currentOffsetByte, ushort bufferSizeByte, ref byte[] targetData, ushort targetDataOffset)
         {
             // Starts the chunked read with a fresh exit flag.
             bool exit = false;
@@ -318,7 +317,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// end 1200 and chunk 502 it reads 100 to 601, 602 to 1103, then a trimmed 96 bytes from
         /// 1104; the target offset advances by the chunk size each time.
         /// </summary>
-        public static bool ReadMPM(Controller controller, ushort totalDataLengthBytes, ushort currentOffsetByte, ushort bufferSizeByte, ref byte[] targetData, ushort targetDataOffset, ref bool exit)
+        public static bool ReadMPM(CTRLCONNLib.Controller controller, ushort totalDataLengthBytes, ushort currentOffsetByte, ushort bufferSizeByte, ref byte[] targetData, ushort targetDataOffset, ref bool exit)
         {
             if (currentOffsetByte + bufferSizeByte > totalDataLengthBytes) {
                 bufferSizeByte = (ushort)(totalDataLengthBytes - currentOffsetByte);
@@ -343,7 +342,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// <summary>
         /// This method reads a certain amount of data and copies it into the target data at the given offset.
         /// </summary>
-        public static bool ReadMPM(Controller controller, ushort byteOffset, ushort dataLengthBytes, ref byte[] targetData, ushort targetDataOffsetBytes)
+        public static bool ReadMPM(CTRLCONNLib.Controller controller, ushort byteOffset, ushort dataLengthBytes, ref byte[] targetData, ushort targetDataOffsetBytes)
         {
             if (targetData == null) {
                 return false;
@@ -393,7 +392,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// The patched bytes are padded to whole 16-bit words because the request carries its
         /// length in words.
         /// </summary>
-        public static bool WriteMPM(Controller controller, ushort byteOffset, ushort bitOffset, ushort dataLengthBits, ulong value, byte[] data)
+        public static bool WriteMPM(CTRLCONNLib.Controller controller, ushort byteOffset, ushort bitOffset, ushort dataLengthBits, ulong value, byte[] data)
         {
             byte[] newData;
             SetValueBits(byteOffset, (byte)bitOffset, (byte)dataLengthBits, value, data, out newData);

@@ -235,11 +235,12 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
 
                 // clear the old settings
                 this.deviceList.Clear();
+                this.inDataTotalLengthBytes = this.outDataTotalLengthBytes = 0;
 
                 XmlDocument xmlDocument = new XmlDocument();
                 // CONFIG_FILE_NAME starts with a backslash, so plcDirectory is given without a
                 // trailing one.
-                xmlDocument.Load(plcDirectory + CONFIG_FILE_NAME);
+                xmlDocument.Load((plcDirectory + CONFIG_FILE_NAME).Replace('\\', Path.DirectorySeparatorChar));
 
                 // Selects the PLC whose DisplayInfo ID equals plcID. With no match Init returns
                 // false before the offsets, labels or broker type are changed.

@@ -1,6 +1,5 @@
 using System;
 
-using RenbeTo.Beltetix.AxLogger;
 using RenbeTo.Beltetix.Misc;
 using CTRLCONNLib;
 
