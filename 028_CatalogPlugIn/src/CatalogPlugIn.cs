@@ -73,6 +73,10 @@ namespace CatalogPlugIn
     //Modification for FDCML 2.0, PROFINET 2.2-----------------------------
 	public class CatalogPlugIn : ICatalogPlugIn
 	{
+		public delegate void FileReadyEventHandler(string param);
+		/// <summary>Raised for each FDCML file that convert has written</summary>
+		public event FileReadyEventHandler FileReady;
+
 		/// <summary>
 		/// Enumration for differ between the different sourcefiles
 		/// </summary>
@@ -176,6 +180,7 @@ namespace CatalogPlugIn
 					}
 
 					arrDeviceFiles = strFDCML;
+					foreach (string fdcml in strFDCML) if (FileReady != null) FileReady(fdcml);
 					
 					return blnResult;
 				}
@@ -217,6 +222,7 @@ namespace CatalogPlugIn
 
 					
 					arrDeviceFiles = strFDCML;
+					foreach (string fdcml in strFDCML) if (FileReady != null) FileReady(fdcml);
 
 					return blnResult;
 				}
@@ -300,6 +306,7 @@ namespace CatalogPlugIn
 				// Modification End
 
 				// Load Device Model
+				GSDMLconvert = new GSDMLtoFDCML.cConvert();
 				blnResultOpenFile = GSDMLconvert.openGSDML(strGSDFile);
 
 				if (blnResultOpenFile == false)
@@ -402,6 +409,7 @@ namespace CatalogPlugIn
 				Thread.CurrentThread.CurrentUICulture = new CultureInfo(intLanguage);
 				
 				LocRM = new System.Resources.ResourceManager("GSDMLtoFDCML.StringTable", typeof(GSDMLtoFDCML.cConvert).Assembly);
+				LocRMGSD = new System.Resources.ResourceManager("GSDtoFDCML.StringTable", typeof(GSDtoFDCML.cConvert).Assembly);
 			}
 		}
 

@@ -29,6 +29,14 @@ namespace RenbeTo.Beltetix.IOWatchlist.Integration {
 
         public CmdUI(){
             logger = LoggerFactory.GetLogger("IOWatchlist.Integration.CmdUI");
+            topology = new TopologyClass();
+        }
+
+        /// <summary>Attaches to the engineering tool's open project and follows its language.</summary>
+        private void AttachTopology() {
+            topology.Initialize();
+            topology.LanguageChanged -= OnLanguageChanged;
+            topology.LanguageChanged += OnLanguageChanged;
         }
 
         #region ICommandUI Members
@@ -39,6 +47,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.Integration {
         /// </summary>
         public void Execute(object pdispComponent, string[] saParameters) {
             try {
+                AttachTopology();
                 # region compLv
                 IBaseElementProperties3 baseEle = (IBaseElementProperties3)pdispComponent;
                 uint bcID = (UInt32)baseEle.GetID();
@@ -61,7 +70,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.Integration {
                     string parent = this.GetType().Assembly.Location;
                     // Cuts at the last backslash to get the assembly's folder, e.g.
                     // "C:\Tools\IOWatchlist.dll" becomes "C:\Tools".
-                    parent = parent.Remove(parent.LastIndexOf('\\')); //Get parent folder
+                    parent = parent.Remove(parent.LastIndexOf(Path.DirectorySeparatorChar)); //Get parent folder
                     using(ChmHelpStarter starter = new ChmHelpStarter(parent + @"\" + IOWatchlistControl.HELP_FILE, language)) {
                         using(IOWatchlistForm ioWatchlistForm = new IOWatchlistForm()) {
                             using(WriteWarningForm warningForm = new WriteWarningForm(LanguageText.GetString("WarningMessage"), "OK", LanguageText.GetString("OK"), LanguageText.GetString("Confirm"), LanguageText.GetString("StartIOWatchlist"), starter)) {
@@ -98,6 +107,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.Integration {
         public bool get_Enabled(object pdispComponent, string[] saParameters) {
             bool isEnabled = false;
             try {
+                AttachTopology();
                 string active = "";
                 ICommPath commPathIf = new CommPathClass();
                 int pInitIDEx;
@@ -108,13 +118,13 @@ namespace RenbeTo.Beltetix.IOWatchlist.Integration {
                 // Disabled when the comway starts with "IBCOM", contains "#CR" in any case, or the
                 // project has unsaved changes.
                 if(active.IndexOf("IBCOM") != 0 && active.ToUpper().IndexOf("#CR") == -1 && CheckProject(pdispComponent, out devPath)) {
-                    FileInfo fileInfo = new FileInfo(devPath + "\\PdiList.xml");
+                    FileInfo fileInfo = new FileInfo((devPath + "\\PdiList.xml").Replace('\\', Path.DirectorySeparatorChar));
                     if(fileInfo.Exists) {
                         XmlDocument xmlDoc = new XmlDocument();
                         // With no resolver, Load never fetches external resources the file refers
                         // to.
                         xmlDoc.XmlResolver = null;
-                        xmlDoc.Load(devPath + "\\PdiList.xml");
+                        xmlDoc.Load(fileInfo.FullName);
                         if(xmlDoc.SelectNodes("/PLCs/PLC/Device/Terminal/PDI").Count > 0) {
                             IBaseElementProperties3 baseEle = (IBaseElementProperties3)pdispComponent;
                             // The ID is an unsigned number, so the quoted value cannot alter the
@@ -127,9 +137,9 @@ namespace RenbeTo.Beltetix.IOWatchlist.Integration {
                                 // value leaves it disabled.
                                 PDIManager.BROKER_TYPE brokerType = (PDIManager.BROKER_TYPE)int.Parse(xmlNode.Attributes.GetNamedItem("BrokerType").Value);
                                 switch(brokerType) {
-                                    case PDIManager.BROKER_TYPE.RESET_ENABLE:
-                                    case PDIManager.BROKER_TYPE.RESET_DISABLE:
-                                    case PDIManager.BROKER_TYPE.LOCK_PLC:
+                                    case PDIManager.BROKER_TYPE.FC:
+                                    case PDIManager.BROKER_TYPE.SC:
+                                    case PDIManager.BROKER_TYPE.ILC100:
                                         isEnabled = true;
                                         break;
                                 }
