@@ -158,10 +158,9 @@ namespace PNIOStartupParameterBroker
                 MSXML2.IXMLDOMDocument2 xmlDocumentChild = (MSXML2.IXMLDOMDocument2)iConfigBuilder.GetPNIOXMLObj();
 
                 //Getsoftware-topoloy
-                Type type = Type.GetTypeFromProgID(hkeyTopology);
                 // Creation happens outside the try. An unregistered ProgID, or an object that is
                 // not a Topology, makes this or the next line throw to the caller.
-                TopologyLib.Topology topology = Activator.CreateInstance(type) as TopologyLib.Topology;
+                TopologyLib.Topology topology = new TopologyLib.TopologyClass(); // hkeyTopology: no COM activation on Mono
                 topology.Initialize();
 
                 //ibs-topology

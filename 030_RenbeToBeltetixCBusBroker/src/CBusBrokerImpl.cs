@@ -117,7 +117,7 @@ namespace RenbeTo.Beltetix.CBus.Broker
                 String resourcePath = "";
 
                 // Init Topology
-                topology = Activator.CreateInstance(Type.GetTypeFromProgID("PNC.Topology.Topology.7")) as Topology;
+                topology = new TopologyClass(); // "PNC.Topology.Topology.7"; no COM activation on Mono
                 ((ITopology3)topology).Initialize();
                 vDisplayName = new VDisplayNameClass();
                 vDisplayName.Init(topology);
@@ -146,11 +146,11 @@ namespace RenbeTo.Beltetix.CBus.Broker
                     configFileWriter.DeleteDownloadConfigFileEntry("PreDC_UploadFile", @"data.ini" + " " + @".\" + cbusDirectory + @"\" + dataOldFile);
 
                     // remove the CBus directory and all the files/subfolders within
-                    if (Directory.Exists(resourcePath + @"\" + cbusDirectory))
+                    if (Directory.Exists((resourcePath + @"\" + cbusDirectory).Replace('\\', Path.DirectorySeparatorChar)))
                     {
                         // Recursive delete: removes the config, data.ini and anything else in the
                         // directory.
-                        Directory.Delete(resourcePath + @"\" + cbusDirectory, true);
+                        Directory.Delete((resourcePath + @"\" + cbusDirectory).Replace('\\', Path.DirectorySeparatorChar), true);
                     }
                 }
                 else if (type == TYPES.TYPE_COMPONENT)
@@ -244,7 +244,7 @@ namespace RenbeTo.Beltetix.CBus.Broker
                         if (configFileWriter.WriteConfigFile(cbusMasterProperties, ref pvaErrorDescriptor))
                         {
                             // calculate checksum of the configuration file
-                            String checksum = Checksum.Calculate(resourcePath + @"\" + cbusDirectory + @"\" + cbusConfigFile);
+                            String checksum = Checksum.Calculate((resourcePath + @"\" + cbusDirectory + @"\" + cbusConfigFile).Replace('\\', Path.DirectorySeparatorChar));
 
                             IniFileAccess.WritePrivateProfileString(
                                "CBus",

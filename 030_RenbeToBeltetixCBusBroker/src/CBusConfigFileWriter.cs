@@ -18,8 +18,8 @@ namespace RenbeTo.Beltetix.CBus.Broker
 
 		public CBusConfigFileWriter(String resourcePath)
 		{
-			cBusDir = resourcePath + @"\_s49CBUS";
-			configFilePath = cBusDir + @"\cbus.ini";
+			cBusDir = (resourcePath + @"\_s49CBUS").Replace('\\', Path.DirectorySeparatorChar);
+			configFilePath = Path.Combine(cBusDir, "cbus.ini");
             downloadConfigFilePath = resourcePath + @"\@$@$@$@$.set";
             logger = Logging.LoggerFactory.GetLogger("CBusConfigFileWriter");
 		}

@@ -191,6 +191,30 @@ namespace EthernetTopology.Integration
             // Throws InvalidCastException if the host passes anything other than an
             // ADELib.Application.
             this.application = (ADELib.Application)application;
+
+            // Sets up the topology views and the control that AfterProjectOpen starts, and asks
+            // for the project events; failures are traced and leave the add-in uninitialized.
+            try
+            {
+                this.oTopology = new TopologyClass();
+                this.oTopology.Initialize();
+                this.oIbsTopology = new IBSTopologyClass();
+                this.oIbsTopology.Init(this.oTopology);
+                this.oIpTopology = new IPTopologyClass();
+                this.oIpTopology.Init(this.oIbsTopology);
+                this.control = new ContainerIntegration();
+
+                this.pathApp = System.IO.Path.GetDirectoryName(GetType().Assembly.Location) + System.IO.Path.DirectorySeparatorChar;
+                this.pathRoot = this.pathApp;
+
+                this.cookieProjectObserver = this.application.AdviseProjectObserver(this);
+                this.initialized = true;
+            }
+            catch (System.Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine(ex.ToString(), "EthernetTopology.Integration");
+                System.Diagnostics.Trace.Flush();
+            }
         }
 
         public void OnDisconnection(AdeDisconnectMode removeMode, ref object[] custom)
@@ -395,7 +419,7 @@ namespace EthernetTopology.Integration
                 }
 
                 //delete path
-                int pos = nameProject.LastIndexOf("\\");
+                int pos = nameProject.LastIndexOfAny(new char[] { '\\', System.IO.Path.DirectorySeparatorChar });
 
                 if ((0 <= pos) && (nameProject.Length > pos))
                 {

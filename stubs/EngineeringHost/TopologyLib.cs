@@ -90,33 +90,31 @@ namespace TopologyLib
         public static void SetLanguage(int lcid)
         {
             Current.Document.DocumentElement.SetAttribute("language", lcid.ToString());
-            if (Current.LanguageChanged != null)
+            if (languageChanged != null)
             {
-                Current.LanguageChanged(lcid);
+                languageChanged(lcid);
             }
         }
 
-        private ProjectModel project;
+        private static LanguageChangedEventHandler languageChanged;
+        private bool initialized;
 
+        /// <summary>The topology always shows the project open in the tool.</summary>
         internal ProjectModel Project
         {
             get
             {
-                if (project == null)
+                if (!initialized || Current == null)
                 {
-                    throw new InvalidOperationException("Topology not initialized");
+                    throw new InvalidOperationException(initialized ? "No project is open" : "Topology not initialized");
                 }
-                return project;
+                return Current;
             }
         }
 
         public void Initialize()
         {
-            if (Current == null)
-            {
-                throw new InvalidOperationException("No project is open");
-            }
-            project = Current;
+            initialized = true;
         }
 
         public void FireControlEvent(int eventClass, int p1, int eventId, object p2, object p3, object p4)
@@ -137,8 +135,8 @@ namespace TopologyLib
 
         public event LanguageChangedEventHandler LanguageChanged
         {
-            add { Project.LanguageChanged += value; }
-            remove { Project.LanguageChanged -= value; }
+            add { languageChanged += value; }
+            remove { languageChanged -= value; }
         }
     }
 
@@ -151,7 +149,6 @@ namespace TopologyLib
         internal readonly XmlDocument Document;
         internal readonly string File;
         internal bool Dirty;
-        internal LanguageChangedEventHandler LanguageChanged;
         private readonly Dictionary<XmlNode, object> wrappers = new Dictionary<XmlNode, object>();
         private int nextId = 100000;
 
