@@ -33,6 +33,8 @@ class Program
     {
         Console.WriteLine("== Catalog plug-in");
         // The tool's set-up names the FDCML folder in the registry (Mono keeps it under MONO_REGISTRY_PATH).
+        if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(work, "registry"));
         string fdcml = Path.Combine(work, "FDCML");
         if (Directory.Exists(fdcml)) Directory.Delete(fdcml, true);
         using (RegistryKey key = Registry.LocalMachine.CreateSubKey("Software\\FDCML\\FDCML10"))
