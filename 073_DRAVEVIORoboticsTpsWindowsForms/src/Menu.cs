@@ -2,7 +2,11 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+
+// The GTPU forms DLL shows these menus on its dialogs' command bars.
+[assembly: InternalsVisibleTo("DRAVEVIO.Robotics.GTPU.Windows.Forms")]
 
 namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 {
@@ -41,6 +45,11 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		public int IndexOf(MenuItem item)
 		{
 			return List.IndexOf(item);
+		}
+
+		internal bool Contains(MenuItem item)
+		{
+			return List.Contains(item);
 		}
 
 		internal void Insert(int index, MenuItem item)
