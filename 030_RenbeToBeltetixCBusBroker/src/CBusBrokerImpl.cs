@@ -210,7 +210,7 @@ namespace RenbeTo.Beltetix.CBus.Broker
 
                         deviceState.Terminate();
 
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(deviceState);
+                        if (Marshal.IsComObject(deviceState)) Marshal.ReleaseComObject(deviceState);
                         deviceState = null;
 
                         // the master writes the address - independently of slaves order
