@@ -83,10 +83,10 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 				// but still advance index.
 				foreach(MethodParameter point in pointsParam)
 				{
-					if (index > maxPoints)
+					if (index >= maxPoints)
 						break;
 
-					if (point.Type == RapidDataType.ROBTARGET)
+					if (point.Type == RapidDataType.ROBTARGET || point.Type == RapidDataType.Pose)
 					{
 						// Each point entry starts with one space, so the finished text always
 						// starts with a space.

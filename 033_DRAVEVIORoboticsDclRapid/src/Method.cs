@@ -180,7 +180,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 
                 // Subscribe to MethodReady before RunMethod. With no handler this invoke throws,
                 // and the exception goes to the generic catch after the result has been stored.
-                _evtMethodReady(this, me);
+                _evtMethodReady?.Invoke(this, me);
             }
             catch (DRAVEVIO.Robotics.GeneralException ex)
             {

@@ -1,0 +1,218 @@
+// Stand-in for the robot controller's PC SDK RAPID value types (pos, orient, pose, robtarget) and the
+// Dcl RAPID data text helpers, working on RAPID value text such as "[[0,0,100],[1,0,0,0]]".
+namespace DRAVEVIO.Robotics.Controllers.RapidDomain
+{
+	using System;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public class Pos
+	{
+		public float X;
+		public float Y;
+		public float Z;
+
+		public override string ToString()
+		{
+			return "[" + VcModel.Fmt(X) + "," + VcModel.Fmt(Y) + "," + VcModel.Fmt(Z) + "]";
+		}
+	}
+
+	public class Orient
+	{
+		public float Q1 = 1;
+		public float Q2;
+		public float Q3;
+		public float Q4;
+
+		public override string ToString()
+		{
+			return "[" + VcModel.Fmt(Q1) + "," + VcModel.Fmt(Q2) + "," + VcModel.Fmt(Q3) + "," + VcModel.Fmt(Q4) + "]";
+		}
+	}
+
+	public class Pose
+	{
+		public Pos Trans = new Pos();
+		public Orient Rot = new Orient();
+
+		public override string ToString()
+		{
+			return "[" + Trans.ToString() + "," + Rot.ToString() + "]";
+		}
+	}
+
+	public class RobTarget
+	{
+		public Pos Trans = new Pos();
+		public Orient Rot = new Orient();
+
+		public override string ToString()
+		{
+			return "[" + Trans.ToString() + "," + Rot.ToString() + ",[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]]";
+		}
+	}
+}
+
+namespace DRAVEVIO.Robotics.VirtualController
+{
+	using System.Collections.Generic;
+	using System.Text;
+
+	/// <summary>Splits RAPID value text at the commas of its top level.</summary>
+	public static class RapidText
+	{
+		/// <summary>The top-level parts of "[a,[b,c],"d,e"]" (outer brackets removed): a, [b,c], "d,e". Whitespace is kept.</summary>
+		public static List<string> Split(string value)
+		{
+			List<string> parts = new List<string>();
+			string s = value.Trim();
+			if (s.StartsWith("[") && s.EndsWith("]"))
+				s = s.Substring(1, s.Length - 2);
+			if (s.Trim().Length == 0)
+				return parts;
+			int depth = 0, start = 0;
+			bool quoted = false;
+			for (int i = 0; i < s.Length; i++)
+			{
+				char c = s[i];
+				if (c == '"')
+					quoted = !quoted;
+				else if (!quoted && c == '[')
+					depth++;
+				else if (!quoted && c == ']')
+					depth--;
+				else if (!quoted && depth == 0 && c == ',')
+				{
+					parts.Add(s.Substring(start, i - start));
+					start = i + 1;
+				}
+			}
+			parts.Add(s.Substring(start));
+			return parts;
+		}
+
+		/// <summary>The numbers of a value, brackets dropped: "[[1,2],[3]]" gives 1, 2, 3.</summary>
+		public static List<double> Numbers(string value)
+		{
+			List<double> list = new List<double>();
+			foreach (string p in value.Split(new char[] { '[', ']', ',', ' ' }, System.StringSplitOptions.RemoveEmptyEntries))
+				list.Add(double.Parse(p, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture));
+			return list;
+		}
+
+		/// <summary>Replaces one top-level part (by index) of a RAPID value.</summary>
+		public static string Replace(string value, int index, string part)
+		{
+			List<string> parts = Split(value);
+			parts[index] = part;
+			return "[" + string.Join(",", parts.ToArray()) + "]";
+		}
+	}
+}
+
+namespace DRAVEVIO.Robotics.Dcl.Rapid
+{
+	using System;
+	using System.Collections;
+	using System.Text;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	/// <summary>Kinds of values that calibration methods pass. Names spelled two ways have equal values.</summary>
+	public enum RapidDataType
+	{
+		NUM = 0,
+		Num = NUM,
+		String = 1,
+		STRING = String,
+		POS = 2,
+		ORIENT = 3,
+		POSE = 4,
+		Pose = POSE,
+		ROBTARGET = 5,
+		robTarget = ROBTARGET,
+		ARRAY = 6,
+		multiPose = 7,
+		Method = 8
+	}
+
+	public class RapidDataDefinition
+	{
+		/// <summary>DRAVEVIO writes a part back as it was read (whitespace kept); Value gives the bare value. Equal values.</summary>
+		public enum RapidDataFormat
+		{
+			DRAVEVIO = 0,
+			Value = DRAVEVIO
+		}
+	}
+
+	public class RapidDataConverter
+	{
+		/// <summary>One top-level part of a RAPID value.</summary>
+		public class FormatDataSupport
+		{
+			private string _before = string.Empty;
+			private string _after = string.Empty;
+			private string _text;
+
+			public FormatDataSupport(string part, bool keepFormat)
+			{
+				_text = part.Trim();
+				if (keepFormat)
+				{
+					_before = part.Substring(0, part.Length - part.TrimStart().Length);
+					_after = part.Substring(part.TrimEnd().Length);
+				}
+			}
+
+			public string Text
+			{
+				get { return _text; }
+				set { _text = value; }
+			}
+
+			public string ToString(RapidDataDefinition.RapidDataFormat format)
+			{
+				return _before + _text + _after;
+			}
+
+			public override string ToString()
+			{
+				return _text;
+			}
+		}
+
+		public class FormatDataSupportCollection : ArrayList
+		{
+			public new FormatDataSupport this[int index]
+			{
+				get { return (FormatDataSupport)base[index]; }
+			}
+		}
+
+		/// <summary>The top-level parts of a RAPID value; keepFormat keeps the whitespace around each part.</summary>
+		public static FormatDataSupportCollection GetSubValues2(string value, bool keepFormat)
+		{
+			FormatDataSupportCollection c = new FormatDataSupportCollection();
+			foreach (string p in RapidText.Split(value))
+				c.Add(new FormatDataSupport(p, keepFormat));
+			return c;
+		}
+
+		/// <summary>A RAPID record value from its parts: "[a,b,c]".</summary>
+		public static string CreateValues(string[] values)
+		{
+			return "[" + string.Join(",", values) + "]";
+		}
+
+		/// <summary>The flat form the controller's services take: quotes and inner brackets removed,
+		/// "[[1,2,3],[1,0,0,0]]" gives "[1,2,3,1,0,0,0]".</summary>
+		public static string FormatDataString(string value)
+		{
+			StringBuilder sb = new StringBuilder("[");
+			foreach (char c in value)
+				if (c != '[' && c != ']' && c != '"')
+					sb.Append(c);
+			return sb.Append(']').ToString();
+		}
+	}
+}
