@@ -6,8 +6,6 @@ using DRAVEVIO.Robotics.Dcl.IOSystem;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Settings;
 using DRAVEVIO.Robotics.WinCore;
-using Reflector;
-using DRAVEVIO.Robotics.WinCore.GlobalAPI;
 using DRAVEVIO.Robotics.WinCore.TPAppFwkRuntime;
 
 namespace DRAVEVIO.Robotics.Tps.Controls

@@ -2004,7 +2004,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 // Key data is read again from the XML file on every press, so a changed key setup
                 // takes effect on the next press.
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[0].Mode = TpsProgrammableKeys.KeyMode.Pressed;
+                _progKeys.keyID[0].Mode = TpsProgrammableKeys.KeyMode.Down;
                 keyExec(_progKeys.keyID[0]);
             }
             catch (GeneralException ge)
@@ -2013,7 +2013,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 // A TpuAborted code on a button or toggle button means the controller rejected the
                 // IO action; the rejection box is shown and the error traced. Other codes are
                 // rethrown, and for other key types the exception is handled here.
-                if (_progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_ || _progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Button_)
+                if (_progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output || _progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Input)
                 {
                     ReturnCodeRobAPI code = (ReturnCodeRobAPI)ge.HResult;
                     switch (code)
@@ -2047,10 +2047,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[0].Mode = TpsProgrammableKeys.KeyMode.Released;
+                _progKeys.keyID[0].Mode = TpsProgrammableKeys.KeyMode.Up;
                 // On release, the action runs again only for a toggle button whose setting is
                 // Pressed_. A plain press-only key does nothing on release.
-                if (_progKeys.keyID[0].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.Pressed_ && _progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_)
+                if (_progKeys.keyID[0].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.PressRelease && _progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output)
                 {
                     keyExec(_progKeys.keyID[0]);
                 }
@@ -2074,12 +2074,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[1].Mode = TpsProgrammableKeys.KeyMode.Pressed;
+                _progKeys.keyID[1].Mode = TpsProgrammableKeys.KeyMode.Down;
                 keyExec(_progKeys.keyID[1]);
             }
             catch (GeneralException ge)
             {
-                if (_progKeys.keyID[1].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_ || _progKeys.keyID[1].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Button_)
+                if (_progKeys.keyID[1].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output || _progKeys.keyID[1].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Input)
                 {
                     ReturnCodeRobAPI code = (ReturnCodeRobAPI)ge.HResult;
                     switch (code)
@@ -2113,8 +2113,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[1].Mode = TpsProgrammableKeys.KeyMode.Released;
-                if (_progKeys.keyID[1].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.Pressed_ && _progKeys.keyID[1].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_)
+                _progKeys.keyID[1].Mode = TpsProgrammableKeys.KeyMode.Up;
+                if (_progKeys.keyID[1].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.PressRelease && _progKeys.keyID[1].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output)
                 {
                     keyExec(_progKeys.keyID[1]);
                 }
@@ -2138,12 +2138,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[2].Mode = TpsProgrammableKeys.KeyMode.Pressed;
+                _progKeys.keyID[2].Mode = TpsProgrammableKeys.KeyMode.Down;
                 keyExec(_progKeys.keyID[2]);
             }
             catch (GeneralException ge)
             {
-                if (_progKeys.keyID[2].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_ || _progKeys.keyID[2].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Button_)
+                if (_progKeys.keyID[2].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output || _progKeys.keyID[2].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Input)
                 {
                     ReturnCodeRobAPI code = (ReturnCodeRobAPI)ge.HResult;
                     switch (code)
@@ -2177,8 +2177,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[2].Mode = TpsProgrammableKeys.KeyMode.Released;
-                if (_progKeys.keyID[2].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.Pressed_ && _progKeys.keyID[2].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_)
+                _progKeys.keyID[2].Mode = TpsProgrammableKeys.KeyMode.Up;
+                if (_progKeys.keyID[2].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.PressRelease && _progKeys.keyID[2].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output)
                 {
                     keyExec(_progKeys.keyID[2]);
                 }
@@ -2202,12 +2202,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[3].Mode = TpsProgrammableKeys.KeyMode.Pressed;
+                _progKeys.keyID[3].Mode = TpsProgrammableKeys.KeyMode.Down;
                 keyExec(_progKeys.keyID[3]);
             }
             catch (GeneralException ge)
             {
-                if (_progKeys.keyID[3].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_ || _progKeys.keyID[3].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Button_)
+                if (_progKeys.keyID[3].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output || _progKeys.keyID[3].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Input)
                 {
                     ReturnCodeRobAPI code = (ReturnCodeRobAPI)ge.HResult;
                     switch (code)
@@ -2241,8 +2241,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _progKeys.GetKeyDataFromXMLFile();
-                _progKeys.keyID[3].Mode = TpsProgrammableKeys.KeyMode.Released;
-                if (_progKeys.keyID[3].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.Pressed_ && _progKeys.keyID[3].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_)
+                _progKeys.keyID[3].Mode = TpsProgrammableKeys.KeyMode.Up;
+                if (_progKeys.keyID[3].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.PressRelease && _progKeys.keyID[3].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output)
                 {
                     keyExec(_progKeys.keyID[3]);
                 }
@@ -2268,7 +2268,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 if ((_dclController.CheckUASRights("UAS_IO_WRITE")) == null &&
-                    (key.KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.ToggleButton_ || key.KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Button_))
+                    (key.KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output || key.KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Input))
                 {
                     // Only one access denied box is up at a time. The flag is cleared only when
                     // that box is closed with OK.

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.WinCore;
-using DRAVEVIO.Robotics.WinCore.TPAppFwk.Camelot;
 using DRAVEVIO.Robotics.WinCore.TPAppFwk.Base;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Settings;

@@ -177,7 +177,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
           // Invoke runs InvokeSysFail on the thread that owns this control and blocks until it
           // returns, since the menu's lists are UI controls.
-          base.Invoke(new EventHandler(this.InvokeSysFail), new object[] {this});
+          base.Invoke(new EventHandler(this.InvokeSysFail), new object[] {this, EventArgs.Empty});
         }  
       }
       catch(GeneralException ge)

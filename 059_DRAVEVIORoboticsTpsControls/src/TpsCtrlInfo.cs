@@ -6,7 +6,6 @@ using System.Resources;
 using System.Text;
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Dcl.SystemInfo;
-using DRAVEVIO.Robotics.Tps.Base;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Globalization;
@@ -1018,9 +1017,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 try
                 {
-                    // Device entries are queried only when running on Windows CE. On any other
-                    // platform the tree shows no devices.
-                    if(PlatformID.WinCE == Environment.OSVersion.Platform)
+                    // Device entries are queried on every platform the controller's device
+                    // service answers on.
+                    if(_dclDevices != null)
                     {
                         DRAVEVIO.Robotics.Dcl.SystemInfo.Device[] devices;
                         // An index of -1 means the root. Devices are then appended at level 0.

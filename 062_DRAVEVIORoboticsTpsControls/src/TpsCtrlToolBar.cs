@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DRAVEVIO.Robotics.Tps.Drawing;
 using DRAVEVIO.Robotics.Tps.Resources;
 
 namespace DRAVEVIO.Robotics.Tps.Controls
@@ -185,7 +184,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 }
                 catch (Exception ex)
                 {
-                    ExceptionHandler.GenerateException(this, "set ForeColor", ex);
+                    ExceptionHelp.GenerateException(this, "set ForeColor", ex);
                 }
             }
         }
