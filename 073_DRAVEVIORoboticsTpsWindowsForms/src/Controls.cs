@@ -46,6 +46,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	{
 		private BorderStyle _controlBorderStyle = BorderStyle.None;
 		private bool _formAppearance;
+		private MainMenu _mainMenu;
+		private CommandBar _bar;
 
 		/// <summary>
 		/// A view without a window frame.
@@ -84,6 +86,33 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 					_controlBorderStyle = BorderStyle.FixedSingle;
 				}
 				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// The commands on the bar along the bottom of the view; the bar appears with the first use.
+		/// </summary>
+		public MainMenu MainMenu
+		{
+			get
+			{
+				if(_mainMenu == null)
+				{
+					MainMenu = new MainMenu();
+				}
+				return _mainMenu;
+			}
+			set
+			{
+				_mainMenu = value;
+				if(_bar == null)
+				{
+					_bar = new CommandBar();
+					_bar.Height = 44;
+					_bar.Dock = DockStyle.Bottom;
+					Controls.Add(_bar);
+				}
+				_bar.Bind(value);
 			}
 		}
 

@@ -20,10 +20,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		private TpsCtrlTitlePanel _title = new TpsCtrlTitlePanel();
 		private PictureBox _icon = new PictureBox();
 		private Panel _mainPanel = new Panel();
-		private CommandBar _bar = new CommandBar();
 		private MenuItem _actionItem;
 		private MenuItem _cancelItem;
-		private MainMenu _menu;
 
 		public GTPUMasterDialog()
 		{
@@ -43,7 +41,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			_title.Controls.Add(_icon);
 			Controls.Add(_mainPanel);
 			Controls.Add(_title);
-			Controls.Add(_bar);
 			Menu = new MainMenu();
 			Arrange();
 		}
@@ -61,19 +58,19 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		/// </summary>
 		public new MainMenu Menu
 		{
-			get { return _menu; }
+			get { return MainMenu; }
 			set
 			{
-				_menu = value == null ? new MainMenu() : value;
-				if(!_menu.MenuItems.Contains(_actionItem))
+				MainMenu menu = value == null ? new MainMenu() : value;
+				if(!menu.MenuItems.Contains(_actionItem))
 				{
-					_menu.MenuItems.Insert(0, _actionItem);
+					menu.MenuItems.Insert(0, _actionItem);
 				}
-				if(!_menu.MenuItems.Contains(_cancelItem))
+				if(!menu.MenuItems.Contains(_cancelItem))
 				{
-					_menu.MenuItems.Insert(1, _cancelItem);
+					menu.MenuItems.Insert(1, _cancelItem);
 				}
-				_bar.Bind(_menu);
+				MainMenu = menu;
 			}
 		}
 
@@ -175,7 +172,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			_title.Text = (_icon.Image != null ? "      " : string.Empty) + Text;
 			int top = TitleHeight;
 			_mainPanel.Bounds = new Rectangle(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top - BarHeight));
-			_bar.Bounds = new Rectangle(0, ClientSize.Height - BarHeight, ClientSize.Width, BarHeight);
 		}
 	}
 
