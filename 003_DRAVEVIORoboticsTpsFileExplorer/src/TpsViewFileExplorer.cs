@@ -1927,7 +1927,7 @@ namespace DRAVEVIO.Robotics.Tps.FileExplorer
                 bool haveLastPath = ((lastPath != null) && (lastPath != string.Empty));
 
                 // default home path is to be used
-                bool useHomePath = false;
+                bool useHomePath = !haveLastPath;
 
                 // last path was known -> use it
                 if (haveLastPath)

@@ -356,7 +356,7 @@ namespace DRAVEVIO.Robotics.Tps.Calibration
 			//
 			LabelItemType.Text = "";
 			LabelItemType.Visible = false;
-			LabelItem.SendToBack();
+			LabelItemType.SendToBack();
 			//
 			// _ilImages
 			//

@@ -260,7 +260,6 @@ namespace TpsViewIntPLC {
             this.tpsLabel3.Size = new System.Drawing.Size(121, 211);
             this.tpsLabel3.TabIndex = 5;
             this.tpsLabel3.TextAlignment = ContentAlignment.TopLeft;
-            this.tpsLabel3.Title = "tpsLabel3";
             this.tpsLabel3.Visible = false;
             this.tpsLabel3.WordWrap = true;
             // 
@@ -271,7 +270,6 @@ namespace TpsViewIntPLC {
             this.tpsLabel2.Size = new System.Drawing.Size(121, 211);
             this.tpsLabel2.TabIndex = 5;
             this.tpsLabel2.TextAlignment = ContentAlignment.TopLeft;
-            this.tpsLabel2.Title = "tpsLabel2";
             this.tpsLabel2.Visible = false;
             this.tpsLabel2.WordWrap = true;
             // 
@@ -282,7 +280,6 @@ namespace TpsViewIntPLC {
             this.tpsLabel1.Size = new System.Drawing.Size(121, 211);
             this.tpsLabel1.TabIndex = 0;
             this.tpsLabel1.TextAlignment = ContentAlignment.TopLeft;
-            this.tpsLabel1.Title = "tpsLabel1";
             this.tpsLabel1.Visible = false;
             this.tpsLabel1.WordWrap = true;
             // 
