@@ -6,11 +6,13 @@ using System.IO;
 using System.Reflection;
 using System.Resources;
 
+using DRAVEVIO.Robotics.Tps.Globalization;
+
 namespace DRAVEVIO.Robotics.Tps.Resources
 {
 	/// <summary>
 	/// Texts and images of a pendant part. Texts come from the resource set named by the base name in the
-	/// given assembly; images are the assembly's embedded files, asked for by their file name. Without a
+	/// given assembly, in the pendant's display language; images are the assembly's embedded files, asked for by their file name. Without a
 	/// base name the pendant's common texts and images are used.
 	/// </summary>
 	public class TpsResourceManager
@@ -53,7 +55,7 @@ namespace DRAVEVIO.Robotics.Tps.Resources
 			string text = null;
 			try
 			{
-				text = _rm.GetString(key, CultureInfo.CurrentUICulture);
+				text = _rm.GetString(key, Culture);
 			}
 			catch(MissingManifestResourceException)
 			{
@@ -75,7 +77,7 @@ namespace DRAVEVIO.Robotics.Tps.Resources
 			{
 				return img;
 			}
-			return _rm.GetObject(key, CultureInfo.CurrentUICulture);
+			return _rm.GetObject(key, Culture);
 		}
 
 		/// <summary>
@@ -93,6 +95,29 @@ namespace DRAVEVIO.Robotics.Tps.Resources
 		}
 
 		private static TpsResourceManager _common;
+		private static CultureInfo _culture;
+
+		/// <summary>
+		/// The pendant's display language as the program started with it.
+		/// </summary>
+		private static CultureInfo Culture
+		{
+			get
+			{
+				if(_culture == null)
+				{
+					try
+					{
+						_culture = new CultureInfo(TpsCultureInfo.GetLanguage());
+					}
+					catch(Exception)
+					{
+						_culture = CultureInfo.CurrentUICulture;
+					}
+				}
+				return _culture;
+			}
+		}
 
 		private static TpsResourceManager Common
 		{
