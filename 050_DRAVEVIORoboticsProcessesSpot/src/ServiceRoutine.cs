@@ -245,7 +245,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
             // no cancel routine, when routine has not started.
             else
             {
-                (e.State as SpotTask).CancelServiceRoutine();
+                (((object[])e.State)[0] as SpotTask).CancelServiceRoutine();
             }
 
             // Closed after either answer, so CheckActiveRoutine can show the box again later.
@@ -372,7 +372,6 @@ namespace DRAVEVIO.Robotics.Processes.Spot
         {
             if (_activRoutineMsg != null) _activRoutineMsg.Dispose();
             _activRoutineMsg = null;
-            _tpsRm = null;
         }
 
         #endregion

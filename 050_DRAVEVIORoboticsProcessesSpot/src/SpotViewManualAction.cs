@@ -98,7 +98,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 		_gunType = availableGuns[0].GunType;
 
 			// Find out mode
-			SpotViewManualAction._autoAppearance = opMode != CtrlOperatingMode.NONE && !_spotSystem.GlobalState.IsExecuting;
+			SpotViewManualAction._autoAppearance = opMode != CtrlOperatingMode.Automatic && !_spotSystem.GlobalState.IsExecuting;
 			
 			// Order matters: InitializeComponent reads _gunType and SelectedTask, and
 			// UpdateCheckedTask needs the label and menu items it creates.
@@ -309,9 +309,9 @@ CancelItem.Text = _tpsRm.GetString("SPOT_COMMON_TXT_CLOSE");
 				// Auto appearance means a mode other than NONE and no execution running, so
 				// executing or NONE gives false. The panel is shifted only when this value
 				// actually flips, never on repeated events with the same result.
-				if (SpotViewManualAction.AutoAppearance != (_spotSystem.GlobalState.OperatingMode != CtrlOperatingMode.NONE && !_spotSystem.GlobalState.IsExecuting)) 
+				if (SpotViewManualAction.AutoAppearance != (_spotSystem.GlobalState.OperatingMode != CtrlOperatingMode.Automatic && !_spotSystem.GlobalState.IsExecuting)) 
 				{
-					SpotViewManualAction._autoAppearance = _spotSystem.GlobalState.OperatingMode != CtrlOperatingMode.NONE && !_spotSystem.GlobalState.IsExecuting;
+					SpotViewManualAction._autoAppearance = _spotSystem.GlobalState.OperatingMode != CtrlOperatingMode.Automatic && !_spotSystem.GlobalState.IsExecuting;
 					if (_spotPneumaticGunPanel != null) 
 					{
 						_spotPneumaticGunPanel.ShiftModeAppearance();

@@ -132,7 +132,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			}
 
 			// Set _autoAppearance static variable according to the operating mode and execution state of the controller
-			_autoAppearance = !opMode.Equals(CtrlOperatingMode.Init) && !_spotSystem.GlobalState.IsExecuting;
+			_autoAppearance = !opMode.Equals(CtrlOperatingMode.Automatic) && !_spotSystem.GlobalState.IsExecuting;
 
 			// The views and menu items have to exist first. UpdateCheckedTask marks those items,
 			// and the handlers that Subscribe wires up update those views.
@@ -582,7 +582,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			try
 			{
 				// This is the same rule the constructor uses for the initial value.
-				bool autoAppearance = !_spotSystem.GlobalState.OperatingMode.Equals(CtrlOperatingMode.Init) &&
+				bool autoAppearance = !_spotSystem.GlobalState.OperatingMode.Equals(CtrlOperatingMode.Automatic) &&
 									  !_spotSystem.GlobalState.IsExecuting;
 
 				// Switch mode-dependent appearance if necessary

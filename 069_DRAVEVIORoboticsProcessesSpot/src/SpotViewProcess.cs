@@ -261,6 +261,15 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 		/// </summary>
 		/// <param name="gunNum"> obtained from db based on the equipment </param>
 		/// <returns>gun type name</returns>
+		private void SetCmdBarItemClickHandler(EventHandler handler, int index)
+		{
+			if(_curCmdBarItemHandlers[index] != null)
+				Menu.MenuItems[index].Click -= _curCmdBarItemHandlers[index];
+			if(handler != null)
+				Menu.MenuItems[index].Click += handler;
+			_curCmdBarItemHandlers[index] = handler;
+		}
+
 		private string GetGunTypeName(int gunNum)
 		{
 			try
