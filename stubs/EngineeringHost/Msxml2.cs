@@ -27,7 +27,6 @@ namespace MSXML2
 
     public interface IXMLDOMNodeList : IEnumerable
     {
-        int length { get; }
     }
 
     public interface IXMLDOMNamedNodeMap
@@ -158,8 +157,6 @@ namespace MSXML2
             {
                 this.list = list;
             }
-
-            public int length { get { return list.Count; } }
 
             public IEnumerator GetEnumerator()
             {
