@@ -14,7 +14,7 @@ namespace EthernetTopology.Integration.Tests
         [TestInitialize]
         public void CopyProject()
         {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusHost", "Demo.xml"), Path.ChangeExtension(project, ".xml"), true);
+            File.Copy(Path.Combine(Topo.Data, "Demo.xml"), Path.ChangeExtension(project, ".xml"), true);
         }
 
         [TestMethod]

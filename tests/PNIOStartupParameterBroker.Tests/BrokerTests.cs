@@ -13,7 +13,7 @@ namespace PNIOStartupParameterBroker.Tests
         static string ARParas(string device, params string[] replacements)
         {
             Topo.Open("pnio.xml", replacements);
-            PNIOConfigBuilderImplClass builder = new PNIOConfigBuilderImplClass(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusHost", "pnio-config.xml"));
+            PNIOConfigBuilderImplClass builder = new PNIOConfigBuilderImplClass(Path.Combine(Topo.Data, "pnio-config.xml"));
             BrokerImpl broker = new BrokerImpl();
             broker.AdviseCompilationBuilder(builder);
             object errors;

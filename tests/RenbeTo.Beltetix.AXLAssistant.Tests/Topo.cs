@@ -13,9 +13,12 @@ namespace FieldbusTests
     {
         static string file;
 
+        /// <summary>The host example's input files, in the repository beside the output folder.</summary>
+        public static readonly string Data = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "examples", "FieldbusHost", "data"));
+
         public static Topology Open(string name, params string[] replacements)
         {
-            string text = System.IO.File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FieldbusHost", name));
+            string text = System.IO.File.ReadAllText(Path.Combine(Data, name));
             for (int i = 0; i + 1 < replacements.Length; i += 2)
             {
                 text = text.Replace(replacements[i], replacements[i + 1]);
