@@ -230,10 +230,12 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			get { return (ListViewItem)List[index]; }
 		}
 
-		public ListViewItem Add(ListViewItem item)
+		/// <summary>
+		/// Adds item at the end and returns its index.
+		/// </summary>
+		public int Add(ListViewItem item)
 		{
-			List.Add(item);
-			return item;
+			return List.Add(item);
 		}
 
 		public void Insert(int index, ListViewItem item)

@@ -59,7 +59,22 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		protected override void OnInsertComplete(int index, object value)
 		{
-			((MenuItem)value).Owner = _owner;
+			MenuItem item = (MenuItem)value;
+			item.Owner = _owner;
+			// An item given an index before it was added takes that place.
+			int wanted = Math.Min(item.WantedIndex, InnerList.Count - 1);
+			if(wanted >= 0 && wanted != index)
+			{
+				InnerList.RemoveAt(index);
+				InnerList.Insert(wanted, item);
+			}
+			OnChanged();
+		}
+
+		internal void Move(MenuItem item, int index)
+		{
+			InnerList.Remove(item);
+			InnerList.Insert(Math.Max(0, Math.Min(index, InnerList.Count)), item);
 			OnChanged();
 		}
 
@@ -121,6 +136,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		private Image _imageSelected;
 		private MenuItemCollection _items;
 		private bool _visible = true;
+		internal int WantedIndex = -1;
 		internal object Owner;
 
 		/// <summary>
@@ -231,7 +247,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		}
 
 		/// <summary>
-		/// The position in the menu holding the item, -1 when it is in none.
+		/// The position in the menu holding the item, -1 when it is in none. Set, it moves the item
+		/// there, or places it there when it is added later.
 		/// </summary>
 		public int Index
 		{
@@ -239,6 +256,15 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			{
 				MenuItemCollection owner = OwnerItems;
 				return owner == null ? -1 : owner.IndexOf(this);
+			}
+			set
+			{
+				WantedIndex = value;
+				MenuItemCollection owner = OwnerItems;
+				if(owner != null)
+				{
+					owner.Move(this, value);
+				}
 			}
 		}
 
