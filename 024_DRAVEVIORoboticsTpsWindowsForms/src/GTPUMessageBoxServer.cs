@@ -34,7 +34,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
                     TacContainerContext context = null;
                     ITafSite site = (ITafSite) tafSite;
                     site.GetContainerContext(this, out context);
-                    Assembly assembly = Assembly.LoadFrom("DRAVEVIO.Robotics.GTPU.Windows.Forms.dll");
+                    Assembly assembly = TafAssembly.Load("DRAVEVIO.Robotics.GTPU.Windows.Forms.dll");
                     Type type = assembly.GetType("DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBox");
                     _mi = type.GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.FlattenHierarchy);
                     if (_mi != null)

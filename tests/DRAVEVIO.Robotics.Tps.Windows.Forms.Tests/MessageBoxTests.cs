@@ -53,7 +53,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms.Tests
 		[TestMethod]
 		public void OnceTheServerIsInstalledBoxesOpenAndCloseThroughTheSite()
 		{
-			Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
 			DialogSite site = new DialogSite();
 			ITacSetup server = new GTPUMessageBoxServer();
 			DialogResult result = DialogResult.None;
