@@ -11,8 +11,6 @@ namespace DRAVEVIO.Robotics.Processes.Spot
     using DRAVEVIO.Robotics.Controllers.RapidDomain;
     using DRAVEVIO.Robotics.Tps;
     using DRAVEVIO.Robotics.Dcl.Data;
-    using DRAVEVIO.Robotics.Processes.Base;
-    using DRAVEVIO.Robotics.Tps.Automation;
     using DRAVEVIO.Robotics.Tps.Resources;
     using DRAVEVIO.Robotics.Tps.Windows.Forms;
     using DRAVEVIO.Robotics.Tps.Controls;

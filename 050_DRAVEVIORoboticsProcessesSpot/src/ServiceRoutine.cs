@@ -245,7 +245,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
             // no cancel routine, when routine has not started.
             else
             {
-                (((object[])e.State)[0] as SpotTask).CancelServiceRoutine();
+                (e.State as SpotTask).CancelServiceRoutine();
             }
 
             // Closed after either answer, so CheckActiveRoutine can show the box again later.
