@@ -1,0 +1,364 @@
+// Stand-in for the robot controller's Dcl device classes: motion and mechanical units, jogging, I/O,
+// configuration, device server (hard keys and joystick), file system, Tpx, system info and event log.
+// Every value is kept in the controller model seeded from VirtualController.xml.
+namespace DRAVEVIO.Robotics.Dcl.IOSystem
+{
+	using System;
+	using DRAVEVIO.Robotics.Dcl;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public class IOSystem : DclBase, IDisposable
+	{
+	}
+}
+
+namespace DRAVEVIO.Robotics.Dcl.Cfg
+{
+	using System;
+	using DRAVEVIO.Robotics.Dcl;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public class Cfg : DclBase, IDisposable
+	{
+	}
+}
+
+namespace DRAVEVIO.Robotics.Dcl.Internal
+{
+	using System;
+	using DRAVEVIO.Robotics.Dcl;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public delegate void DeviceKeyEventHandler();
+
+	public class DeviceServer : DclBase, IDisposable
+	{
+		/// <summary>Stores the joystick deflection limits of a joystick in the model.</summary>
+		public static void ConfigureJoystick(int joystick, int[] positive, int[] negative)
+		{
+			VcItem j = VcModel.Ensure(VcModel.Root, "Joystick", joystick.ToString());
+			VcModel.Set(j, "positive", string.Join(",", Array.ConvertAll(positive, delegate (int i) { return i.ToString(); })));
+			VcModel.Set(j, "negative", string.Join(",", Array.ConvertAll(negative, delegate (int i) { return i.ToString(); })));
+		}
+	}
+}
+
+namespace DRAVEVIO.Robotics.Dcl
+{
+	using System;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public class FileSystem : DclBase, IDisposable
+	{
+		/// <summary>The local path of a controller path ("/hd0a/x.gif", "HOME:/x.gif"): a file in the
+		/// controller's file-system folder.</summary>
+		public string ConvertFilePath(string path)
+		{
+			string p = path.Replace('\\', '/');
+			int colon = p.IndexOf(':');
+			if (colon >= 0)
+				p = p.Substring(colon + 1);
+			return System.IO.Path.Combine(VcModel.FileSystemRoot, p.TrimStart('/'));
+		}
+
+		/// <summary>Copies a controller file to a local path.</summary>
+		public void GetFileUsingPath(string remotePath, string localPath)
+		{
+			System.IO.File.Copy(ConvertFilePath(remotePath), localPath, true);
+		}
+	}
+
+
+}
+
+namespace DRAVEVIO.Robotics.Dcl.Tpx
+{
+	using System;
+	using DRAVEVIO.Robotics.Dcl;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public class Tpx : DclBase, IDisposable
+	{
+		/// <summary>A simulated instruction (for example a TPReadFK) waiting for the operator's answer.</summary>
+		public class TpxSimEventArgs : EventArgs
+		{
+			internal VcItem Item;
+
+			internal TpxSimEventArgs(VcItem item)
+			{
+				Item = item;
+			}
+
+			public string InstructionName
+			{
+				get { return Item["instruction"]; }
+			}
+
+			public string Text
+			{
+				get { return Item["text"]; }
+			}
+
+			/// <summary>The task number, as a numeric string.</summary>
+			public string TaskNumber
+			{
+				get { return Item["taskNumber"]; }
+			}
+
+			/// <summary>Stores the answer in the model.</summary>
+			public void Respond(bool ok)
+			{
+				VcModel.Set(Item, "response", ok ? "TRUE" : "FALSE");
+			}
+		}
+
+		public event TpxSimEventHandler TpxSimEvent;
+
+		/// <summary>Raises TpxSimEvent for each simulated instruction the model announces (SimEvent items).</summary>
+		public Tpx()
+		{
+			VcModel.Changed += OnChanged;
+		}
+
+		private void OnChanged(VcItem item, string attr)
+		{
+			if (item.Kind == "SimEvent" && attr == "instruction" && TpxSimEvent != null)
+				TpxSimEvent(this, new TpxSimEventArgs(item));
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			VcModel.Changed -= OnChanged;
+			base.Dispose(disposing);
+		}
+
+		public delegate void TpxSimEventHandler(object sender, TpxSimEventArgs e);
+
+	}
+}
+
+namespace DRAVEVIO.Robotics.Dcl.SystemInfo
+{
+	using System;
+	using System.Collections.Generic;
+	using DRAVEVIO.Robotics.Dcl;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public enum ModuleType
+	{
+		Control = 0,
+		Drive = 1
+	}
+
+	public enum OptionType
+	{
+		Regular = 0,
+		Additional = 1
+	}
+
+	/// <summary>System information of the seed's SystemInfo element: serial number, RobotWare version
+	/// (attributes major, minor, patch, build, dash, revision), Module, Option and Device items.</summary>
+	public static class SystemInfo
+	{
+		private static VcItem Info
+		{
+			get { return VcModel.Ensure(VcModel.Root, "SystemInfo", "SystemInfo"); }
+		}
+
+		/// <summary>Sets the language the texts are given in (kept in the model).</summary>
+		public static void Init(string language)
+		{
+			VcModel.Set(Info, "language", language);
+		}
+
+		public static string SerialNumber
+		{
+			get { return Info["serialNumber"]; }
+		}
+
+		public static void GetRobotWareVersion(out string major, out string minor, out string patch, out string build, out string dash, out string revision)
+		{
+			VcItem i = Info;
+			major = i["major"]; minor = i["minor"]; patch = i["patch"]; build = i["build"]; dash = i["dash"]; revision = i["revision"];
+		}
+
+		public static void GetInstalledModules(ModuleType type, out Module[] modules)
+		{
+			List<Module> list = new List<Module>();
+			foreach (VcItem m in Info.Items("Module"))
+				if (Controller.Parse(m["type"], ModuleType.Control) == type)
+					list.Add(new Module(m));
+			modules = list.ToArray();
+		}
+
+		public static void GetInstalledOptions(OptionType type, out Option[] options)
+		{
+			options = Option.Of(Info, type);
+		}
+	}
+
+	public class Module
+	{
+		private VcItem _item;
+
+		internal Module(VcItem item)
+		{
+			_item = item;
+		}
+
+		public string Name
+		{
+			get { return _item.Name; }
+		}
+
+		public string Key
+		{
+			get { return _item["key"]; }
+		}
+
+		public Option[] Options
+		{
+			get { return Option.Of(_item, null); }
+		}
+	}
+
+	public class Option
+	{
+		private VcItem _item;
+
+		internal Option(VcItem item)
+		{
+			_item = item;
+		}
+
+		internal static Option[] Of(VcItem parent, object type)
+		{
+			List<Option> list = new List<Option>();
+			foreach (VcItem o in parent.Items("Option"))
+				if (type == null || Controller.Parse(o["type"], OptionType.Regular).Equals(type))
+					list.Add(new Option(o));
+			return list.ToArray();
+		}
+
+		public string Name
+		{
+			get { return _item.Name; }
+		}
+
+		public string Key
+		{
+			get { return _item["key"]; }
+		}
+
+		public string VersionInfo
+		{
+			get { return _item["version"]; }
+		}
+
+		public OptionType Type
+		{
+			get { return Controller.Parse(_item["type"], OptionType.Regular); }
+		}
+
+		public Option[] SubOptions
+		{
+			get { return Of(_item, null); }
+		}
+	}
+
+	/// <summary>The device tree of the seed (Device items with Property items: name, value, unit).</summary>
+	public class Devices : IDisposable
+	{
+		public Device[] GetDevices()
+		{
+			return Device.Of(VcModel.Ensure(VcModel.Root, "SystemInfo", "SystemInfo"));
+		}
+
+		public Device[] GetDevices(Device parent)
+		{
+			return parent == null ? new Device[0] : Device.Of(parent.Item);
+		}
+
+		public DeviceProperty[] GetProperties(Device device)
+		{
+			List<DeviceProperty> list = new List<DeviceProperty>();
+			if (device != null)
+				foreach (VcItem p in device.Item.Items("Property"))
+					list.Add(new DeviceProperty(p));
+			return list.ToArray();
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class Device
+	{
+		internal VcItem Item;
+
+		internal Device(VcItem item)
+		{
+			Item = item;
+		}
+
+		internal static Device[] Of(VcItem parent)
+		{
+			List<Device> list = new List<Device>();
+			foreach (VcItem d in parent.Items("Device"))
+				list.Add(new Device(d));
+			return list.ToArray();
+		}
+
+		public string Name
+		{
+			get { return Item.Name; }
+		}
+
+		public bool Internal
+		{
+			get { return Item.Flag("internal"); }
+		}
+	}
+
+	public class DeviceProperty
+	{
+		private VcItem _item;
+
+		internal DeviceProperty(VcItem item)
+		{
+			_item = item;
+		}
+
+		public string Name
+		{
+			get { return _item.Name; }
+		}
+
+		public bool ValueExist
+		{
+			get { return _item.Attr.ContainsKey("value"); }
+		}
+
+		public string Value
+		{
+			get { return _item["value"]; }
+		}
+
+		public string Unit
+		{
+			get { return _item["unit"]; }
+		}
+	}
+}
+
+namespace DRAVEVIO.Robotics.Dcl.EventLog
+{
+	using System;
+	using DRAVEVIO.Robotics.Dcl;
+	using DRAVEVIO.Robotics.VirtualController;
+
+	public class EventLog : DclBase, IDisposable
+	{
+	}
+}
