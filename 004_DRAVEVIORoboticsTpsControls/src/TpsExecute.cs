@@ -12,6 +12,7 @@ using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Dcl.Internal;
 using DRAVEVIO.Robotics.Dcl.Rapid;
+using DRAVEVIO.Robotics.Dcl.Tpx;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Settings;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
