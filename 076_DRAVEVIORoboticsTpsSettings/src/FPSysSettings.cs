@@ -1,5 +1,7 @@
 using System;
 
+using DRAVEVIO.Robotics.Controllers.MotionDomain;
+
 namespace DRAVEVIO.Robotics.Tps.Settings
 {
 	/// <summary>
@@ -69,6 +71,36 @@ namespace DRAVEVIO.Robotics.Tps.Settings
 		public void Dispose()
 		{
 			_settings = null;
+		}
+	}
+}
+
+namespace DRAVEVIO.Robotics.Tps.Settings
+{
+	/// <summary>
+	/// The QuickSet menu's settings, section "QuickSet" of the system settings.
+	/// </summary>
+	public class FPQuickSetSysSettings
+	{
+		private const string Section = "QuickSet";
+
+		private TpsFPSystemSettings _settings = new TpsFPSystemSettings(string.Empty);
+
+		/// <summary>
+		/// The jog increment that the increment key switches back on; Small until one is stored.
+		/// </summary>
+		public IncrementalModeType Incremental
+		{
+			get
+			{
+				string value = _settings.GetProperty(Section, "Incremental");
+				return (value == null || value == string.Empty) ? IncrementalModeType.Small : (IncrementalModeType)Enum.Parse(typeof(IncrementalModeType), value);
+			}
+			set
+			{
+				_settings.SetProperty(Section, "Incremental", value.ToString());
+				_settings.StoreSettings();
+			}
 		}
 	}
 }
