@@ -22,6 +22,13 @@ namespace DRAVEVIO.Robotics.Dcl
 		UserInterface = 5
 	}
 
+	public enum IPMethod
+	{
+		NotConfigured = 0,
+		Fixed = 1,
+		DHCP = 2
+	}
+
 	public class Controller : DclBase, IDisposable
 	{
 		#region Nested types
@@ -64,18 +71,26 @@ namespace DRAVEVIO.Robotics.Dcl
 			ManualAutomatic = 7
 		}
 
+		/// <summary>A UAS grant of the logged-on user (Grant items of a User in the seed; value "true"/"false").</summary>
 		public class Grant
 		{
 			private string _name;
+			private string _value;
 
-			public Grant(string name)
+			public Grant(string name, string value)
 			{
 				_name = name;
+				_value = value;
 			}
 
 			public string Name
 			{
 				get { return _name; }
+			}
+
+			public string Value
+			{
+				get { return _value; }
 			}
 		}
 
@@ -94,6 +109,48 @@ namespace DRAVEVIO.Robotics.Dcl
 			}
 		}
 
+		public enum AutoConditionType
+		{
+			DisabledTasks = 0,
+			BlockedSignals = 1,
+			IllegalEntryPointMsg = 2,
+			SpeedOverride = 3,
+			UntilStop = 4,
+			StopAtBreakPoints = 5,
+			RapidSpyTrace = 6
+		}
+
+		public enum AutoConditionConfiguration
+		{
+			Enable = 0,
+			SimulationIO = 1,
+			MovePP = 2,
+			Remove = 3,
+			Started = 4,
+			On = 5
+		}
+
+		/// <summary>A condition that the change to automatic reports (AutoCondition items of the seed).</summary>
+		public class AutoCondition
+		{
+			private VcItem _item;
+
+			internal AutoCondition(VcItem item)
+			{
+				_item = item;
+			}
+
+			public AutoConditionType Type
+			{
+				get { return Parse(_item["type"], AutoConditionType.DisabledTasks); }
+			}
+
+			public AutoConditionConfiguration Config
+			{
+				get { return Parse(_item["config"], AutoConditionConfiguration.Enable); }
+			}
+		}
+
 		public class OperatingModeTypeArgs : EventArgs
 		{
 			private OperatingModeType _mode;
@@ -103,11 +160,86 @@ namespace DRAVEVIO.Robotics.Dcl
 				_mode = mode;
 			}
 
-			public OperatingModeType Mode
+			public OperatingModeType OperatingMode
 			{
 				get { return _mode; }
 			}
+
+			public AutoCondition[] AutoConditions
+			{
+				get
+				{
+					List<AutoCondition> list = new List<AutoCondition>();
+					foreach (VcItem a in VcModel.Root.Items("AutoCondition"))
+						list.Add(new AutoCondition(a));
+					return list.ToArray();
+				}
+			}
+
+			public DRAVEVIO.Robotics.Dcl.Rapid.ExecutionCycle ExecutionCycle
+			{
+				get { return Parse(VcModel.Controller["executionCycle"], default(DRAVEVIO.Robotics.Dcl.Rapid.ExecutionCycle)); }
+			}
 		}
+
+		public class SpeedTypeArgs : EventArgs
+		{
+			private int _ratio;
+
+			public SpeedTypeArgs(int ratio)
+			{
+				_ratio = ratio;
+			}
+
+			public int SpeedRatio
+			{
+				get { return _ratio; }
+			}
+		}
+
+		/// <summary>A remote client's request for manual-mode privileges (the root's MastershipRequest item).</summary>
+		public class MastershipPrivilegesArgs : EventArgs
+		{
+			private VcItem _item;
+
+			internal MastershipPrivilegesArgs(VcItem item)
+			{
+				_item = item;
+			}
+
+			public bool RequestType
+			{
+				get { return _item["request"] != "release"; }
+			}
+
+			public string UserID
+			{
+				get { return _item["userId"]; }
+			}
+
+			public string UserAlias
+			{
+				get { return _item["alias"]; }
+			}
+
+			public string Location
+			{
+				get { return _item["location"]; }
+			}
+
+			public string Appl
+			{
+				get { return _item["application"]; }
+			}
+
+			public string Privileges
+			{
+				get { return _item["privileges"]; }
+			}
+		}
+
+		public delegate void SpeedChangeHandler(object sender, SpeedTypeArgs data);
+		public delegate void MastershipPrivilegesHandler(object sender, MastershipPrivilegesArgs e);
 
 		[Flags]
 		public enum RestoreInclude
@@ -149,6 +281,8 @@ namespace DRAVEVIO.Robotics.Dcl
 		private static readonly List<Controller> _instances = new List<Controller>();
 
 		public event StateChangeHandler StateChange;
+		public event SpeedChangeHandler SpeedRatioChange;
+		public event MastershipPrivilegesHandler MasterShipOtherClient;
 		public event OperatingModeChangeHandler OperatingModeChange;
 
 		public Controller()
@@ -181,6 +315,10 @@ namespace DRAVEVIO.Robotics.Dcl
 					c.StateChange(c, new StateTypeArgs(c.State));
 				else if (attr == "operatingMode" && c.OperatingModeChange != null)
 					c.OperatingModeChange(c, new OperatingModeTypeArgs(c.OperatingMode));
+				else if (attr == "speedRatio" && c.SpeedRatioChange != null)
+					c.SpeedRatioChange(c, new SpeedTypeArgs((int)item.Num("speedRatio")));
+				else if (attr == "mastershipRequest" && c.MasterShipOtherClient != null)
+					c.MasterShipOtherClient(c, c.GetPendingRMMPRequest());
 			}
 		}
 
@@ -214,6 +352,109 @@ namespace DRAVEVIO.Robotics.Dcl
 		public void SyncWithFileLoading()
 		{
 			VcItem r = VcModel.Root;
+		}
+
+		public void GetCurrentUser(out string user)
+		{
+			user = VcModel.Controller["user"];
+		}
+
+		public Grant[] GetUserGrants(string user)
+		{
+			List<Grant> list = new List<Grant>();
+			VcItem u = VcModel.Find("User", user);
+			if (u != null)
+				foreach (VcItem g in u.Items("Grant"))
+					list.Add(new Grant(g.Name, g["value"] == string.Empty ? "true" : g["value"]));
+			return list.ToArray();
+		}
+
+		/// <summary>The grant when the logged-on user holds it, else null.</summary>
+		public Grant CheckUASRights(string grant)
+		{
+			foreach (Grant g in GetUserGrants(VcModel.Controller["user"]))
+				if (g.Name == grant && g.Value != "false")
+					return g;
+			return null;
+		}
+
+		/// <summary>Takes mastership of a resource; a resource held by another client is refused.</summary>
+		public void RequestMaster(MastershipResource resource)
+		{
+			VcItem m = VcModel.Ensure(VcModel.Root, "Mastership", resource.ToString());
+			if (m["holder"] != string.Empty && m["holder"] != "pendant")
+				throw new MasterRejectException((int)ReturnCodeRobAPI.SYS_CTRL_E_MASTER_REJECT, "RequestMaster", "Controller", resource.ToString());
+			VcModel.Set(m, "holder", "pendant");
+		}
+
+		public void ReleaseMaster(MastershipResource resource)
+		{
+			VcModel.Set(VcModel.Ensure(VcModel.Root, "Mastership", resource.ToString()), "holder", string.Empty);
+		}
+
+		public MastershipPrivilegesArgs GetPendingRMMPRequest()
+		{
+			return new MastershipPrivilegesArgs(VcModel.Ensure(VcModel.Root, "MastershipRequest", "pending"));
+		}
+
+		public void GrantManualModePrivileges(string userId, string privileges)
+		{
+			VcModel.Set(VcModel.Ensure(VcModel.Root, "MastershipRequest", "pending"), "answer", "granted " + privileges);
+		}
+
+		public void DenyManualModePrivileges(string userId)
+		{
+			VcModel.Set(VcModel.Ensure(VcModel.Root, "MastershipRequest", "pending"), "answer", "denied");
+		}
+
+		/// <summary>The operator has acknowledged the change to automatic.</summary>
+		public void AcknowledgeAutoChange()
+		{
+			VcModel.Set(VcModel.Controller, "modeAcknowledged", OperatingMode.ToString());
+		}
+
+		public void AcknowledgeManualFullSpeedChange()
+		{
+			VcModel.Set(VcModel.Controller, "modeAcknowledged", OperatingMode.ToString());
+		}
+
+		public string Name
+		{
+			get { return VcModel.Controller["controllerName"]; }
+		}
+
+		public string Id
+		{
+			get { return VcModel.Controller["id"]; }
+		}
+
+		public string SystemName
+		{
+			get { return VcModel.Controller["name"]; }
+		}
+
+		/// <summary>The systems installed on the controller (InstalledSystem items), or null when there are none.</summary>
+		public string[] InstalledSystems
+		{
+			get
+			{
+				List<string> list = new List<string>();
+				foreach (VcItem i in VcModel.Root.Items("InstalledSystem"))
+					list.Add(i.Name);
+				return list.Count == 0 ? null : list.ToArray();
+			}
+		}
+
+		public IPMethod IPConfiguration
+		{
+			get { return Parse(VcModel.Controller["ipMethod"], IPMethod.NotConfigured); }
+		}
+
+		public void GetIPSettings(ref string ip, ref string subnet, ref string gateway)
+		{
+			ip = VcModel.Controller["ip"];
+			subnet = VcModel.Controller["subnet"];
+			gateway = VcModel.Controller["gateway"];
 		}
 
 		public StateType State

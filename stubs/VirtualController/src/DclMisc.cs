@@ -7,8 +7,79 @@ namespace DRAVEVIO.Robotics.Dcl.IOSystem
 	using DRAVEVIO.Robotics.Dcl;
 	using DRAVEVIO.Robotics.VirtualController;
 
+	public enum IODataType
+	{
+		Digital = 0,
+		Analog = 1,
+		Group = 2
+	}
+
+	[Flags]
+	public enum IOFilterType
+	{
+		Simple = 1,
+		Input = 2,
+		Output = 4
+	}
+
+	/// <summary>Names one signal (a Signal item of the seed).</summary>
+	public class IODataInfo
+	{
+		internal VcItem Item;
+
+		public IODataInfo(string location, string name, IODataType type, IOFilterType filter)
+		{
+			Item = VcModel.Find("Signal", name);
+			if (Item == null)
+				throw new ArgumentException("No signal " + name);
+		}
+	}
+
+	public class IOSignalState
+	{
+		private bool _blocked;
+
+		internal IOSignalState(bool blocked)
+		{
+			_blocked = blocked;
+		}
+
+		public bool Blocked
+		{
+			get { return _blocked; }
+		}
+	}
+
+	/// <summary>Reads and writes signals of the model; a pulse sets the signal and clears it after the
+	/// seed's pulse length (attribute pulseMs, 200 ms when absent).</summary>
 	public class IOSystem : DclBase, IDisposable
 	{
+		public void ReadSignal(IODataInfo info, out IOSignalState state)
+		{
+			state = new IOSignalState(info.Item.Flag("blocked"));
+		}
+
+		public void BlockSignal(IODataInfo info, bool block)
+		{
+			VcModel.Set(info.Item, "blocked", block ? "true" : "false");
+		}
+
+		public void WriteSignal(IODataInfo info, int value)
+		{
+			VcModel.Set(info.Item, "value", value.ToString());
+		}
+
+		public void WriteSignalInvert(IODataInfo info)
+		{
+			WriteSignal(info, info.Item.Num("value") == 0 ? 1 : 0);
+		}
+
+		public void WriteSignalPulse(IODataInfo info)
+		{
+			WriteSignal(info, 1);
+			int ms = info.Item["pulseMs"] == string.Empty ? 200 : (int)info.Item.Num("pulseMs");
+			new System.Threading.Timer(delegate (object o) { WriteSignal(info, 0); }, null, ms, System.Threading.Timeout.Infinite);
+		}
 	}
 }
 
@@ -31,8 +102,48 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 
 	public delegate void DeviceKeyEventHandler();
 
+	/// <summary>The pendant's hard keys. The "Virtual controller" window presses them through Press.</summary>
 	public class DeviceServer : DclBase, IDisposable
 	{
+		private static readonly System.Collections.Generic.List<DeviceServer> _servers = new System.Collections.Generic.List<DeviceServer>();
+
+		public event DeviceKeyEventHandler KeyStart, KeyStartRelease, KeyStop, KeyForward, KeyForwardReleased,
+			KeyBackward, KeyBackwardReleased, KeyUser1, KeyUser1Released, KeyUser2, KeyUser2Released,
+			KeyUser3, KeyUser3Released, KeyUser4, KeyUser4Released, KeyHoldToRun1, KeyHoldToRun1Released,
+			KeyHoldToRun2, KeyHoldToRun2Released, KeyMechsRelease, KeyMotionModeLRRelease,
+			KeyMotionModeA12Release, KeyIncrementRelease;
+
+		public DeviceServer()
+		{
+			lock (_servers)
+				_servers.Add(this);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			lock (_servers)
+				_servers.Remove(this);
+			base.Dispose(disposing);
+		}
+
+		/// <summary>Raises the key event of that name on every device server, from a worker thread.</summary>
+		public static void Press(string key)
+		{
+			DeviceServer[] all;
+			lock (_servers)
+				all = _servers.ToArray();
+			System.Threading.ThreadPool.QueueUserWorkItem(delegate (object o)
+			{
+				foreach (DeviceServer d in all)
+				{
+					System.Reflection.FieldInfo f = typeof(DeviceServer).GetField(key, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+					DeviceKeyEventHandler h = f == null ? null : (DeviceKeyEventHandler)f.GetValue(d);
+					if (h != null)
+						h();
+				}
+			});
+		}
+
 		/// <summary>Stores the joystick deflection limits of a joystick in the model.</summary>
 		public static void ConfigureJoystick(int joystick, int[] positive, int[] negative)
 		{

@@ -376,6 +376,21 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
 	{
 	}
 
+	/// <summary>The motion system: its mechanical units.</summary>
+	public class Motion : DclBase, IDisposable
+	{
+		public MechUnitInfoCollection MechUnits
+		{
+			get
+			{
+				MechUnitInfoCollection c = new MechUnitInfoCollection();
+				foreach (VcItem u in VcModel.Root.Items("MechUnit"))
+					c.Add(new MechUnitInfo(u));
+				return c;
+			}
+		}
+	}
+
 	public class MechUnit : DclBase, IDisposable
 	{
 		private MechUnitInfo _info;

@@ -56,6 +56,38 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		Stop = 2
 	}
 
+	public enum HoldToRunEvent
+	{
+		None = 0,
+		StratedDueToHoldToRun = 1
+	}
+
+	public enum StartResult
+	{
+		Started = 0,
+		NotStarted = 1,
+		NotPossibleForward = 2,
+		NotPossibleBackward = 3,
+		RegainError = 4,
+		RegainToRetryRegainError = 5,
+		TrappedError = 6,
+		StartPathRemaining = 7,
+		RegainModeFileMismatch = 8,
+		RegainModeFileMismatchNonClearIntrpt = 9
+	}
+
+	public enum StopMode
+	{
+		Instruction = 0,
+		ResetProgramPointer = 1
+	}
+
+	public enum TaskSelectionState
+	{
+		NotSelected = 0,
+		Selected = 1
+	}
+
 	public enum ExecutionState
 	{
 		Stopped = 0,
@@ -114,23 +146,132 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		{
 			return Item.Name;
 		}
+
+		public string Name
+		{
+			get { return Item.Name; }
+		}
+
+		/// <summary>The task's number: its position among the tasks, from 1.</summary>
+		public int Number
+		{
+			get { return VcModel.Root.Items("Task").IndexOf(Item) + 1; }
+		}
+
+		public RobExecutionLevel ExecutionLevel
+		{
+			get { return Controller.Parse(Item["executionLevel"], RobExecutionLevel.Normal); }
+		}
+
+		/// <summary>Resets the program pointer (kept as the task attribute programPointer).</summary>
+		public void ResetPCP()
+		{
+			VcModel.Set(Item, "programPointer", "main");
+		}
 	}
 
 	public class Rapid : DclBase, IDisposable
 	{
 		public class HoldToRunArgs : EventArgs
 		{
+			private HoldToRunEvent _event;
+
+			public HoldToRunArgs(HoldToRunEvent e)
+			{
+				_event = e;
+			}
+
+			public HoldToRunEvent HoldToRunEvent
+			{
+				get { return _event; }
+			}
 		}
+
+		public event HoldToRunChangeHandler HoldToRunChange;
 
 		public delegate void HoldToRunChangeHandler(object sender, HoldToRunArgs e);
 
+		/// <summary>A task in the task panel; selected unless the task's attribute selected is false.</summary>
 		public class TaskPanelItem
 		{
+			internal VcItem Item;
+
+			internal TaskPanelItem(VcItem item)
+			{
+				Item = item;
+			}
+
+			public string Name
+			{
+				get { return Item.Name; }
+			}
+
+			public TaskSelectionState State
+			{
+				get { return Item["selected"] == "false" ? TaskSelectionState.NotSelected : TaskSelectionState.Selected; }
+			}
 		}
 
 		public Rapid()
 		{
+			VcModel.Changed += OnChanged;
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			VcModel.Changed -= OnChanged;
+			base.Dispose(disposing);
+		}
+
+		private void OnChanged(VcItem item, string attr)
+		{
+			if (item == VcModel.Root && attr == "holdToRun" && HoldToRunChange != null)
+				HoldToRunChange(this, new HoldToRunArgs(item["holdToRun"] == "Start" ? HoldToRunEvent.StratedDueToHoldToRun : HoldToRunEvent.None));
+		}
+
+		public TaskPanelItem[] GetTaskPanel()
+		{
+			List<TaskPanelItem> list = new List<TaskPanelItem>();
+			foreach (VcItem t in VcModel.Root.Items("Task"))
+				list.Add(new TaskPanelItem(t));
+			return list.ToArray();
+		}
+
+		/// <summary>The hold-to-run command last given (root attribute holdToRun).</summary>
+		public HoldToRunCommand HoldToRun
+		{
+			get { return Controller.Parse(VcModel.Root["holdToRun"], HoldToRunCommand.Check); }
+			set { VcModel.Set(VcModel.Root, "holdToRun", value.ToString()); }
+		}
+
+		/// <summary>Starts execution: RAPID is not interpreted, the selected tasks (all normal tasks when
+		/// the task panel is not used) get the execution state Running. Refused with motors off or in
+		/// system failure.</summary>
+		public StartResult Start(RegainMode regain, StartCheck check, RobUseTSPState useTaskPanel, ExecutionMode mode)
+		{
+			Controller.StateType state = Controller.Parse(VcModel.Controller["state"], Controller.StateType.Unknown);
+			if (state != Controller.StateType.MotorsOn)
+				return StartResult.NotStarted;
+			ExecutionMode = mode;
+			foreach (TaskPanelItem t in GetTaskPanel())
+				if (useTaskPanel == RobUseTSPState.No || t.State == TaskSelectionState.Selected)
+					VcModel.Set(t.Item, "executionState", ExecutionState.Running.ToString());
+			VcModel.Set(VcModel.Controller, "executionState", ExecutionState.Running.ToString());
+			return StartResult.Started;
+		}
+
+		/// <summary>Stops all tasks.</summary>
+		public void Stop(StopMode mode, RobUseTSPState useTaskPanel)
+		{
+			foreach (VcItem t in VcModel.Root.Items("Task"))
+			{
+				VcModel.Set(t, "executionState", ExecutionState.Stopped.ToString());
+				if (mode == StopMode.ResetProgramPointer)
+					VcModel.Set(t, "programPointer", "main");
+			}
+			VcModel.Set(VcModel.Controller, "executionState", ExecutionState.Stopped.ToString());
+		}
+
 
 		/// <summary>The execution mode of all tasks.</summary>
 		public static ExecutionMode ExecutionMode
