@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Dcl;
+using DRAVEVIO.Robotics.Tps;
+using DRAVEVIO.Robotics.VirtualController;
+using DRAVEVIO.Robotics.WinCore.TPAppFwk;
+using DRAVEVIO.Robotics.WinCore.TPAppFwk.Base;
+using DRAVEVIO.Robotics.WinCore.TPAppFwkRuntime;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace Taf.Tests
+{
+	/// <summary>The root TAC on the virtual controller, started from a configuration as the program does.</summary>
+	[TestClass]
+	public class RootTacTests
+	{
+		private static MainFrame Start()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "TafAppRootTests");
+			Directory.CreateDirectory(dir);
+			string seed = Path.Combine(dir, "seed.xml");
+			File.WriteAllText(seed, "<VirtualController name='VC' fileSystem='vcfiles' state='MotorsOff' operatingMode='ManualReduced'>"
+				+ "<User name='Default User' password='robotics'/><User name='Operator' password='op'/></VirtualController>");
+			VcModel.Load(seed);
+			string config = Path.Combine(dir, "TpsConfiguration.xml");
+			File.WriteAllText(config, "<TpsConfiguration><SystemItems>"
+				+ "<Item Assembly='DRAVEVIO.Robotics.Tps.dll' Type='DRAVEVIO.Robotics.Tps.TpsAppRootCtrl' InitData='/127.0.0.1'/>"
+				+ "<Item Assembly='DRAVEVIO.Robotics.Tps.Windows.Forms.dll' Type='DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBoxServer'/>"
+				+ "</SystemItems></TpsConfiguration>");
+			MainFrame frame = (MainFrame)new TafVC(config).MainVCform;
+			frame.RuntimeEnvironment.RuntimeEngine.TafComponentManager.LoadConfiguration(config);
+			frame.Show();
+			Assert.IsTrue(frame.RuntimeEnvironment.RuntimeEngine.TafMaster.CreateSystemItems());
+			return frame;
+		}
+
+		private static string User()
+		{
+			string user;
+			new Controller().GetCurrentUser(out user);
+			return user;
+		}
+
+		private static bool WaitFor(Func<bool> condition)
+		{
+			for (int i = 0; i < 100 && !condition(); i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+			return condition();
+		}
+
+		[TestMethod]
+		public void RootLogsOnDefaultUserAndSwitchesUserThroughTheLogonDialog()
+		{
+			MainFrame frame = Start();
+			ITafTPDialogSite site = frame.RuntimeEnvironment.RuntimeEngine.Site;
+			try
+			{
+				Assert.AreEqual("Default User", User());
+
+				TafReflectionMessage msg = new TafReflectionMessage("UAS", "Logon");
+				msg.Data = new LogonInfo("Operator", null);
+				TafReflector.SendTafReflectorMessage(msg);
+				Assert.AreEqual(string.Empty, User(), "logged off");
+				TpsDialogUAS dialog = null;
+				foreach (Control c in frame.Controls)
+					if (c is TpsDialogUAS) dialog = (TpsDialogUAS)c;
+				Assert.IsTrue(site.SystemDialogOpen);
+
+				TextBox[] boxes = Array.ConvertAll(Array.FindAll(ToArray(dialog.Controls), c => c is TextBox), c => (TextBox)c);
+				Button login = (Button)Array.Find(ToArray(dialog.Controls), c => c is Button);
+				boxes[0].Text = "Operator";
+				boxes[1].Text = "wrong";
+				login.PerformClick();
+				Assert.IsTrue(site.SystemDialogOpen, "a refused logon keeps the dialog");
+				boxes[1].Text = "op";
+				login.PerformClick();
+				Assert.AreEqual("Operator", User());
+				Assert.IsFalse(site.SystemDialogOpen);
+			}
+			finally
+			{
+				frame.RuntimeEnvironment.RuntimeEngine.TafMaster.CloseAllItems();
+				frame.Dispose();
+			}
+		}
+
+		[TestMethod]
+		public void SystemFailureShowsTheBox()
+		{
+			MainFrame frame = Start();
+			ITafTPDialogSite site = frame.RuntimeEnvironment.RuntimeEngine.Site;
+			try
+			{
+				VcModel.Set(VcModel.Controller, "state", "SysFail");
+				Assert.IsTrue(WaitFor(() => site.SystemDialogOpen), "the system failure box is shown");
+				Assert.IsTrue(DclBase.SysFailState);
+			}
+			finally
+			{
+				frame.RuntimeEnvironment.RuntimeEngine.TafMaster.CloseAllItems();
+				DclBase.SysFailState = false;
+			}
+		}
+
+		private static Control[] ToArray(Control.ControlCollection controls)
+		{
+			Control[] all = new Control[controls.Count];
+			controls.CopyTo(all, 0);
+			return all;
+		}
+	}
+}
