@@ -293,6 +293,7 @@ namespace DRAVEVIO.Robotics.Dcl
 					VcModel.Changed += OnModelChanged;
 				_instances.Add(this);
 			}
+			VirtualControllerWindow.OpenIfWanted();
 		}
 
 		protected override void Dispose(bool disposing)
@@ -322,7 +323,7 @@ namespace DRAVEVIO.Robotics.Dcl
 			}
 		}
 
-		internal static T Parse<T>(string text, T fallback)
+		public static T Parse<T>(string text, T fallback)
 		{
 			try
 			{

@@ -1,0 +1,117 @@
+// Stand-in for the robot controller's cabinet and the pendant's hardware: the "Virtual controller"
+// window with the operating-mode key, motors on/off, system failure and the hard keys. It opens when
+// the first Dcl Controller is created and the environment variable VC_WINDOW is 1.
+namespace DRAVEVIO.Robotics.VirtualController
+{
+	using System;
+	using System.Drawing;
+	using System.Threading;
+	using System.Windows.Forms;
+	using DRAVEVIO.Robotics.Dcl;
+	using DRAVEVIO.Robotics.Dcl.Internal;
+
+	public class VirtualControllerWindow : Form
+	{
+		private static bool _opened;
+		private Label _status;
+
+		/// <summary>Opens the window on a thread of its own, once, when VC_WINDOW is 1.</summary>
+		public static void OpenIfWanted()
+		{
+			lock (typeof(VirtualControllerWindow))
+			{
+				if (_opened || Environment.GetEnvironmentVariable("VC_WINDOW") != "1")
+					return;
+				_opened = true;
+			}
+			Thread t = new Thread(delegate () { Application.Run(new VirtualControllerWindow()); });
+			t.IsBackground = true;
+			t.SetApartmentState(ApartmentState.STA);
+			t.Start();
+		}
+
+		public VirtualControllerWindow()
+		{
+			Text = "Virtual controller";
+			ClientSize = new Size(330, 400);
+			FlowLayoutPanel p = new FlowLayoutPanel();
+			p.Dock = DockStyle.Fill;
+			Controls.Add(p);
+
+			_status = new Label();
+			_status.Size = new Size(310, 40);
+			p.Controls.Add(_status);
+
+			ComboBox mode = new ComboBox();
+			mode.DropDownStyle = ComboBoxStyle.DropDownList;
+			mode.Items.AddRange(new object[] { "Auto", "ManualReduced", "ManualFull" });
+			mode.SelectedItem = VcModel.Controller["operatingMode"];
+			mode.SelectedIndexChanged += delegate { Set("operatingMode", (string)mode.SelectedItem); };
+			p.Controls.Add(mode);
+
+			p.Controls.Add(Button("Motors on", delegate { Set("state", "MotorsOn"); }));
+			p.Controls.Add(Button("Motors off", delegate { Set("state", "MotorsOff"); }));
+			CheckBox fail = new CheckBox();
+			fail.Text = "System failure";
+			fail.CheckedChanged += delegate { Set("state", fail.Checked ? "SysFail" : "MotorsOff"); };
+			p.Controls.Add(fail);
+
+			Key(p, "Start", "KeyStart", "KeyStartRelease");
+			Key(p, "Stop", "KeyStop", null);
+			Key(p, "Forward", "KeyForward", "KeyForwardReleased");
+			Key(p, "Backward", "KeyBackward", "KeyBackwardReleased");
+			for (int i = 1; i <= 4; i++)
+				Key(p, "P" + i, "KeyUser" + i, "KeyUser" + i + "Released");
+			Key(p, "Hold-to-run", "KeyHoldToRun1", "KeyHoldToRun1Released");
+			Key(p, "Mech unit", null, "KeyMechsRelease");
+			Key(p, "Lin/Reor", null, "KeyMotionModeLRRelease");
+			Key(p, "Axes 1-3/4-6", null, "KeyMotionModeA12Release");
+			Key(p, "Increment", null, "KeyIncrementRelease");
+			CheckBox enable = new CheckBox();
+			enable.Text = "Enabling device";
+			enable.Checked = true;
+			enable.CheckedChanged += delegate { Set("enableDevice", enable.Checked ? "true" : "false"); };
+			p.Controls.Add(enable);
+
+			VcModel.Changed += OnChanged;
+			ShowStatus();
+		}
+
+		private static void Set(string attr, string value)
+		{
+			VcModel.Set(VcModel.Controller, attr, value);
+		}
+
+		private static Button Button(string text, EventHandler click)
+		{
+			Button b = new Button();
+			b.Text = text;
+			b.Width = 95;
+			b.Click += click;
+			return b;
+		}
+
+		/// <summary>A hard key: pressing raises the press event, releasing the release event.</summary>
+		private static void Key(Control parent, string text, string press, string release)
+		{
+			Button b = Button(text, null);
+			if (press != null)
+				b.MouseDown += delegate { DeviceServer.Press(press); };
+			if (release != null)
+				b.MouseUp += delegate { DeviceServer.Press(release); };
+			parent.Controls.Add(b);
+		}
+
+		private void OnChanged(VcItem item, string attr)
+		{
+			if (item == VcModel.Controller && IsHandleCreated)
+				BeginInvoke(new MethodInvoker(ShowStatus));
+		}
+
+		private void ShowStatus()
+		{
+			VcItem c = VcModel.Controller;
+			_status.Text = string.Format("{0}: {1}, {2}, {3}\nUser: {4}", c.Name, c["state"], c["operatingMode"], c["executionState"], c["user"]);
+		}
+	}
+}
