@@ -29,7 +29,7 @@ namespace DRAVEVIO.Robotics.Dcl
 		DHCP = 2
 	}
 
-	public class Controller : DclBase, IDisposable
+	public partial class Controller : DclBase, IDisposable
 	{
 		#region Nested types
 		/// <summary>Controller states. Names spelled several ways have equal values.</summary>

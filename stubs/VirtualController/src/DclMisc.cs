@@ -159,8 +159,126 @@ namespace DRAVEVIO.Robotics.Dcl
 	using System;
 	using DRAVEVIO.Robotics.VirtualController;
 
+	public enum FileType
+	{
+		File = 0,
+		Directory = 1,
+		Device = 2
+	}
+
+	public enum StorageDeviceType
+	{
+		HD = 0,
+		CF = 1,
+		RD = 2,
+		Usb = 3,
+		UsbFlash = Usb,
+		Removable = 4,
+		Network = 5,
+		WinXPsystem = 6
+	}
+
+	/// <summary>A storage device of the controller: a top folder of the file-system folder (seed items
+	/// StorageDevice with name, type and enabled).</summary>
+	public class StorageDeviceInfo
+	{
+		private VcItem _item;
+
+		internal StorageDeviceInfo(VcItem item)
+		{
+			_item = item;
+		}
+
+		public string Name
+		{
+			get { return _item.Name; }
+		}
+
+		public StorageDeviceType Type
+		{
+			get { return Controller.Parse(_item["type"], StorageDeviceType.HD); }
+		}
+
+		public bool Enabled
+		{
+			get { return _item["enabled"] != "false"; }
+		}
+	}
+
+	/// <summary>A file or folder of the controller's file system.</summary>
+	public class DclFileInfoEx
+	{
+		private string _path;
+		private string _name;
+		private FileType _type;
+
+		internal DclFileInfoEx(string path, string name, FileType type)
+		{
+			_path = path;
+			_name = name;
+			_type = type;
+		}
+
+		public string Name
+		{
+			get { return _name; }
+		}
+
+		/// <summary>The controller folder holding it, ending with '/'.</summary>
+		public string Path
+		{
+			get { return _path; }
+		}
+
+		public string FullName
+		{
+			get { return _path + _name; }
+		}
+
+		public FileType Type
+		{
+			get { return _type; }
+		}
+
+		/// <summary>Names starting with '.' are hidden.</summary>
+		public bool IsHidden
+		{
+			get { return _name.StartsWith("."); }
+		}
+	}
+
+	public class DclFileInfoExCollection : System.Collections.Generic.List<DclFileInfoEx>
+	{
+		public DclFileInfoExCollection()
+		{
+		}
+
+		public DclFileInfoExCollection(int capacity) : base(capacity)
+		{
+		}
+
+		public object SyncRoot
+		{
+			get { return ((System.Collections.ICollection)this).SyncRoot; }
+		}
+
+		/// <summary>Folders first, then files, each by name.</summary>
+		public void SortDirFiles()
+		{
+			Sort(delegate (DclFileInfoEx a, DclFileInfoEx b)
+			{
+				int t = b.Type.CompareTo(a.Type);
+				return t != 0 ? t : string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase);
+			});
+		}
+	}
+
+	/// <summary>The controller's file system: controller paths ("/hd0a/dir/file", "HOME:/x") are files
+	/// under the folder that the seed's fileSystem attribute names.</summary>
 	public class FileSystem : DclBase, IDisposable
 	{
+		private string _current = "/hd0a/";
+
 		/// <summary>The local path of a controller path ("/hd0a/x.gif", "HOME:/x.gif"): a file in the
 		/// controller's file-system folder.</summary>
 		public string ConvertFilePath(string path)
@@ -169,6 +287,8 @@ namespace DRAVEVIO.Robotics.Dcl
 			int colon = p.IndexOf(':');
 			if (colon >= 0)
 				p = p.Substring(colon + 1);
+			if (!p.StartsWith("/"))
+				p = _current + p;
 			return System.IO.Path.Combine(VcModel.FileSystemRoot, p.TrimStart('/'));
 		}
 
@@ -177,8 +297,127 @@ namespace DRAVEVIO.Robotics.Dcl
 		{
 			System.IO.File.Copy(ConvertFilePath(remotePath), localPath, true);
 		}
+
+		/// <summary>The folder that relative paths start from, ending with '/'.</summary>
+		public string CurrentDirectory
+		{
+			get { return _current; }
+			set { _current = value.EndsWith("/") ? value : value + "/"; }
+		}
+
+		/// <summary>The device the system runs from (root attribute systemDevice, "/hd0a/" when absent).</summary>
+		public string SystemStorageDevice
+		{
+			get { return VcModel.Root["systemDevice"] == string.Empty ? "/hd0a/" : VcModel.Root["systemDevice"]; }
+		}
+
+		/// <summary>Goes to the parent folder and returns it; "" when there is no parent left.</summary>
+		public string MoveUp()
+		{
+			string p = _current.TrimEnd('/');
+			int i = p.LastIndexOf('/');
+			if (i <= 0)
+				return string.Empty;
+			_current = p.Substring(0, i + 1);
+			return _current;
+		}
+
+		public bool DirectoryExists(string path)
+		{
+			return System.IO.Directory.Exists(ConvertFilePath(path));
+		}
+
+		public bool FileExists(string path)
+		{
+			return System.IO.File.Exists(ConvertFilePath(path));
+		}
+
+		public bool FileInfoExist(string directory, string name)
+		{
+			string p = (directory.EndsWith("/") ? directory : directory + "/") + name;
+			return FileExists(p) || DirectoryExists(p);
+		}
+
+		public void CreateDirectory(string path)
+		{
+			System.IO.Directory.CreateDirectory(ConvertFilePath(path));
+		}
+
+		public void RemoveDirectory(string path)
+		{
+			System.IO.Directory.Delete(ConvertFilePath(path), true);
+		}
+
+		public void RemoveFile(string path)
+		{
+			System.IO.File.Delete(ConvertFilePath(path));
+		}
+
+		public void RenameFile(string from, string to)
+		{
+			string f = ConvertFilePath(from), t = ConvertFilePath(to);
+			if (System.IO.Directory.Exists(f))
+				System.IO.Directory.Move(f, t);
+			else
+				System.IO.File.Move(f, t);
+		}
+
+		public void CopyFile(string from, string to)
+		{
+			System.IO.File.Copy(ConvertFilePath(from), ConvertFilePath(to), true);
+		}
+
+		public void CopyDirectory(string from, string to)
+		{
+			Copy(ConvertFilePath(from), ConvertFilePath(to));
+		}
+
+		internal static void Copy(string from, string to)
+		{
+			System.IO.Directory.CreateDirectory(to);
+			foreach (string f in System.IO.Directory.GetFiles(from))
+				System.IO.File.Copy(f, System.IO.Path.Combine(to, System.IO.Path.GetFileName(f)), true);
+			foreach (string d in System.IO.Directory.GetDirectories(from))
+				Copy(d, System.IO.Path.Combine(to, System.IO.Path.GetFileName(d)));
+		}
+
+		/// <summary>The folders and files of the current directory whose names match the pattern ("" for all).</summary>
+		public void GetFiles(string pattern, out DclFileInfoExCollection files)
+		{
+			files = new DclFileInfoExCollection();
+			string dir = ConvertFilePath(_current);
+			if (pattern == null || pattern == string.Empty)
+				pattern = "*";
+			foreach (string d in System.IO.Directory.GetDirectories(dir, pattern))
+				files.Add(new DclFileInfoEx(_current, System.IO.Path.GetFileName(d), FileType.Directory));
+			foreach (string f in System.IO.Directory.GetFiles(dir, pattern))
+				files.Add(new DclFileInfoEx(_current, System.IO.Path.GetFileName(f), FileType.File));
+		}
 	}
 
+	public partial class Controller
+	{
+		/// <summary>A controller environment variable (EnvVariable items of the seed).</summary>
+		public void GetEnvVariable(string name, ref string value)
+		{
+			VcItem v = VcModel.Find("EnvVariable", name);
+			if (v == null)
+				throw new GeneralException((int)ReturnCodeRobAPI.SYS_CTRL_E_UNEXPECTED, "GetEnvVariable", "Controller", name);
+			value = v["value"];
+		}
+
+		/// <summary>The storage devices (StorageDevice items); each is a folder of the file system.</summary>
+		public System.Collections.Generic.List<StorageDeviceInfo> GetStorageDevices()
+		{
+			System.Collections.Generic.List<StorageDeviceInfo> list = new System.Collections.Generic.List<StorageDeviceInfo>();
+			foreach (VcItem d in VcModel.Root.Items("StorageDevice"))
+			{
+				System.IO.Directory.CreateDirectory(System.IO.Path.Combine(VcModel.FileSystemRoot, d.Name.Trim('/')));
+				list.Add(new StorageDeviceInfo(d));
+			}
+			return list;
+		}
+	}
 
 }
 
