@@ -129,15 +129,21 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 					item = Create(info, false);
 					if (item == null)
 						return;
+					bool installed;
 					try
 					{
-						if (item.Instance is ITacSetup)
-							((ITacSetup)item.Instance).Install(_site, info.InitData);
+						installed = !(item.Instance is ITacSetup) || ((ITacSetup)item.Instance).Install(_site, info.InitData);
 					}
 					catch
 					{
 						Remove(item);
 						throw;
+					}
+					if (!installed)
+					{
+						Remove(item);
+						item = null;
+						return;
 					}
 				}
 				if (item.Control != null)
@@ -216,18 +222,18 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 			{
 				previous.Button.Selected = false;
 				previous.Control.Visible = false;
-				if (previous.Instance is ITacActivation)
-					((ITacActivation)previous.Instance).Deactivate();
 			}
 			if (item != null)
 			{
 				item.Control.Visible = true;
 				item.Control.BringToFront();
 				item.Button.Selected = true;
-				if (item.Instance is ITacActivation)
-					((ITacActivation)item.Instance).Activate();
 			}
 			_frame.SetCloseButton(item != null && item.CloseButton);
+			if (previous != null && previous.Instance is ITacActivation)
+				((ITacActivation)previous.Instance).Deactivate();
+			if (item != null && item.Instance is ITacActivation)
+				((ITacActivation)item.Instance).Activate();
 		}
 
 		/// <summary>
