@@ -48,10 +48,23 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		}
 
 		private RapidDataInfo _info;
+		private string _typeName;
 
 		public RapidData(RapidDataInfo info)
 		{
 			_info = info;
+		}
+
+		/// <summary>Access to a RAPID data type (a RecordType item of the seed).</summary>
+		public RapidData(string typeName)
+		{
+			_typeName = typeName;
+		}
+
+		/// <summary>The record components of the type (Component children of its RecordType item).</summary>
+		public DRAVEVIO.Robotics.Controllers.RapidDomain.DataTypeDefinition GetDataTypeDefinition()
+		{
+			return DRAVEVIO.Robotics.Controllers.RapidDomain.RecordTypes.Definition(_typeName);
 		}
 
 		public string Read(ValueType type)

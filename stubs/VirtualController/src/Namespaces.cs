@@ -8,3 +8,5 @@ namespace DRAVEVIO.Robotics.Controllers.Messaging { public sealed class Namespac
 namespace DRAVEVIO.Robotics.Controllers.Discovery { public sealed class NamespaceMarker { } }
 namespace DRAVEVIO.Robotics.Controllers.BaseDomain { public sealed class NamespaceMarker { } }
 namespace DRAVEVIO.Robotics.Controllers.RobotDomain { public sealed class NamespaceMarker { } }
+namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain { public sealed class NamespaceMarker { } }
+namespace DRAVEVIO.Robotics.Controllers.SpotWelding { public sealed class NamespaceMarker { } }

@@ -6,7 +6,7 @@ namespace DRAVEVIO.Robotics.Controllers
 	using System;
 	using DRAVEVIO.Robotics.VirtualController;
 
-	public class Controller : IDisposable
+	public partial class Controller : IDisposable
 	{
 		private IOSystemDomain.IOSystem _io = new IOSystemDomain.IOSystem();
 
@@ -35,6 +35,12 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		AnalogOutput = 3,
 		GroupInput = 4,
 		GroupOutput = 5
+	}
+
+	public enum SignalQuality
+	{
+		Bad = 0,
+		Good = 1
 	}
 
 	public class SignalState
@@ -129,6 +135,16 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			set { VcModel.Set(Item, "value", VcModel.Fmt(value)); }
 		}
 
+		public float MaxValue
+		{
+			get { return (float)Item.Num("max"); }
+		}
+
+		public float MinValue
+		{
+			get { return (float)Item.Num("min"); }
+		}
+
 		public event SignalChangedEventHandler Changed
 		{
 			add
@@ -181,15 +197,6 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	{
 		internal AnalogSignal(VcItem item) : base(item) { }
 
-		public float MaxValue
-		{
-			get { return (float)Item.Num("max"); }
-		}
-
-		public float MinValue
-		{
-			get { return (float)Item.Num("min"); }
-		}
 	}
 
 	public class GroupSignal : Signal

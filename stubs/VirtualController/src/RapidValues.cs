@@ -100,6 +100,27 @@ namespace DRAVEVIO.Robotics.VirtualController
 			return list;
 		}
 
+		/// <summary>A RAPID value held as text (the PC SDK's IRapidData).</summary>
+		public class Value : DRAVEVIO.Robotics.Controllers.RapidDomain.IRapidData
+		{
+			private string _text;
+
+			public Value(string text)
+			{
+				_text = text;
+			}
+
+			public void FillFromString(string value)
+			{
+				_text = value;
+			}
+
+			public override string ToString()
+			{
+				return _text;
+			}
+		}
+
 		/// <summary>Replaces one top-level part (by index) of a RAPID value.</summary>
 		public static string Replace(string value, int index, string part)
 		{
