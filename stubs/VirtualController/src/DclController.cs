@@ -264,11 +264,11 @@ namespace DRAVEVIO.Robotics.Dcl
 			ColdStart = 1
 		}
 
-		public class BackupEventArgs : EventArgs
+		public partial class BackupEventArgs : EventArgs
 		{
 		}
 
-		public class ConnectionArgs : EventArgs
+		public partial class ConnectionArgs : EventArgs
 		{
 		}
 

@@ -86,11 +86,32 @@ namespace DRAVEVIO.Robotics.Dcl.IOSystem
 namespace DRAVEVIO.Robotics.Dcl.Cfg
 {
 	using System;
+	using DRAVEVIO.Robotics;
 	using DRAVEVIO.Robotics.Dcl;
 	using DRAVEVIO.Robotics.VirtualController;
 
+	/// <summary>Configuration values: Cfg items of the seed named by their path after "/CONFIG/"
+	/// (domain/type/instance/attribute), with attribute value.</summary>
 	public class Cfg : DclBase, IDisposable
 	{
+		private static string Key(string url)
+		{
+			int i = url.IndexOf("/CONFIG/", StringComparison.OrdinalIgnoreCase);
+			return i < 0 ? url : url.Substring(i + 8);
+		}
+
+		public void ReadData(string url, out string data)
+		{
+			VcItem c = VcModel.Find("Cfg", Key(url));
+			if (c == null)
+				throw new CfgValueException((int)ReturnCodeRobAPI.SYS_CTRL_E_UNEXPECTED, "ReadData", "Cfg", url);
+			data = c["value"];
+		}
+
+		public void WriteData(string url, string data)
+		{
+			VcModel.Set(VcModel.Ensure(VcModel.Root, "Cfg", Key(url)), "value", data);
+		}
 	}
 }
 
@@ -705,10 +726,45 @@ namespace DRAVEVIO.Robotics.Dcl.SystemInfo
 namespace DRAVEVIO.Robotics.Dcl.EventLog
 {
 	using System;
+	using System.Collections.Generic;
 	using DRAVEVIO.Robotics.Dcl;
 	using DRAVEVIO.Robotics.VirtualController;
 
+	/// <summary>One event-log message (an Event item of the seed: number, type, title, description).</summary>
+	public class EventLogMessage
+	{
+		private VcItem _item;
+
+		internal EventLogMessage(VcItem item)
+		{
+			_item = item;
+		}
+
+		public int Number { get { return (int)_item.Num("number"); } }
+		public string Type { get { return _item["type"]; } }
+		public string Title { get { return _item["title"]; } }
+		public string Description { get { return _item["description"]; } }
+	}
+
+	/// <summary>The controller's event log, by category (EventCategory items of the seed).</summary>
 	public class EventLog : DclBase, IDisposable
 	{
+		public string[] GetCategories()
+		{
+			List<string> list = new List<string>();
+			foreach (VcItem c in VcModel.Root.Items("EventCategory"))
+				list.Add(c.Name);
+			return list.ToArray();
+		}
+
+		public EventLogMessage[] GetMessages(string category)
+		{
+			List<EventLogMessage> list = new List<EventLogMessage>();
+			VcItem c = VcModel.Root.Child("EventCategory", category);
+			if (c != null)
+				foreach (VcItem e in c.Items("Event"))
+					list.Add(new EventLogMessage(e));
+			return list.ToArray();
+		}
 	}
 }

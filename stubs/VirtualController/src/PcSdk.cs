@@ -15,6 +15,11 @@ namespace DRAVEVIO.Robotics.Controllers
 			get { return _io; }
 		}
 
+		public FileSystemDomain.FileSystem FileSystem
+		{
+			get { return new FileSystemDomain.FileSystem(); }
+		}
+
 		public void Dispose()
 		{
 		}
@@ -207,6 +212,32 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		{
 			get { return (uint)Value; }
 			set { Value = value; }
+		}
+	}
+}
+
+namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
+{
+	using System;
+
+	/// <summary>The controller's file system (a folder on disk, as for Dcl.FileSystem).</summary>
+	public class FileSystem : IDisposable
+	{
+		private DRAVEVIO.Robotics.Dcl.FileSystem _fs = new DRAVEVIO.Robotics.Dcl.FileSystem();
+
+		public bool Exists(string path)
+		{
+			return _fs.FileExists(path) || _fs.DirectoryExists(path);
+		}
+
+		public void GetFile(string remotePath, string localPath)
+		{
+			_fs.GetFileUsingPath(remotePath, localPath);
+		}
+
+		public void Dispose()
+		{
+			_fs.Dispose();
 		}
 	}
 }
