@@ -4,7 +4,7 @@
 // register with the bus in RUN, outputs wired back to the inputs, a process data object being
 // the two input bytes at twice its index, and a flash folder (the "flash" folder in the current directory,
 // or the CTRLCONN_FLASH environment variable) that files are read from. Events are
-// raised on the caller's thread.
+// raised on a pool thread after the call returns, as the COM server raises them.
 using System;
 using System.IO;
 
@@ -86,8 +86,7 @@ namespace CTRLCONNLib
             DiagBitReg = Run | Active | Ready;
             flashFolder = Environment.GetEnvironmentVariable("CTRLCONN_FLASH") ?? Path.Combine(Directory.GetCurrentDirectory(), "flash");
             lastError = "";
-            Raise(Online);
-            Raise(BusRun);
+            Raise(Online, BusRun);
         }
 
         public void DestroyConnection()
@@ -214,12 +213,18 @@ namespace CTRLCONNLib
             return lastError;
         }
 
-        private static void Raise(ControllerEventHandler handler)
+        private static void Raise(params ControllerEventHandler[] handlers)
         {
-            if (handler != null)
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
             {
-                handler();
-            }
+                foreach (ControllerEventHandler handler in handlers)
+                {
+                    if (handler != null)
+                    {
+                        handler();
+                    }
+                }
+            });
         }
     }
 }

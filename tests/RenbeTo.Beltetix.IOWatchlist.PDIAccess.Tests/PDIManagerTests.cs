@@ -39,6 +39,8 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess.Tests
             Assert.IsTrue(manager.Init(Plc("1"), "17", null, "TCP/IP:localhost"));
             Assert.AreEqual("X1", ((ITerminal)Item(manager, "OUT").GetParent()).GetDisplayLabel(0));
             manager.GetController().EstablishConnection(manager.CommWay);
+            for (int i = 0; i < 40 && manager.GetController().State != Controller.ConnectionState.ONLINE; i++)
+                System.Threading.Thread.Sleep(50);
             ulong value;
             string message;
             Assert.IsTrue(Item(manager, "OUT").ReadValue(out value, out message));
