@@ -17,7 +17,7 @@ namespace CONTEXTLib
     {
         public string ApplicationPath
         {
-            get { return AppDomain.CurrentDomain.BaseDirectory; }
+            get { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar; }
         }
     }
 }
