@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Dcl
 	}
 
 	/// <summary>A SafeMove (PSC) unit: PscUnit items of the seed with id and configCode.</summary>
-	public class PSCUnit
+	public partial class PSCUnit
 	{
 		private VcItem _item;
 
@@ -117,9 +117,9 @@ namespace DRAVEVIO.Robotics.Dcl
 				dir = fs.ConvertFilePath(directory);
 			string info = Path.Combine(dir, "BACKINFO/backinfo.txt");
 			if (!File.Exists(info))
-				throw new GeneralException((int)ReturnCodeRobAPI.SYS_CTRL_E_UNEXPECTED, "CheckRestore", "Controller", directory);
+				throw new GeneralException((int)ReturnCodeRobAPI.DirRestoreNotComplete, "CheckRestore", "Controller", directory);
 			if ((ignore & RestoreIgnore.SystemId) == 0 && !File.ReadAllText(info).Contains("SYSTEM_NAME " + SystemName + "\n"))
-				throw new GeneralException((int)ReturnCodeRobAPI.SYS_CTRL_E_UNEXPECTED, "CheckRestore", "Controller", "other system");
+				throw new GeneralException((int)ReturnCodeRobAPI.DirRestoreSystemIdMisMatch, "CheckRestore", "Controller", "other system");
 		}
 
 		/// <summary>Reads the RAPID data of the backup back into the model (when RapidModules is included),
@@ -149,15 +149,20 @@ namespace DRAVEVIO.Robotics.Dcl
 			Restart(RestartModeType.WarmStart);
 		}
 
-		/// <summary>A restart: the connection goes down and comes back, and the state returns to motors off.</summary>
+		/// <summary>A restart: the state returns to motors off; the connection goes down and comes back
+		/// RestartMilliseconds later, both from a worker thread.</summary>
 		public void Restart(RestartModeType mode)
 		{
-			if (NetConnection != null)
-				NetConnection(this, new ConnectionArgs(ConnectionStatus.Disconnected));
 			VcModel.Set(VcModel.Controller, "state", StateType.MotorsOff.ToString());
 			VcModel.Set(VcModel.Controller, "restarts", (VcModel.Controller.Num("restarts") + 1).ToString());
-			if (NetConnection != null)
-				NetConnection(this, new ConnectionArgs(ConnectionStatus.Connected));
+			ThreadPool.QueueUserWorkItem(delegate (object o)
+			{
+				if (NetConnection != null)
+					NetConnection(this, new ConnectionArgs(ConnectionStatus.Disconnected));
+				Thread.Sleep(RestartMilliseconds);
+				if (NetConnection != null)
+					NetConnection(this, new ConnectionArgs(ConnectionStatus.Connected));
+			});
 		}
 
 		/// <summary>The controller clock: the PC clock plus the offset the last SetTime made.</summary>
@@ -171,11 +176,15 @@ namespace DRAVEVIO.Robotics.Dcl
 			VcModel.Set(VcModel.Controller, "clockOffset", VcModel.Fmt((time - DateTime.Now).TotalSeconds));
 		}
 
+		/// <summary>The system folder as a path on this machine, where the virtual controller keeps it;
+		/// the PSC files of the seed are written into it.</summary>
 		public void GetSystemPath(ref string path, ref string name)
 		{
 			VcItem v = VcModel.Find("EnvVariable", "SYSTEM");
-			path = v == null ? string.Empty : v["value"];
+			using (FileSystem fs = new FileSystem())
+				path = v == null ? string.Empty : fs.ConvertFilePath(v["value"]).TrimEnd('/');
 			name = SystemName;
+			WritePscFiles(path);
 		}
 
 		public bool IsOptionPresent(string option)

@@ -379,6 +379,25 @@ namespace DRAVEVIO.Robotics.Dcl
 			return null;
 		}
 
+		/// <summary>Whether the logged-on user holds the grant, and the grant itself.</summary>
+		public bool GetUserGrant(string grant, out Grant granted)
+		{
+			granted = CheckUASRights(grant);
+			return granted != null;
+		}
+
+		/// <summary>The speed override in percent; a change raises SpeedRatioChange.</summary>
+		public int SpeedRatio
+		{
+			get { return (int)VcModel.Controller.Num("speedRatio"); }
+			set { VcModel.Set(VcModel.Controller, "speedRatio", value.ToString()); }
+		}
+
+		public DRAVEVIO.Robotics.Dcl.IOSystem.IOSystem IOSystem
+		{
+			get { return new DRAVEVIO.Robotics.Dcl.IOSystem.IOSystem(); }
+		}
+
 		/// <summary>Takes mastership of a resource; a resource held by another client is refused.</summary>
 		public void RequestMaster(MastershipResource resource)
 		{

@@ -35,6 +35,18 @@ namespace DRAVEVIO.Robotics.Dcl.IOSystem
 		}
 	}
 
+	/// <summary>The controller's texts by number (Text items of the seed with number and text).</summary>
+	public class MessageTables
+	{
+		public string TranslateText(int number)
+		{
+			foreach (VcItem t in VcModel.Root.Items("Text"))
+				if ((int)t.Num("number") == number)
+					return t["text"];
+			return number.ToString();
+		}
+	}
+
 	public class IOSignalState
 	{
 		private bool _blocked;
@@ -54,6 +66,11 @@ namespace DRAVEVIO.Robotics.Dcl.IOSystem
 	/// seed's pulse length (attribute pulseMs, 200 ms when absent).</summary>
 	public class IOSystem : DclBase, IDisposable
 	{
+		public MessageTables GetMessageTables()
+		{
+			return new MessageTables();
+		}
+
 		public void ReadSignal(IODataInfo info, out IOSignalState state)
 		{
 			state = new IOSignalState(info.Item.Flag("blocked"));
@@ -296,7 +313,7 @@ namespace DRAVEVIO.Robotics.Dcl
 
 	/// <summary>The controller's file system: controller paths ("/hd0a/dir/file", "HOME:/x") are files
 	/// under the folder that the seed's fileSystem attribute names.</summary>
-	public class FileSystem : DclBase, IDisposable
+	public partial class FileSystem : DclBase, IDisposable
 	{
 		private string _current = "/hd0a/";
 

@@ -122,7 +122,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		}
 	}
 
-	public class Task : DclBase, IDisposable
+	public partial class Task : DclBase, IDisposable
 	{
 		public class ExecutionStateArgs : EventArgs
 		{
