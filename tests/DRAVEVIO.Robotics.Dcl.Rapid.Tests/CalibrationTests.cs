@@ -142,5 +142,30 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid.Tests
 			Assert.ThrowsException<InvalidOperationException>(() => m.Commit());
 			Assert.ThrowsException<InvalidOperationException>(() => new Method("x", "x", "x").Commit());
 		}
+
+		[TestMethod]
+		public void RunWithoutSubscriber_EndsQuietlyAndKeepsResult()
+		{
+			RapidDataInfo info = new RapidDataInfo("RAPID/T_ROB1/user/pose1");
+			Method m = new PoseDataCalib(info).CalibrationMethods[0];
+			SetPoints(m, "Points", Target(0, 0, 0, 1, 0, 0, 0), Target(100, 0, 0, 1, 0, 0, 0), Target(0, 100, 0, 1, 0, 0, 0));
+			SetPoints(m, "MovedPoints", Target(5, 0, 0, 1, 0, 0, 0), Target(105, 0, 0, 1, 0, 0, 0), Target(5, 100, 0, 1, 0, 0, 0));
+			object escaped = null;
+			UnhandledExceptionEventHandler h = delegate (object s, UnhandledExceptionEventArgs e) { escaped = e.ExceptionObject; };
+			AppDomain.CurrentDomain.UnhandledException += h;
+			try
+			{
+				m.RunMethod();
+				Thread.Sleep(2000);
+			}
+			finally
+			{
+				AppDomain.CurrentDomain.UnhandledException -= h;
+			}
+
+			Assert.IsNull(escaped);
+			m.Commit();
+			AssertNumbers(new double[] { 5, 0, 0 }, Numbers(new RapidData(info).Read(RapidData.ValueType.VAR)), 0);
+		}
 	}
 }
