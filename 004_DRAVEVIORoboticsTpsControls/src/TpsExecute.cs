@@ -697,7 +697,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     {
                         opMode = _dclController.OperatingMode;
                     }
-                    if (opMode == Controller.OperatingModeType.AutoMotorsOff)
+                    if (opMode == Controller.OperatingModeType.Auto)
                     {
                         if (ShowNoTaskMsg())
                         {
@@ -747,7 +747,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     }
 
                     // Get start task relation: Task or Color
-                    if (opMode != Controller.OperatingModeType.AutoMotorsOff)
+                    if (opMode != Controller.OperatingModeType.Auto)
                     {
                         TpsFPSystemSettings fpSettings = new TpsFPSystemSettings(String.Empty);
                         // The task panel level is read from the settings each time, so a changed
@@ -1157,7 +1157,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 //this will launch app for No AllowMotors mode
                 if (args != null)
                 {
-                    if (Controller.OperatingModeType.AutoMotorsOff == args.OperatingMode || Controller.OperatingModeType.ManualFull == args.OperatingMode)
+                    if (Controller.OperatingModeType.Auto == args.OperatingMode || Controller.OperatingModeType.ManualFull == args.OperatingMode)
                     {
                         _launchAppOnOpModeChange(args.OperatingMode);
                     }
@@ -1199,7 +1199,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                 switch (opM)
                 {
-                    case Controller.OperatingModeType.AutoMotorsOff:
+                    case Controller.OperatingModeType.Auto:
                         section = "ViewInAuto";
                         break;
                     case Controller.OperatingModeType.ManualReduced:
@@ -1597,7 +1597,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 _regainmode = RegainMode.None;
-                if (_dclController.OperatingMode != Controller.OperatingModeType.AutoMotorsOff)
+                if (_dclController.OperatingMode != Controller.OperatingModeType.Auto)
                 {
                     TpsFPSystemSettings fpSettings = new TpsFPSystemSettings(String.Empty);
                     String level = fpSettings.GetProperty("TaskPanelSettings", "level");

@@ -10,7 +10,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 	{
 		public TacStartPanelInfos StartPanel = new TacStartPanelInfos();
 		public ArrayList Launched = new ArrayList();
-		public string ActiveApp = string.Empty;
+		public string ActiveApp;
 
 		public TacLaunchInfo GetTacLaunchInfo(string assemblyName, string controlType) { return new TacLaunchInfo(assemblyName, controlType, null, true, null); }
 		public bool LaunchTPAppControl(ref TacLaunchInfo launchInfo, out TacContainerContext containerContext)
