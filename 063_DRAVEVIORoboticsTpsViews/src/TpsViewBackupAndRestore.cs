@@ -265,6 +265,7 @@ namespace DRAVEVIO.Robotics.Tps.Views
                     // changes anything only in Restore mode.
                     Rapid_ExecutionChangeUI(null, null);
                 } 
+                ModeUpdate();
             } 
             catch(GeneralException ge) 
             {
@@ -648,8 +649,8 @@ namespace DRAVEVIO.Robotics.Tps.Views
 
                     // The platform decides how the drive part is split off. On WinCE, "/USB1/a/"
                     // splits into "", "USB1", "a" and "". That gives backupPathTemp = "/USB1" and
-                    // drives[1] = "/USB1/". On other platforms the split is on ':' and
-                    // backupPathTemp stays empty. In both branches the path needs at least one
+                    // drives[1] = "/USB1/". On other platforms the part after a "ctrl:" prefix is
+                    // split the same way. In both branches the path needs at least one
                     // separator, or drives[1] is out of range.
                     if (System.Environment.OSVersion.Platform == PlatformID.WinCE) 
                     {
@@ -659,8 +660,9 @@ namespace DRAVEVIO.Robotics.Tps.Views
                     } 
                     else 
                     {
-                        drives = Regex.Split(backupPathFull, ":");
-                        drives[1]=string.Format("{0}:",drives[1]);
+                        drives = Regex.Split(backupPathFull.Substring(backupPathFull.IndexOf(':') + 1), "/");
+                        backupPathTemp = string.Format("/{0}", drives[1]);
+                        drives[1] = string.Format("/{0}/", drives[1]);
                     }
 
                     _removeableStorage = false;
