@@ -393,6 +393,11 @@ namespace DRAVEVIO.Robotics.Dcl
 			set { VcModel.Set(VcModel.Controller, "speedRatio", value.ToString()); }
 		}
 
+		public DRAVEVIO.Robotics.Dcl.Cfg.CfgDomain.CfgTransaction BeginReadTransaction(string domainPath)
+		{
+			return new DRAVEVIO.Robotics.Dcl.Cfg.CfgDomain.CfgTransaction();
+		}
+
 		public DRAVEVIO.Robotics.Dcl.IOSystem.IOSystem IOSystem
 		{
 			get { return new DRAVEVIO.Robotics.Dcl.IOSystem.IOSystem(); }

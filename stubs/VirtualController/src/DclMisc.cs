@@ -107,6 +107,57 @@ namespace DRAVEVIO.Robotics.Dcl.Cfg
 	using DRAVEVIO.Robotics.Dcl;
 	using DRAVEVIO.Robotics.VirtualController;
 
+	/// <summary>Paths and read transactions on the configuration (Cfg items named domain/type/instance/attribute).</summary>
+	public static class CfgDomain
+	{
+		public static string ConfDomainPath(string domain)
+		{
+			return domain;
+		}
+
+		public static string ConfTypePath(string domain, string type)
+		{
+			return domain + "/" + type;
+		}
+
+		public static string ConfAttributePath(string domain, string type, string instance, string attribute)
+		{
+			return domain + "/" + type + "/" + instance + "/" + attribute;
+		}
+
+		public class CfgAttribute
+		{
+			private object _value;
+
+			internal CfgAttribute(object value)
+			{
+				_value = value;
+			}
+
+			/// <summary>An int when the stored value is a whole number, else the text.</summary>
+			public object Value
+			{
+				get { return _value; }
+			}
+		}
+
+		public class CfgTransaction
+		{
+			public CfgAttribute ReadAttributeDef(string typePath, string attributePath)
+			{
+				VcItem c = VcModel.Find("Cfg", attributePath);
+				if (c == null)
+					throw new CfgValueException((int)ReturnCodeRobAPI.SYS_CTRL_E_UNEXPECTED, "ReadAttributeDef", "CfgTransaction", attributePath);
+				int i;
+				return int.TryParse(c["value"], out i) ? new CfgAttribute(i) : new CfgAttribute(c["value"]);
+			}
+
+			public void Abort()
+			{
+			}
+		}
+	}
+
 	/// <summary>Configuration values: Cfg items of the seed named by their path after "/CONFIG/"
 	/// (domain/type/instance/attribute), with attribute value.</summary>
 	public class Cfg : DclBase, IDisposable

@@ -291,6 +291,25 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
 		ArmMode = Arm
 	}
 
+	public enum MechUnitCoordinatesCode
+	{
+		NOT_COORDINATED = 0,
+		COORDINATED = 1
+	}
+
+	public enum MechUnitTypeCode
+	{
+		ROBOT = 0,
+		MANIPULATOR = 1,
+		SINGLE = 2
+	}
+
+	public enum MotionSwitchState
+	{
+		SWITCH_OFF = 0,
+		SWITCH_ON = 1
+	}
+
 	public enum ModalPayloadActive
 	{
 		Off = 0,
@@ -370,10 +389,77 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
 		{
 			get { return Item["task"]; }
 		}
+
+		/// <summary>Units with a coordinate system (seed attribute coordSystem) are coordinated.</summary>
+		public MechUnitCoordinatesCode CoordinatesType
+		{
+			get { return Item["coordSystem"] == string.Empty ? MechUnitCoordinatesCode.NOT_COORDINATED : MechUnitCoordinatesCode.COORDINATED; }
+		}
+
+		/// <summary>TCP robots are robots; other units with axes are manipulators.</summary>
+		public MechUnitTypeCode MechUnitType
+		{
+			get { return Type == MechanicalUnitType.TcpRobot ? MechUnitTypeCode.ROBOT : NoOfAxis > 1 ? MechUnitTypeCode.MANIPULATOR : MechUnitTypeCode.SINGLE; }
+		}
 	}
 
 	public class MechUnitInfoCollection : ArrayList
 	{
+	}
+
+	/// <summary>Motion services of a controller.</summary>
+	public class MotionDomain
+	{
+		public MotionDomain(Controller controller)
+		{
+		}
+
+		/// <summary>A unit with a coordinate system (its seed attribute coordSystem).</summary>
+		public class CoordinatedMechUnit : MechUnit
+		{
+			public CoordinatedMechUnit(MechUnitInfo info) : base(info)
+			{
+			}
+
+			public string CoordinateSystem
+			{
+				get { return Info.Item["coordSystem"]; }
+			}
+		}
+	}
+
+	/// <summary>The motion server: the units and the lead-through switch (root attribute leadThrough).</summary>
+	public class MotionServer : DclBase, IDisposable
+	{
+		private MotionSwitchState _pending;
+
+		public MotionServer()
+		{
+			_pending = LeadThroughMotionActivationState;
+		}
+
+		public MechUnit[] MechanicalUnits
+		{
+			get
+			{
+				System.Collections.Generic.List<MechUnit> list = new System.Collections.Generic.List<MechUnit>();
+				foreach (VcItem u in VcModel.Root.Items("MechUnit"))
+					list.Add(new MotionDomain.CoordinatedMechUnit(new MechUnitInfo(u)));
+				return list.ToArray();
+			}
+		}
+
+		/// <summary>The switch as applied; a set takes effect at ApplyConfigurationChanges.</summary>
+		public MotionSwitchState LeadThroughMotionActivationState
+		{
+			get { return Controller.Parse(VcModel.Root["leadThrough"], MotionSwitchState.SWITCH_OFF); }
+			set { _pending = value; }
+		}
+
+		public void ApplyConfigurationChanges()
+		{
+			VcModel.Set(VcModel.Root, "leadThrough", _pending.ToString());
+		}
 	}
 
 	/// <summary>The motion system: its mechanical units.</summary>
