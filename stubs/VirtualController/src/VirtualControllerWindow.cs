@@ -33,13 +33,13 @@ namespace DRAVEVIO.Robotics.VirtualController
 		public VirtualControllerWindow()
 		{
 			Text = "Virtual controller";
-			ClientSize = new Size(330, 400);
+			ClientSize = new Size(330, 430);
 			FlowLayoutPanel p = new FlowLayoutPanel();
 			p.Dock = DockStyle.Fill;
 			Controls.Add(p);
 
 			_status = new Label();
-			_status.Size = new Size(310, 40);
+			_status.Size = new Size(310, 70);
 			p.Controls.Add(_status);
 
 			ComboBox mode = new ComboBox();
@@ -104,14 +104,17 @@ namespace DRAVEVIO.Robotics.VirtualController
 
 		private void OnChanged(VcItem item, string attr)
 		{
-			if (item == VcModel.Controller && IsHandleCreated)
+			if ((item == VcModel.Controller || item.Kind == "MechUnit") && IsHandleCreated)
 				BeginInvoke(new MethodInvoker(ShowStatus));
 		}
 
 		private void ShowStatus()
 		{
 			VcItem c = VcModel.Controller;
-			_status.Text = string.Format("{0}: {1}, {2}, {3}\nUser: {4}", c.Name, c["state"], c["operatingMode"], c["executionState"], c["user"]);
+			VcItem u = VcModel.Find("MechUnit", c["jogUnit"]) ?? new VcItem("MechUnit", null);
+			_status.Text = string.Format("{0}: {1}, {2}, {3}, {4}%\nUser: {5}\nJog {6}: {7}, increment {8}\n{9}, {10}, {11}",
+				c.Name, c["state"], c["operatingMode"], c["executionState"], c["speedRatio"], c["user"],
+				u.Name, u["motionMode"], u["increment"], u["tool"], u["wobj"], u["payload"]);
 		}
 	}
 }
