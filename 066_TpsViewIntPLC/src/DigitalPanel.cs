@@ -61,6 +61,11 @@ namespace TpsViewIntPLC
           this.Signal.Dispose();
           this.Signal = null;
         }
+        if (this.SigToDisp != null)
+        {
+          this.SigToDisp.Dispose();
+          this.SigToDisp = null;
+        }
       }
     }
 

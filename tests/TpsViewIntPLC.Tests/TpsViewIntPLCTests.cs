@@ -6,15 +6,18 @@ using System.Windows.Forms;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
 using DRAVEVIO.Robotics.Tps.Taf;
+using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using TpsViewIntPLC;
 using View = TpsViewIntPLC.TpsViewIntPLC;
+using TabControl = System.Windows.Forms.TabControl;
+using ComboBox = System.Windows.Forms.ComboBox;
 
 namespace TpsViewIntPLC.Tests
 {
 	/// <summary>
-	/// The integrated PLC view on the virtual controller's PLC signals: a CPU, a DX522 in slot 1 and an
-	/// AX521 in slot 2. Signals are changed through the controller as the PLC would change them.
+	/// The integrated PLC view on the virtual controller's PLC signals: a PM571 CPU, a DC532 in slot 1, a
+	/// DX522 in slot 2 and an AX521 in slot 3. Signals are changed through the controller as the PLC would.
 	/// </summary>
 	[TestClass]
 	public class TpsViewIntPLCTests
@@ -26,16 +29,16 @@ namespace TpsViewIntPLC.Tests
 		[TestInitialize]
 		public void Open()
 		{
-			Set("PLC_SYSSIG_IN_ModuleSlot1", 2);
-			Set("PLC_SYSSIG_IN_ModuleSlot2", 3);
-			Set("PLC_SYSSIG_IN_ModuleSlot3", 0);
+			Set("PLC_SYSSIG_IN_ModuleSlot1", 1);
+			Set("PLC_SYSSIG_IN_ModuleSlot2", 2);
+			Set("PLC_SYSSIG_IN_ModuleSlot3", 3);
 			Set("PLC_SYSSIG_OUT_IsMaster", 1);
 			Set("PLC_SYSSIG_OUT_IsConnected", 1);
 			Set("PLC_SYSSIG_IN_RunMode", 0);
 			Set("PLC_SYSSIG_IN_ErrState", 0);
 			Set("PLC_FWDSIG_OUT_Slot1_DO1", 0);
 			Set("PLC_FBSIG_IN_Slot1_DO1", 0);
-			Set("PLC_FWDSIG_OUT_Slot2_AO1", 0);
+			Set("PLC_FWDSIG_OUT_Slot3_AO1", 0);
 			Pump(300);
 		}
 
@@ -51,6 +54,7 @@ namespace TpsViewIntPLC.Tests
 			_form = new Form();
 			_view = new View();
 			_form.Controls.Add(_view);
+			_view.Visible = true;
 			((ITpsViewSetup)_view).Install(null, null);
 			_form.Show();
 			((ITpsViewActivation)_view).Activate();
@@ -121,7 +125,7 @@ namespace TpsViewIntPLC.Tests
 		private TabControl Tabs { get { return (TabControl)Field(_view, "tabView"); } }
 		private CPUPanel Cpu { get { return (CPUPanel)Field(_view, "cpuPanel"); } }
 		private string Lcd { get { return ((LCDDisplay)Field(Cpu, "display")).Value; } }
-		private string Title(string label) { return ((Control)Field(_view, label)).Text; }
+		private string Title(string label) { return ((TpsLabel)Field(_view, label)).Title; }
 
 		private void Click(string button)
 		{
@@ -149,10 +153,10 @@ namespace TpsViewIntPLC.Tests
 		public void I1_OneTabPerModuleAfterTheCpuTab()
 		{
 			Show(0);
-			Assert.AreEqual("PM582 CPU", Tabs.TabPages[0].Text);
-			Assert.AreEqual("DX522 Slot1", Tabs.TabPages[1].Text);
-			Assert.AreEqual("AX521 Slot2", Tabs.TabPages[2].Text);
-			Assert.IsFalse(Tabs.TabPages[3].Enabled);
+			Assert.AreEqual("PM571 CPU", Tabs.TabPages[0].Text);
+			Assert.AreEqual("DC532 Slot1", Tabs.TabPages[1].Text);
+			Assert.AreEqual("DX522 Slot2", Tabs.TabPages[2].Text);
+			Assert.AreEqual("AX521 Slot3", Tabs.TabPages[3].Text);
 		}
 
 		[TestMethod]
@@ -236,9 +240,9 @@ namespace TpsViewIntPLC.Tests
 		public void I7_DigitalOutputToggledAndItsLedFollowsTheFeedback()
 		{
 			Show(1);
-			Tap(1, 110, 20);
+			Tap(1, 196, 20);
 			Assert.IsTrue(Until(() => Get("PLC_FWDSIG_OUT_Slot1_DO1") == 1));
-			object led = ((IList)Field(Tabs.TabPages[1].Controls[1], "fields"))[8];
+			object led = ((IList)Field(Tabs.TabPages[1].Controls[1], "fields"))[16];
 			Assert.IsFalse((bool)led.GetType().GetProperty("Value").GetValue(led, null));
 			Set("PLC_FBSIG_IN_Slot1_DO1", 1);
 			Assert.IsTrue(Until(() => (bool)led.GetType().GetProperty("Value").GetValue(led, null)));
@@ -249,46 +253,46 @@ namespace TpsViewIntPLC.Tests
 		[TestMethod]
 		public void I8_AnalogOutputSteppedUpDownAndZeroed()
 		{
-			Show(2);
-			AnalogSignal ao = (AnalogSignal)Io.GetSignal("PLC_FWDSIG_OUT_Slot2_AO1");
+			Show(3);
+			AnalogSignal ao = (AnalogSignal)Io.GetSignal("PLC_FWDSIG_OUT_Slot3_AO1");
 			float step = ao.MaxValue / 100f;
-			Tap(2, 189 + 60, 20);
-			Tap(2, 189 + 60, 20);
-			Assert.AreEqual(2 * step, Get("PLC_FWDSIG_OUT_Slot2_AO1"), 1e-4);
-			Tap(2, 189 + 5, 20);
-			Assert.AreEqual(2 * step + ao.MinValue / 100f, Get("PLC_FWDSIG_OUT_Slot2_AO1"), 1e-4);
-			Tap(2, 189 + 37, 20);
-			Assert.AreEqual(0f, Get("PLC_FWDSIG_OUT_Slot2_AO1"));
+			Tap(3, 189 + 60, 20);
+			Tap(3, 189 + 60, 20);
+			Assert.AreEqual(2 * step, Get("PLC_FWDSIG_OUT_Slot3_AO1"), 1e-4);
+			Tap(3, 189 + 5, 20);
+			Assert.AreEqual(2 * step + ao.MinValue / 100f, Get("PLC_FWDSIG_OUT_Slot3_AO1"), 1e-4);
+			Tap(3, 189 + 37, 20);
+			Assert.AreEqual(0f, Get("PLC_FWDSIG_OUT_Slot3_AO1"));
 		}
 
 		[TestMethod]
 		public void AnalogStepsStayInsideTheSignalLimits()
 		{
-			AnalogSignal ao = (AnalogSignal)Io.GetSignal("PLC_FWDSIG_OUT_Slot2_AO1");
-			Show(2);
-			Set("PLC_FWDSIG_OUT_Slot2_AO1", ao.MaxValue - ao.MaxValue / 200f);
+			AnalogSignal ao = (AnalogSignal)Io.GetSignal("PLC_FWDSIG_OUT_Slot3_AO1");
+			Show(3);
+			Set("PLC_FWDSIG_OUT_Slot3_AO1", ao.MaxValue - ao.MaxValue / 200f);
 			Pump(200);
-			Tap(2, 189 + 60, 20);
-			Assert.AreEqual(ao.MaxValue - ao.MaxValue / 200f, Get("PLC_FWDSIG_OUT_Slot2_AO1"), 1e-4);
-			Set("PLC_FWDSIG_OUT_Slot2_AO1", ao.MinValue - ao.MinValue / 200f);
+			Tap(3, 189 + 60, 20);
+			Assert.AreEqual(ao.MaxValue - ao.MaxValue / 200f, Get("PLC_FWDSIG_OUT_Slot3_AO1"), 1e-4);
+			Set("PLC_FWDSIG_OUT_Slot3_AO1", ao.MinValue - ao.MinValue / 200f);
 			Pump(200);
-			Tap(2, 189 + 5, 20);
-			Assert.AreEqual(ao.MinValue - ao.MinValue / 200f, Get("PLC_FWDSIG_OUT_Slot2_AO1"), 1e-4);
+			Tap(3, 189 + 5, 20);
+			Assert.AreEqual(ao.MinValue - ao.MinValue / 200f, Get("PLC_FWDSIG_OUT_Slot3_AO1"), 1e-4);
 		}
 
 		[TestMethod]
 		public void AnEmptySlotKeepsEachModuleOnItsSlotsTab()
 		{
-			Set("PLC_SYSSIG_IN_ModuleSlot1", 0);
+			Set("PLC_SYSSIG_IN_ModuleSlot2", 0);
 			Pump(100);
 			Show(0);
-			Assert.IsFalse(Tabs.TabPages[1].Enabled);
-			Assert.AreEqual("AX521 Slot2", Tabs.TabPages[2].Text);
-			Assert.IsTrue(Tabs.TabPages[2].Enabled);
-			Tabs.SelectedIndex = 1;
-			Assert.AreEqual(0, Tabs.SelectedIndex, "an empty slot's tab is not kept");
+			Assert.IsFalse(Tabs.TabPages[2].Enabled);
+			Assert.AreEqual("AX521 Slot3", Tabs.TabPages[3].Text);
+			Assert.IsTrue(Tabs.TabPages[3].Enabled);
 			Tabs.SelectedIndex = 2;
-			Assert.IsTrue(((IOPanel)Tabs.TabPages[2].Controls[1]).EventsEnabled);
+			Assert.AreEqual(0, Tabs.SelectedIndex, "an empty slot's tab is not kept");
+			Tabs.SelectedIndex = 3;
+			Assert.IsTrue(((IOPanel)Tabs.TabPages[3].Controls[1]).EventsEnabled);
 			Assert.IsFalse(Cpu.EventsEnabled);
 		}
 	}
