@@ -279,6 +279,7 @@ namespace DRAVEVIO.Robotics.Dcl
 		#endregion
 
 		private static readonly List<Controller> _instances = new List<Controller>();
+		private static bool _subscribed;
 
 		public event StateChangeHandler StateChange;
 		public event SpeedChangeHandler SpeedRatioChange;
@@ -289,8 +290,9 @@ namespace DRAVEVIO.Robotics.Dcl
 		{
 			lock (_instances)
 			{
-				if (_instances.Count == 0)
+				if (!_subscribed)
 					VcModel.Changed += OnModelChanged;
+				_subscribed = true;
 				_instances.Add(this);
 			}
 			VirtualControllerWindow.OpenIfWanted();
