@@ -116,6 +116,13 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 			Item = item;
 		}
 
+		public TaskInfo(string name)
+		{
+			Item = VcModel.Find("Task", name);
+			if (Item == null)
+				throw new ArgumentException("No task " + name);
+		}
+
 		public string Name
 		{
 			get { return Item.Name; }

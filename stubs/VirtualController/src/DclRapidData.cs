@@ -35,6 +35,125 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		{
 			get { return "RAPID/" + Item.Up("Task").Name + "/" + Item.Parent.Name + "/" + Item.Name; }
 		}
+
+		/// <summary>The Url behind the controller's address: "&lt;ControllerUrl&gt;/RAPID/task/module/name".</summary>
+		public string CompleteUrl
+		{
+			get { return DclBase.ControllerUrl + "/" + Url; }
+		}
+
+		public string ModuleUrl
+		{
+			get { return "RAPID/" + TaskName + "/" + ModuleName; }
+		}
+
+		public string TaskName
+		{
+			get { return Item.Up("Task").Name; }
+		}
+
+		public string ModuleName
+		{
+			get { return Item.Parent.Name; }
+		}
+
+		/// <summary>The RAPID type name, e.g. "tooldata".</summary>
+		public string DataType
+		{
+			get { return Item["type"]; }
+		}
+
+		/// <summary>Data of system modules are built in.</summary>
+		public bool IsBuiltIn
+		{
+			get { return Item.Parent["type"] == "System"; }
+		}
+
+		public bool IsArray
+		{
+			get { return Item.Flag("array"); }
+		}
+
+		/// <summary>The array dimensions (seed attribute dimensions, e.g. "3,2"); empty for a single value.</summary>
+		public int[] Dimensions
+		{
+			get { return Array.ConvertAll(Item["dimensions"].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries), int.Parse); }
+		}
+
+		/// <summary>Declared LOCAL in its module (seed attribute local).</summary>
+		public bool IsLocal
+		{
+			get { return Item.Flag("local"); }
+		}
+
+		/// <summary>The storage class: PERS, VAR or CONST.</summary>
+		public SymbolType SymbolType
+		{
+			get { return Item["storage"] == "PERS" ? SymbolType.Persistent : Item["storage"] == "CONST" ? SymbolType.Constant : SymbolType.Variable; }
+		}
+	}
+
+	public enum SymbolType
+	{
+		Variable = 0,
+		Persistent = 1,
+		Constant = 2
+	}
+
+	/// <summary>A module of a task (url ".../task/module").</summary>
+	public class ModuleInfo
+	{
+		internal VcItem Item;
+
+		public ModuleInfo(string name, TaskInfo task)
+		{
+			Item = task.Item.Child("Module", name);
+			if (Item == null)
+				throw new ArgumentException("No module " + name);
+		}
+
+		/// <summary>The module named by the last two parts of the url (task, module).</summary>
+		public static ModuleInfo CreateFromUrl(string url)
+		{
+			string[] p = url.Trim('/').Split('/');
+			return new ModuleInfo(p[p.Length - 1], new TaskInfo(p[p.Length - 2]));
+		}
+	}
+
+	/// <summary>What may be done with a module (seed attribute attributes, e.g. "ReadOnly").</summary>
+	public class ModuleAttributes
+	{
+		private string _text;
+
+		internal ModuleAttributes(string text)
+		{
+			_text = text;
+		}
+
+		public bool ReadOnly
+		{
+			get { return _text.Contains("ReadOnly"); }
+		}
+
+		public bool ViewOnly
+		{
+			get { return _text.Contains("ViewOnly"); }
+		}
+	}
+
+	public class Module : DclBase, IDisposable
+	{
+		private ModuleInfo _info;
+
+		public Module(ModuleInfo info)
+		{
+			_info = info;
+		}
+
+		public ModuleAttributes Attributes
+		{
+			get { return new ModuleAttributes(_info.Item["attributes"]); }
+		}
 	}
 
 	/// <summary>Reads and writes the value of one RAPID datum.</summary>
@@ -44,7 +163,8 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		public enum ValueType
 		{
 			VAR = 0,
-			Value = VAR
+			Value = VAR,
+			NetValue = VAR
 		}
 
 		private RapidDataInfo _info;
@@ -70,6 +190,27 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		public string Read(ValueType type)
 		{
 			return _info.Item["value"];
+		}
+
+		/// <summary>Whether the value text is well formed (brackets and quotes balanced); when not, component
+		/// gets the datum's name.</summary>
+		public bool IsValidValue(ValueType type, ref string component)
+		{
+			int depth = 0;
+			bool quoted = false;
+			foreach (char c in _info.Item["value"])
+			{
+				if (c == '"')
+					quoted = !quoted;
+				else if (!quoted && c == '[')
+					depth++;
+				else if (!quoted && c == ']' && --depth < 0)
+					break;
+			}
+			if (depth == 0 && !quoted)
+				return true;
+			component = _info.Name;
+			return false;
 		}
 
 		/// <summary>Stores the value; the model announces the change from its worker thread.</summary>
