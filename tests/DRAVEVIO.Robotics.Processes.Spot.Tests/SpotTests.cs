@@ -126,6 +126,22 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsTrue(Until(() => ((GroupSignal)Io.GetSignal("G1_prog_no")).GroupValue == 12));
 		}
 
+		// S4: in Auto the equipment view writes nothing.
+		[TestMethod]
+		public void EquipmentViewRefusesOutputInAuto()
+		{
+			Root("operatingMode", "Auto");
+			Pump(100);
+			SpotViewProcess view = EquipmentView("Water and air");
+			ListView outputs = (ListView)Field(Field(view, "_spotOutputSignals"), "_listViewOutputSignals");
+			Select(outputs, "G1_water_start");
+			Call(Field(view, "_spotOutputSignals"), "_onIOSignalItemClick", outputs, EventArgs.Empty);
+			view.Menu.MenuItems[1].PerformClick();
+
+			Pump(200);
+			Assert.AreEqual(0f, Io.GetSignal("G1_water_start").Value);
+		}
+
 		// S5: the data view lists the task's spotdata with the module of each.
 		[TestMethod]
 		public void DataViewListsSpotData()
