@@ -49,6 +49,23 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			panel.Dispose();
 		}
 
+		/// <summary>In Manual a user whose menu grant is false gets the access-denied box and no menu.</summary>
+		[TestMethod]
+		public void MenuIsRefusedWithoutTheGrantInManual()
+		{
+			DRAVEVIO.Robotics.VirtualController.VcModel.Load(DRAVEVIO.Robotics.VirtualController.VcModel.SeedPath);
+			new Controller().Logon("Operator", "operator");
+			TestSite site = new TestSite();
+			using (TpsDRAVEVIOPanel panel = new TpsDRAVEVIOPanel())
+			{
+				((ITacSetupPrePhase)panel).Install(site, null);
+				((ITacSetup)panel).Install(site, null);
+				panel.GetType().GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
+				Assert.IsTrue(ExecuteTests.WaitFor(() => ExecuteTests.Box("Access denied") != null));
+				Assert.IsNull(Application.OpenForms["DRAVEVIOMenuWnd"]);
+			}
+		}
+
 		/// <summary>Every tag the views carry finds a list; Lock and Restart keep their own rows.</summary>
 		[TestMethod]
 		public void EveryItemTagIsPlaced()
