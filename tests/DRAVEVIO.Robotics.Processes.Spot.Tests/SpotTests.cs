@@ -189,18 +189,19 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsFalse(rows.Items[1].Enabled);
 		}
 
-		// S7: a manual action calls its service routine; with the motors off it is refused.
+		// S7: a manual action of the gun panel calls its service routine; with the motors off it is refused.
 		[TestMethod]
 		public void ManualActionRunsServiceRoutineOnlyWithMotorsOn()
 		{
-			ServiceRoutine routine = Open(new ServiceRoutine(Rm));
-			routine.Start("T_ROB1", "ManSpot");
+			SpotViewManualAction view = Open(new SpotViewManualAction(_spot, Rm, CtrlOperatingMode.ManualReduced, "T_ROB1"));
+			object panel = Field(view, "_spotPneumaticGunPanel");
+			Call(panel, "ManualActionClicked", Field(panel, "_btnWeld"), EventArgs.Empty);
 			Assert.IsTrue(Until(() => TaskItem()["calledRoutine"] == "ManSpot"));
 
 			TaskItem()["calledRoutine"] = string.Empty;
 			Root("state", "MotorsOff");
 			Pump(100);
-			routine.Start("T_ROB1", "ManCloseGun");
+			Call(panel, "ManualActionClicked", Field(panel, "_btnCloseGun"), EventArgs.Empty);
 
 			Assert.AreEqual(string.Empty, TaskItem()["calledRoutine"]);
 			Assert.IsTrue(Until(() => BoxShown(Rm.GetString("COMMON_TXT_STATEMOFF"))));
