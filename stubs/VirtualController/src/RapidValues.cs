@@ -120,14 +120,6 @@ namespace DRAVEVIO.Robotics.VirtualController
 				return _text;
 			}
 		}
-
-		/// <summary>Replaces one top-level part (by index) of a RAPID value.</summary>
-		public static string Replace(string value, int index, string part)
-		{
-			List<string> parts = Split(value);
-			parts[index] = part;
-			return "[" + string.Join(",", parts.ToArray()) + "]";
-		}
 	}
 }
 

@@ -34,6 +34,9 @@ namespace DRAVEVIO.Robotics.VirtualController
 		{
 			Text = "Virtual controller";
 			ClientSize = new Size(330, 430);
+			// Beside the pendant's 640 x 480 window.
+			StartPosition = FormStartPosition.Manual;
+			Location = new Point(680, 20);
 			FlowLayoutPanel p = new FlowLayoutPanel();
 			p.Dock = DockStyle.Fill;
 			Controls.Add(p);
