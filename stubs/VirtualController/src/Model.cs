@@ -24,7 +24,8 @@ namespace DRAVEVIO.Robotics.VirtualController
 			Kind = kind;
 			Parent = parent;
 			if (parent != null)
-				parent.Children.Add(this);
+				lock (VcModel.Lock)
+					parent.Children.Add(this);
 		}
 
 		public string Name
