@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using DRAVEVIO.Robotics.Dcl.Motion;
+using DRAVEVIO.Robotics.Controllers.MotionDomain;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 
