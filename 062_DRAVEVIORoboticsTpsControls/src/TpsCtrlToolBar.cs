@@ -624,6 +624,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     if (null != butt)
                     {
                         base.Remove(obj);
+                        if (null != _owner) { _owner.Controls.Remove(butt); _owner.TpsCtrlToolBarButton_Resize(null, null); }
 
                         if ((null != _hashCollection))
                         {
@@ -658,6 +659,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         // For an unknown key delObj stays null, and removing null leaves the list
                         // unchanged.
                         base.Remove(delObj);
+                        if (null != _owner && null != delObj) { _owner.Controls.Remove((Control)delObj); _owner.TpsCtrlToolBarButton_Resize(null, null); }
                     }
                 }
                 catch (Exception ex)
@@ -695,7 +697,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         }
                     }
 
+                    if (null != _owner) _owner.Controls.Remove(this[index]);
                     base.RemoveAt(index);
+                    if (null != _owner) _owner.TpsCtrlToolBarButton_Resize(null, null);
                 }
                 catch (Exception ex)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
+using DRAVEVIO.Robotics.Tps.Controls;
 using TreeView = DRAVEVIO.Robotics.Tps.Windows.Forms.TreeView;
 
 namespace TreeViewExample
@@ -14,11 +15,13 @@ namespace TreeViewExample
 	{
 		private TreeView _tree = new TreeView();
 		private Label _selected = new Label();
+		private TpsCtrlGroupBox _frame = new TpsCtrlGroupBox();
+		private TpsCtrlToolBar _toolBar = new TpsCtrlToolBar();
 
 		public ExampleForm()
 		{
 			Text = "TreeView example";
-			ClientSize = new Size(480, 400);
+			ClientSize = new Size(620, 400);
 			_tree.ShowPlusMinus = true;
 			_tree.Bounds = new Rectangle(10, 10, 460, 330);
 			_selected.Bounds = new Rectangle(10, 350, 460, 30);
@@ -40,6 +43,28 @@ namespace TreeViewExample
 
 			Controls.Add(_tree);
 			Controls.Add(_selected);
+
+			// The pendant's framed group box around its vertical toolbar: three keyed buttons are added,
+			// "Logs" is removed again, and removing a key that was never added changes nothing.
+			_frame.Text = "Tools";
+			_frame.Bounds = new Rectangle(480, 5, 130, 385);
+			_toolBar.Bounds = new Rectangle(12, 25, 106, 350);
+			foreach (string name in new string[] { "Jogging", "Info", "Logs" })
+			{
+				TpsCtrlToolBarButton button = new TpsCtrlToolBarButton();
+				button.Text = name;
+				_toolBar.Buttons.Add(name, button);
+			}
+			_toolBar.Buttons.Remove("Logs");
+			_toolBar.Buttons.Remove("Calibration");
+			_toolBar.ItemSelected += new EventHandler(OnToolSelected);
+			_frame.Controls.Add(_toolBar);
+			Controls.Add(_frame);
+		}
+
+		private void OnToolSelected(object sender, EventArgs e)
+		{
+			_selected.Text = "Tool: " + _toolBar.SelectedItem.Text;
 		}
 
 		private void OnAfterSelect(object sender, TreeViewEventArgs e)

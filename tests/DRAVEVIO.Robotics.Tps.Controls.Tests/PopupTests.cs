@@ -41,5 +41,21 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			TafReflector.UnsubscribeCategory(this, h, "TafFormBase.Notify");
 			CollectionAssert.AreEqual(new object[] { "True", "False" }, notes);
 		}
+
+		/// <summary>P23: a button removed by its key leaves the toolbar and the others close up.</summary>
+		[TestMethod]
+		public void RemovedToolBarButtonLeavesTheBar()
+		{
+			using (TpsCtrlToolBar bar = new TpsCtrlToolBar())
+			{
+				foreach (string name in new string[] { "a", "b", "c" })
+					bar.Buttons.Add(name, new TpsCtrlToolBarButton());
+				TpsCtrlToolBarButton c = bar.Buttons["c"];
+				bar.Buttons.Remove("a");
+				bar.Buttons.Remove("x");
+				Assert.AreEqual(2, bar.Controls.Count);
+				Assert.AreEqual(bar.Height / 2, c.Top);
+			}
+		}
 	}
 }
