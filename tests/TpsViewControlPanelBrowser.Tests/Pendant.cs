@@ -17,8 +17,13 @@ namespace DRAVEVIO.Robotics.Tps.Views.Tests
 	{
 		public MainFrame Frame;
 
-		public Pendant(string name)
+		private static readonly string Settings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FPSystemSettings.xml");
+		private string _settings;
+
+		/// <summary>Starts the program; setup runs on the loaded controller before the system items start.</summary>
+		public Pendant(string name, Action setup = null)
 		{
+			_settings = File.Exists(Settings) ? File.ReadAllText(Settings) : null;
 			string dir = Path.Combine(Path.GetTempPath(), name);
 			if (Directory.Exists(dir))
 				Directory.Delete(dir, true);
@@ -26,11 +31,13 @@ namespace DRAVEVIO.Robotics.Tps.Views.Tests
 			string seed = Path.Combine(dir, "VirtualController.xml");
 			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualController.xml"), seed);
 			VcModel.Load(seed);
+			if (setup != null)
+				setup();
 			string config = Path.Combine(dir, "TpsConfiguration.xml");
 			File.WriteAllText(config, "<TpsConfiguration><SystemItems>"
 				+ "<Item Assembly='DRAVEVIO.Robotics.Tps.dll' Type='DRAVEVIO.Robotics.Tps.TpsAppRootCtrl' InitData='/127.0.0.1'/>"
 				+ "<Item Assembly='DRAVEVIO.Robotics.Tps.Windows.Forms.dll' Type='DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBoxServer'/>"
-				+ "</SystemItems><Assemblies><Assembly Name='TpsViewControlPanelBrowser.dll'/><Assembly Name='TpsViewBackupAndRestore.dll'/>"
+				+ "</SystemItems><SysFailItems><Item Assembly='TpsViewBackupAndRestore.dll' Type='DRAVEVIO.Robotics.Tps.Views.TpsViewBackupAndRestore'/></SysFailItems><Assemblies><Assembly Name='TpsViewControlPanelBrowser.dll'/><Assembly Name='TpsViewBackupAndRestore.dll'/>"
 				+ "<Assembly Name='TpsControlPanelPosSafeCtrl.dll'/><Assembly Name='TpsControlPanelRegionalSettings.dll'/></Assemblies></TpsConfiguration>");
 			Frame = (MainFrame)new TafVC(config).MainVCform;
 			Run(Engine("TafComponentManager"), "LoadConfiguration", config);
@@ -134,6 +141,10 @@ namespace DRAVEVIO.Robotics.Tps.Views.Tests
 			Run(Engine("TafMaster"), "CloseAllItems");
 			Frame.Dispose();
 			DclBase.SysFailState = false;
+			if (_settings == null)
+				File.Delete(Settings);
+			else
+				File.WriteAllText(Settings, _settings);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the robot controller's backup, restore, restart, clock, system path and SafeMove (PSC)
 // services. A backup is a folder of the controller's file system holding BACKINFO/backinfo.txt (system
-// name and id) and RAPID/<task>/<module>.mod with the module's data; a restore reads the data back.
+// name and id), system.xml and RAPID/<task>/<module>.mod with the module's data; a restore reads the data back.
 namespace DRAVEVIO.Robotics.Dcl
 {
 	using System;
@@ -87,6 +87,7 @@ namespace DRAVEVIO.Robotics.Dcl
 				{
 					Directory.CreateDirectory(Path.Combine(dir, "BACKINFO"));
 					File.WriteAllText(Path.Combine(dir, "BACKINFO/backinfo.txt"), "SYSTEM_NAME " + SystemName + "\nSYSTEM_ID " + Id + "\n");
+					File.WriteAllText(Path.Combine(dir, "system.xml"), "<System name=\"" + SystemName + "\" id=\"" + Id + "\"/>\n");
 					foreach (VcItem task in VcModel.Root.Items("Task"))
 						foreach (VcItem module in task.Items("Module"))
 						{
