@@ -157,5 +157,34 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 				Assert.AreEqual("Stopped", VcModel.Controller["executionState"]);
 			});
 		}
+
+		/// <summary>A simulated instruction asks the operator; the answer goes back to the controller.</summary>
+		[TestMethod]
+		public void SimulatedInstructionIsAnswered()
+		{
+			Run(delegate
+			{
+				VcItem sim = VcModel.Ensure(VcModel.Root, "SimEvent", "sim1");
+				VcModel.Set(sim, "text", "TPReadFK\nreg1, \"Continue?\", \"Yes\", \"No\";");
+				VcModel.Set(sim, "taskNumber", "1");
+				VcModel.Set(sim, "instruction", "TPReadFK");
+				Assert.IsTrue(PanelTests.Answer("Simulated instruction", "No"));
+				Assert.IsTrue(WaitFor(() => sim["response"] == "FALSE"));
+			});
+		}
+
+		/// <summary>Once the views are started, turning the key to Auto opens the view set for Auto.</summary>
+		[TestMethod]
+		public void AutoModeOpensTheConfiguredView()
+		{
+			Run(delegate
+			{
+				_exec.AutoStartViews();
+				Assert.AreEqual(0, _site.Launched.Count);
+				Mode("Auto", "MotorsOff");
+				Assert.IsTrue(WaitFor(() => _site.Launched.Count == 1));
+				Assert.AreEqual("TpsViewInfo.dll/DRAVEVIO.Robotics.Tps.Views.TpsViewInfo", _site.Launched[0]);
+			});
+		}
 	}
 }

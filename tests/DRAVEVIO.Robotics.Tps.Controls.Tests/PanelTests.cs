@@ -35,7 +35,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 		}
 
 		/// <summary>Presses the button of that text on the open box with that caption.</summary>
-		private static bool Answer(string caption, string button)
+		internal static bool Answer(string caption, string button)
 		{
 			return ExecuteTests.WaitFor(delegate
 			{
