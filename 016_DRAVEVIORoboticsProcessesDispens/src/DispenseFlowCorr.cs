@@ -4,7 +4,6 @@ using System.Data;
 using System.Runtime;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DispenseSystem;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.Tps.Resources;
 namespace DRAVEVIO.Robotics.Processes.Dispense
@@ -14,7 +13,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 	/// </summary>
 	internal class DispenseFlowCorr : TpsControl
 	{
-		private DispenseSystem.DispenseSystem _dispenseSystem;
+		private DispenseSystem _dispenseSystem;
 		/// <summary>
 		/// Both values start at 100, the same value the reset button sets. The constructor replaces
 		/// them with the controller's values.
@@ -38,7 +37,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		private TpsLabel _lblPerCent1;
 		private TpsLabel _lblPerCent2;
 
-		public DispenseFlowCorr( DispenseSystem.DispenseSystem dpSystem, TpsResourceManager tpsRm ) : base ()
+		public DispenseFlowCorr( DispenseSystem dpSystem, TpsResourceManager tpsRm ) : base ()
 		{
 			_dispenseSystem	= dpSystem;
 			_tpsRm			= tpsRm;			

@@ -5,10 +5,7 @@ using System.Windows.Forms;
 
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Tps.Resources;
-using DRAVEVIO.Robotics.Tps.SysConfig;
-using DRAVEVIO.Robotics.Tps.SysConfig.Access;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DispenseSystem;
 
 namespace DRAVEVIO.Robotics.Processes.Dispense
 {
@@ -26,7 +23,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		/// <summary>
 		/// Dispense system
 		/// </summary> 
-		private DispenseSystem.DispenseSystem _dispenseSystem;
+		private DispenseSystem _dispenseSystem;
 		/// <summary>
 		/// Dialog for wet/dry mode.
 		/// </summary>
@@ -46,7 +43,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public DispenseViewManual(DispenseSystem.DispenseSystem dispenseSys, TpsResourceManager tpsRM) : base()
+		public DispenseViewManual(DispenseSystem dispenseSys, TpsResourceManager tpsRM) : base()
 		{
 			_dispenseSystem = dispenseSys;
 			_tpsRm = tpsRM;

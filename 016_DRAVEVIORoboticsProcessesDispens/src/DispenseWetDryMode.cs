@@ -4,7 +4,6 @@ using System.Data;
 using System.Runtime;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DispenseSystem;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.Tps.Resources;
 
@@ -16,7 +15,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 	internal class DispenseWetDryMode : TpsControl
 	{
 		#region fields
-		private DispenseSystem.DispenseSystem _dispenseSystem;
+		private DispenseSystem _dispenseSystem;
 
 		private TpsResourceManager _tpsRm;
 		private TpsCtrlGroupBox _groupBoxMode;
@@ -36,7 +35,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		/// <summary>
 		/// Constructor sets initial properties to the object.
 		/// </summary>
-		public DispenseWetDryMode( DispenseSystem.DispenseSystem dpSystem, TpsResourceManager tpsRm ) : base ()
+		public DispenseWetDryMode( DispenseSystem dpSystem, TpsResourceManager tpsRm ) : base ()
 		{
 			_dispenseSystem	= dpSystem;
 			_tpsRm			= tpsRm;			

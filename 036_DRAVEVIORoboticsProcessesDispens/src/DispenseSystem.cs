@@ -208,20 +208,17 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		}
 
 		/// <summary>
-		/// no is a 1-based position in Equipments, not an equipment number. For example, with
-		/// equipment 1 hidden, no=1 is equipment 2 and gives "2 - name". It returns an empty string
-		/// if no config matches, and an out-of-range no throws.
+		/// no is an equipment number, as CurrentEq holds it: with equipment 1 hidden, no=2 is
+		/// equipment 2 and gives "2 - name". It returns an empty string if no config matches.
 		/// </summary>
 		public string GetCustomizedEquipmentName(int no)
 		{
 			string text = string.Empty;
 
-			Equipment eq;
-			eq = (Equipment)Equipments[no-1];
 
 			foreach(GuiConfig_Equipment conf in GuiConfigs)
 			{
-				if(eq.EqNo == conf.EqNo)
+				if(no == conf.EqNo)
 				{
 					text = string.Format("{0} - {1}", conf.EqNo, conf.Name);
 				}//if

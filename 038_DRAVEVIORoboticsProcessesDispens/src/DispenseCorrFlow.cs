@@ -8,7 +8,6 @@ using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.GTPU.Windows.Forms;
 
-using DispenseViewData;
 
 using PictureBox = DRAVEVIO.Robotics.Tps.Windows.Forms.PictureBox;
 

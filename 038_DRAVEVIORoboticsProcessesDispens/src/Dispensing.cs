@@ -43,7 +43,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             else 
             {
                 // An empty CurrentEq gives NonActive without reading any signal.
-                if (DispenseViewStatus.SelectedDPTask.CurrentEq == string.Empty)
+                if (DispenseViewStatus.SelectedDPTask.CurrentEq == "0")
                 {
                     _status = Status.NonActive;
                 }
@@ -213,7 +213,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             }
             else 
             {
-                if (DispenseViewStatus.SelectedDPTask.CurrentEq == string.Empty)
+                if (DispenseViewStatus.SelectedDPTask.CurrentEq == "0")
                 {
                     _status = Status.NonActive;
                 }

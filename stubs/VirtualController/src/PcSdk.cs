@@ -85,8 +85,12 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 
 	public delegate void SignalChangedEventHandler(object sender, SignalChangedEventArgs e);
 
-	public class IOSystem
+	public class IOSystem : IDisposable
 	{
+		public void Dispose()
+		{
+		}
+
 		/// <summary>The signal of that name, typed by its seed attribute type; null when there is none.</summary>
 		public Signal GetSignal(string name)
 		{
@@ -195,6 +199,16 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		public void Invert()
 		{
 			Value = Value == 0 ? 1 : 0;
+		}
+
+		public void Set()
+		{
+			Value = 1;
+		}
+
+		public void Reset()
+		{
+			Value = 0;
 		}
 	}
 
