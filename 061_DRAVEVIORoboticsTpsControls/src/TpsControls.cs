@@ -11,11 +11,11 @@ using DRAVEVIO.Robotics.WinCore.TPAppFwkRuntime;
 
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Dcl.Base;
-using DRAVEVIO.Robotics.Dcl.Controller;
-using DRAVEVIO.Robotics.Dcl.Jogging;
+using static DRAVEVIO.Robotics.Dcl.Controller;
+using static DRAVEVIO.Robotics.Dcl.Jogging;
 using DRAVEVIO.Robotics.Dcl.Motion;
 using DRAVEVIO.Robotics.Dcl.Rapid;
-using DRAVEVIO.Robotics.Dcl.FileSystem; 
+using static DRAVEVIO.Robotics.Dcl.FileSystem; 
 using DRAVEVIO.Robotics.Dcl.SystemInfo;
 using DRAVEVIO.Robotics.Dcl.EventLog;
 using DRAVEVIO.Robotics.Dcl.Tpx;
@@ -612,6 +612,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					_pBar.Value = 0; 
 				}
+				_pBar.Value++;
 
 				// The save is started at most once per flag cycle: the delegate runs before the
 				// flag is set, so if it throws, SaveLogFile stays false and the next tick tries
@@ -639,7 +640,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		//***********************************
 		// ***** TpsCtrl member methods
 		
-		internal void Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			try
 			{

@@ -209,7 +209,7 @@ namespace DRAVEVIO.Robotics.Dcl
 
 			public bool RequestType
 			{
-				get { return _item["request"] != "release"; }
+				get { return _item["request"] == "want"; }
 			}
 
 			public string UserID
@@ -438,11 +438,13 @@ namespace DRAVEVIO.Robotics.Dcl
 		public void AcknowledgeAutoChange()
 		{
 			VcModel.Set(VcModel.Controller, "modeAcknowledged", OperatingMode.ToString());
+			CompleteModeChange(OperatingModeType.AutoTest, "Auto");
 		}
 
 		public void AcknowledgeManualFullSpeedChange()
 		{
 			VcModel.Set(VcModel.Controller, "modeAcknowledged", OperatingMode.ToString());
+			CompleteModeChange(OperatingModeType.ManualFullSpeedTest, "ManualFull");
 		}
 
 		public string Name

@@ -834,5 +834,23 @@ namespace DRAVEVIO.Robotics.Dcl.EventLog
 					list.Add(new EventLogMessage(e));
 			return list.ToArray();
 		}
+
+		/// <summary>Writes every category's messages into one file of the folder (a controller path or a
+		/// folder of this machine); returns the file's path.</summary>
+		public string SaveLogs(string directory)
+		{
+			string dir = directory;
+			if (!System.IO.Directory.Exists(dir))
+				using (DRAVEVIO.Robotics.Dcl.FileSystem fs = new DRAVEVIO.Robotics.Dcl.FileSystem())
+					dir = fs.ConvertFilePath(directory);
+			System.IO.Directory.CreateDirectory(dir);
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach (string c in GetCategories())
+				foreach (EventLogMessage m in GetMessages(c))
+					sb.AppendFormat("{0}\t{1}\t{2}\t{3}\t{4}\n", c, m.Number, m.Type, m.Title, m.Description);
+			string file = System.IO.Path.Combine(dir, VcModel.Controller.Name + "_EventLog.txt");
+			System.IO.File.WriteAllText(file, sb.ToString());
+			return file;
+		}
 	}
 }

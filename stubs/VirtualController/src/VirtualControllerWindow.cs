@@ -49,7 +49,7 @@ namespace DRAVEVIO.Robotics.VirtualController
 			mode.DropDownStyle = ComboBoxStyle.DropDownList;
 			mode.Items.AddRange(new object[] { "Auto", "ManualReduced", "ManualFull" });
 			mode.SelectedItem = VcModel.Controller["operatingMode"];
-			mode.SelectedIndexChanged += delegate { Set("operatingMode", (string)mode.SelectedItem); };
+			mode.SelectedIndexChanged += delegate { Controller.TurnModeKey((string)mode.SelectedItem); };
 			p.Controls.Add(mode);
 
 			p.Controls.Add(Button("Motors on", delegate { Set("state", "MotorsOn"); }));
@@ -59,6 +59,8 @@ namespace DRAVEVIO.Robotics.VirtualController
 			fail.CheckedChanged += delegate { Set("state", fail.Checked ? "SysFail" : "MotorsOff"); };
 			p.Controls.Add(fail);
 
+			p.Controls.Add(Button("Remote request", delegate { Controller.RemoteMastershipRequest(true); }));
+			p.Controls.Add(Button("Remote release", delegate { Controller.RemoteMastershipRequest(false); }));
 			Key(p, "Start", "KeyStart", "KeyStartRelease");
 			Key(p, "Stop", "KeyStop", null);
 			Key(p, "Forward", "KeyForward", "KeyForwardReleased");
