@@ -102,6 +102,7 @@ namespace Taf.Tests
 			finally
 			{
 				frame.RuntimeEnvironment.RuntimeEngine.TafMaster.CloseAllItems();
+				frame.Dispose();
 				DclBase.SysFailState = false;
 			}
 		}

@@ -41,13 +41,22 @@ namespace Taf.Tests
 	public class TafAppTests
 	{
 		private const string Me = "TafApp.Tests.dll";
+		private static MainFrame _frame;
+
+		[TestCleanup]
+		public void CloseFrame()
+		{
+			if (_frame != null)
+				_frame.Dispose();
+			_frame = null;
+		}
 
 		private static RuntimeEngine Engine(string systemItems, string sysFailItems)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "TafAppTests.xml");
 			File.WriteAllText(path, "<TpsConfiguration><SystemItems>" + systemItems + "</SystemItems><SysFailItems>" + sysFailItems + "</SysFailItems></TpsConfiguration>");
-			MainFrame frame = (MainFrame)new TafVC(path).MainVCform;
-			RuntimeEngine engine = frame.RuntimeEnvironment.RuntimeEngine;
+			_frame = (MainFrame)new TafVC(path).MainVCform;
+			RuntimeEngine engine = _frame.RuntimeEnvironment.RuntimeEngine;
 			engine.TafComponentManager.LoadConfiguration(path);
 			return engine;
 		}
@@ -138,9 +147,9 @@ namespace Taf.Tests
 			TafReflector.SendTafReflectorMessage(new TafReflectionMessage("UAS", "Logon"));
 			CollectionAssert.AreEqual(new string[] { "UAS:Logon" }, got);
 
-			MainFrame frame = new MainFrame();
+			_frame = new MainFrame();
 			Button close = null;
-			foreach (Control c in frame.Controls)
+			foreach (Control c in _frame.Controls)
 				if (c is Button) close = (Button)c;
 			TafReflector.ActivateTafCloseButton();
 			Assert.IsTrue(close.Enabled);
