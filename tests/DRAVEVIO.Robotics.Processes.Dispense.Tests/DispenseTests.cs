@@ -92,6 +92,34 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsFalse(((Control)Field(corr, "_picWarning2")).Visible);
 		}
 
+		// D2: the Task menu switches the status view to another dispensing task and back.
+		[TestMethod]
+		public void TaskMenuSwitchesStatusTask()
+		{
+			VcItem task = VcModel.Ensure(VcModel.Root, "Task", "T_ROB2");
+			VcItem module = VcModel.Ensure(task, "Module", "DPBASE");
+			foreach (string name in new[] { "cur_bead", "cur_equipment", "int_dp_data" })
+				foreach (KeyValuePair<string, string> a in VcModel.Find("Data", name).Attr)
+					VcModel.Ensure(module, "Data", name).Attr[a.Key] = a.Value;
+			try
+			{
+				_desktop = new TpsViewDispenseWelcome();
+				Host(_desktop);
+				DispenseViewStatus status = (DispenseViewStatus)OpenView("_picStatus", "_dispenseViewStatus");
+				Control taskName = (Control)Field(Field(status, "_dispProgram"), "_lblTaskValue");
+				DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem second = (DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem)Field(status, "_miDpTask2");
+				second.PerformClick();
+				Assert.AreEqual("T_ROB2", taskName.Text);
+				Assert.IsTrue(second.Checked);
+				((DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem)Field(status, "_miDpTask1")).PerformClick();
+				Assert.AreEqual("T_ROB1", taskName.Text);
+			}
+			finally
+			{
+				VcModel.Root.Children.Remove(task);
+			}
+		}
+
 		// D3: the bead shortcut of the status view edits the current bead and OK writes it.
 		[TestMethod]
 		public void BeadShortcutWritesBead()
