@@ -161,6 +161,26 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsTrue(group.Controls.Contains((Control)Field(signals, "_active")));
 		}
 
+		// D4: a user without UAS_IO_WRITE is told access is denied and the output stays.
+		[TestMethod]
+		public void ProcessSignalsRefuseUserWithoutIoWrite()
+		{
+			string user = VcModel.Controller["user"];
+			VcModel.Set(VcModel.Controller, "user", "Operator");
+			try
+			{
+				object signals = Field(OpenView("_picProcessSignals", "_dispenseViewProcessSignals"), "_statusSignals");
+				Call(signals, "_btnActive_Click", Field(signals, "_btnActive"), EventArgs.Empty);
+
+				Assert.IsTrue(Until(() => BoxShown(Rm.GetString("VIEWUAS_TXT_ACCDENIEDMSG"))));
+				Assert.AreEqual(0f, Io.GetSignal("doEqu1Active").Value);
+			}
+			finally
+			{
+				VcModel.Set(VcModel.Controller, "user", user);
+			}
+		}
+
 		// D5: the process-data view lists the task's beads and equipments.
 		[TestMethod]
 		public void ProcessDataListsBeadsAndEquipments()

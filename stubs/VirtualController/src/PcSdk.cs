@@ -201,14 +201,26 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			Value = Value == 0 ? 1 : 0;
 		}
 
+		/// <summary>Sets the output; refused (UAS reject 0xc0048415) when the logged-on user's
+		/// UAS_IO_WRITE grant is false.</summary>
 		public void Set()
 		{
+			CheckIoWrite();
 			Value = 1;
 		}
 
 		public void Reset()
 		{
+			CheckIoWrite();
 			Value = 0;
+		}
+
+		private static void CheckIoWrite()
+		{
+			VcItem user = VcModel.Find("User", VcModel.Controller["user"]);
+			VcItem grant = user != null ? user.Child("Grant", "UAS_IO_WRITE") : null;
+			if (grant != null && grant["value"] == "false")
+				throw new InvalidOperationException("I/O write refused for " + user.Name + ": UAS reject 0xc0048415");
 		}
 	}
 
