@@ -112,8 +112,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                             item.ItemText = this._tpsRM.GetString("VIEWJOG_TXT_INCMEDIUM");
                             break;
                         case IncrementalModeType.Large:
-                            item.image = new Bitmap(this._tpsRM.GetImage("TpsQuicksetIncrLargeUp.gif"));
-                            item.imageSelected = new Bitmap(this._tpsRM.GetImage("TpsQuicksetIncrLargeDown.gif"));
+                            item.image = new Bitmap(this._tpsRM.GetImage("TpsQuickSetIncrLargeUp.gif"));
+                            item.imageSelected = new Bitmap(this._tpsRM.GetImage("TpsQuickSetIncrLargeDown.gif"));
                             item.TpsJoggingPropertyBrowserItemPressed += new TpsJoggingPropertyBrowserEventHandler(this._jp_JoggingPropertyBrowserItemPressed);
                             // Store the increment type
                             item.Tag = (IncrementalModeType)IncrementalModeType.Large;

@@ -477,7 +477,7 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
 		}
 	}
 
-	public class MechUnit : DclBase, IDisposable
+	public partial class MechUnit : DclBase, IDisposable
 	{
 		private MechUnitInfo _info;
 

@@ -141,7 +141,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		}
 	}
 
-	public class Module : DclBase, IDisposable
+	public partial class Module : DclBase, IDisposable
 	{
 		private ModuleInfo _info;
 
@@ -157,7 +157,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 	}
 
 	/// <summary>Reads and writes the value of one RAPID datum.</summary>
-	public class RapidData : DclBase, IDisposable
+	public partial class RapidData : DclBase, IDisposable
 	{
 		/// <summary>VAR and Value are the same: the value text of the datum.</summary>
 		public enum ValueType
