@@ -458,6 +458,9 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             _mitemMessage = new MenuItem(_ResMan.GetString("OPTPM_PROD_MESS"));
             _mitemView.MenuItems.Add(_mitemStatus);
             _mitemView.MenuItems.Add(_mitemMessage);
+            var mitemStatistics = new MenuItem(_ResMan.GetString("OPTPM_PROD_STATISTICS"));
+            _mitemView.MenuItems.Add(mitemStatistics);
+            mitemStatistics.Click += (s, a) => new PmViewStatistics().ShowMe(this);
 
             // stop/restart menu
             _mitemUndo = new MenuItem(_ResMan.GetString("OPTPM_PROD_UNDO"));
@@ -1081,7 +1084,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             {
                 // Invoke runs the handler on the thread that owns the dialog and waits until it
                 // returns.
-                Invoke(new EventHandler(PmProject_FlowStopRequestFailed_UI), this);
+                Invoke(new EventHandler(PmProject_FlowStopRequestFailed_UI), this, EventArgs.Empty);
             }
             catch (Exception)
             {
@@ -1102,7 +1105,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
         {
             try
             {
-                Invoke(new EventHandler(PmProject_FlowStartRequestFailed_UI), this);
+                Invoke(new EventHandler(PmProject_FlowStartRequestFailed_UI), this, EventArgs.Empty);
             }
             catch (Exception)
             {
@@ -1124,7 +1127,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
         {
             try
             {
-                Invoke(new EventHandler(PmProject_JobStartRequestFailed_UI), this);
+                Invoke(new EventHandler(PmProject_JobStartRequestFailed_UI), this, EventArgs.Empty);
             }
             catch (Exception)
             {
@@ -1144,7 +1147,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
         {
             try
             {
-                Invoke(new EventHandler(PmProject_FlowStateRequestFailed_UI), this);
+                Invoke(new EventHandler(PmProject_FlowStateRequestFailed_UI), this, EventArgs.Empty);
             }
             catch (Exception)
             {
@@ -1907,7 +1910,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
         {
             try
             {
-                Invoke(new EventHandler(PmProject_ProjectStateRequestFailed_UI), this);
+                Invoke(new EventHandler(PmProject_ProjectStateRequestFailed_UI), this, EventArgs.Empty);
             }
             catch (Exception)
             {

@@ -76,7 +76,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             {
                 // The form is still shown after this, possibly half built.
                 GTPUMessageBox.Show(this,
-                    new MessageBoxEventHandler(null),
+                    null,
                     string.Format("PmViewRunProject.PmViewRunProject: \n{0}", _ResMan.GetString("OPTPM_COMMON_UNEXPERROR")),
                      _ResMan.GetString("OPTPM_COMMON_APPERROR"),
                     MessageBoxIcon.Stop,
@@ -251,7 +251,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             catch (Exception)
             {
                 GTPUMessageBox.Show(this,
-                    new MessageBoxEventHandler(null),
+                    null,
                     string.Format("PmViewRunProject.Project_StateChanged: \n{0}", _ResMan.GetString("OPTPM_COMMON_UNEXPERROR")),
                      _ResMan.GetString("OPTPM_COMMON_APPERROR"),
                     MessageBoxIcon.Stop,
@@ -284,7 +284,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             catch (Exception)
             {
                 GTPUMessageBox.Show(this,
-                    new MessageBoxEventHandler(null),
+                    null,
                     string.Format("PmViewRunProject.Project_StateError: \n{0}", _ResMan.GetString("OPTPM_COMMON_UNEXPERROR")),
                      _ResMan.GetString("OPTPM_COMMON_APPERROR"),
                     MessageBoxIcon.Stop,
@@ -297,7 +297,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 
             System.Windows.Forms.Cursor.Current = Cursors.Default;
             GTPUMessageBox.Show(this,
-                new MessageBoxEventHandler(null),
+                null,
                 string.Format("{0}\n{1}", ea.Error, ea.Message),
                  _ResMan.GetString("OPTPM_COMMON_APPERROR"),
                 MessageBoxIcon.Stop,
@@ -313,7 +313,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             catch (Exception)
             {
                 GTPUMessageBox.Show(this,
-                    new MessageBoxEventHandler(null),
+                    null,
                     string.Format("PmViewRunProject.Uplink_AckData: \n{0}", _ResMan.GetString("OPTPM_COMMON_UNEXPERROR")),
                      _ResMan.GetString("OPTPM_COMMON_APPERROR"),
                     MessageBoxIcon.Stop,
@@ -370,7 +370,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             catch (Exception)
             {
                 GTPUMessageBox.Show(this,
-                    new MessageBoxEventHandler(null),
+                    null,
                     string.Format("PmViewRunProject.Uplink_WorkareaState: \n{0}", _ResMan.GetString("OPTPM_COMMON_UNEXPERROR")),
                      _ResMan.GetString("OPTPM_COMMON_APPERROR"),
                     MessageBoxIcon.Stop,

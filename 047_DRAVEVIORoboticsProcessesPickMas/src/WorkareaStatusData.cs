@@ -5,7 +5,7 @@ using System.Resources;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using TpsCtrlNumPadWrapper;
+using DRAVEVIO.Robotics.Tps.Controls;
 
 namespace DRAVEVIO.Robotics.Processes.PickMaster {
   /// <summary>

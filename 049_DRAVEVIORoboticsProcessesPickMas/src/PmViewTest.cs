@@ -149,7 +149,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 	
 		private void DRAVEVIOInitialize()
 		{
-			_ResMan = new TpsResourceManager();
+			_ResMan = new TpsResourceManager("DRAVEVIO.Robotics.Processes.PickMaster.strings", DRAVEVIO.Robotics.Taf.Base.TafAssembly.Load("PmFlexPendantTexts.dll"));
 			
 			Menu = new MainMenu();
 			CancelItemEnabled = true;

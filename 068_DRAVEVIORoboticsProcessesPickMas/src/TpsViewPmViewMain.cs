@@ -10,6 +10,7 @@ using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Resources;
 
 using Button = DRAVEVIO.Robotics.Tps.Windows.Forms.Button;
+using PictureBox = DRAVEVIO.Robotics.Tps.Windows.Forms.PictureBox;
 
 namespace DRAVEVIO.Robotics.Processes.PickMaster
 {

@@ -153,6 +153,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		private Hashtable _workareas = new Hashtable();
 		private ArrayList _flows = new ArrayList();
 		private Queue _work = new Queue();
+		private ArrayList _messages = new ArrayList();
 		private Thread _thread;
 		private bool _stop;
 		private int _tick = 500;
@@ -294,7 +295,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				if (_state != PMRC_PROJECT_STATE.PMRC_PROJ_STOPPED)
 				{
-					Post(delegate { _uplink.OnRequestFailed("ProjectState", "PickMaster: no stopped project to start."); });
+					Post(delegate { Emit(_uplink.OnRequestFailed, "ProjectState", "PickMaster: no stopped project to start."); });
 					return;
 				}
 				_state = PMRC_PROJECT_STATE.PMRC_PROJ_STARTING;
@@ -325,7 +326,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				if (_state == PMRC_PROJECT_STATE.PMRC_PROJ_NOT_LOADED || _state == PMRC_PROJECT_STATE.PMRC_PROJ_STOPPED)
 				{
-					_uplink.OnRequestFailed("ProjectState", "PickMaster: the project is not running.");
+					Emit(_uplink.OnRequestFailed, "ProjectState", "PickMaster: the project is not running.");
 					return;
 				}
 				SetState(PMRC_PROJECT_STATE.PMRC_PROJ_STOPPING);
@@ -350,12 +351,12 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				if (_state != PMRC_PROJECT_STATE.PMRC_PROJ_RUNNING && _state != PMRC_PROJECT_STATE.PMRC_PROJ_IDLE)
 				{
-					_uplink.OnRequestFailed("FlowStart", "PickMaster: the project is not running.");
+					Emit(_uplink.OnRequestFailed, "FlowStart", "PickMaster: the project is not running.");
 					return;
 				}
 				if (f.State == PMRC_FLOW_STATE.Error)
 				{
-					_uplink.OnRequestFailed("FlowStart", "PickMaster: a flow in error is restarted with a restart option.");
+					Emit(_uplink.OnRequestFailed, "FlowStart", "PickMaster: a flow in error is restarted with a restart option.");
 					return;
 				}
 				f.State = PMRC_FLOW_STATE.Running;
@@ -371,7 +372,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				if (f.State != PMRC_FLOW_STATE.Running && f.State != PMRC_FLOW_STATE.Paused)
 				{
-					_uplink.OnRequestFailed("FlowStop", "PickMaster: the flow is not running.");
+					Emit(_uplink.OnRequestFailed, "FlowStop", "PickMaster: the flow is not running.");
 					return;
 				}
 				f.StopOption = option;
@@ -404,7 +405,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 						set = o;
 				if (set == null || f.State != PMRC_FLOW_STATE.Running || f.Job != PMRC_JOB_STATE.StoppedNoJob)
 				{
-					_uplink.OnRequestFailed("JobStart", "PickMaster: the job cannot be started.");
+					Emit(_uplink.OnRequestFailed, "JobStart", "PickMaster: the job cannot be started.");
 					return;
 				}
 				f.BatchId = batchId;
@@ -427,7 +428,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				if (f.Job != PMRC_JOB_STATE.RunningJob)
 				{
-					_uplink.OnRequestFailed("JobStart", "PickMaster: no job to stop.");
+					Emit(_uplink.OnRequestFailed, "JobStart", "PickMaster: no job to stop.");
 					return;
 				}
 				f.Job = PMRC_JOB_STATE.StoppingJob;
@@ -457,7 +458,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				pmrc_recovery_data[] slaves = new pmrc_recovery_data[f.Slaves.Length];
 				for (int i = 0; i < slaves.Length; i++)
 					slaves[i] = Recovery(f, f.Slaves[i], PMRC_OP_TYPE.PMRC_OP_PLACE_TO_METHOD);
-				_uplink.OnRecoveryData(f.Name, master, slaves, f.CurrentSlave, f.InTool);
+				Emit(_uplink.OnRecoveryData, f.Name, master, slaves, f.CurrentSlave, f.InTool);
 			});
 		}
 
@@ -479,7 +480,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		public void RedoLastPickAllowed(string name)
 		{
 			Flow f = FindFlow(name);
-			Post(delegate { _uplink.OnRedoAllowed(f.Name, f.InTool > 0); });
+			Post(delegate { Emit(_uplink.OnRedoAllowed, f.Name, f.InTool > 0); });
 		}
 
 		/// <summary>Restarts a flow stopped by an error or an immediate stop, as the action says.</summary>
@@ -490,7 +491,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				if (f.State != PMRC_FLOW_STATE.Error && f.State != PMRC_FLOW_STATE.Stopped)
 				{
-					_uplink.OnRequestFailed("FlowStart", "PickMaster: the flow is not stopped.");
+					Emit(_uplink.OnRequestFailed, "FlowStart", "PickMaster: the flow is not stopped.");
 					return;
 				}
 				if (action == PMRC_RESTART_ACTION.PMRC_MASTER_LAYER)
@@ -553,12 +554,12 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		private void SetState(PMRC_PROJECT_STATE state)
 		{
 			_state = state;
-			_uplink.OnProjectState(state, null, null);
+			Emit(_uplink.OnProjectState, state, null, null);
 		}
 
 		private void SendFlow(Flow f, int userData)
 		{
-			_uplink.OnFlowState(f.Name, f.State, f.Job, f.BatchId, userData);
+			Emit(_uplink.OnFlowState, f.Name, f.State, f.Job, f.BatchId, userData);
 		}
 
 		private void SendQueue(Workarea w)
@@ -566,7 +567,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			pmrc_queue_state s = new pmrc_queue_state();
 			s.queue_index = w.Index;
 			s.queue_state = w.State;
-			_uplink.OnQueueState(s);
+			Emit(_uplink.OnQueueState, s);
 		}
 
 		private void SendAck(Workarea w)
@@ -575,7 +576,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			a.queue_index = w.Index;
 			a.batch_id = w.BatchId;
 			a.number_of_products_accu = w.Products;
-			_uplink.OnAckData(a);
+			Emit(_uplink.OnAckData, a);
 		}
 
 		/// <summary>The project is idle while a flow stands in error, and runs again once none does.</summary>
@@ -627,7 +628,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 						f.InTool = i == f.Master ? 1 : 0;
 						SendQueue(w);
 						SendFlow(f, 0);
-						_uplink.OnProjectState(_state, "PickMaster: workarea " + w.Name, "The workarea stopped with an error.");
+						Emit(_uplink.OnProjectState, _state, "PickMaster: workarea " + w.Name, "The workarea stopped with an error.");
 						UpdateIdle();
 						break;
 					}
@@ -647,6 +648,15 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Keeps a message with the values it has now; the messages are sent once the runtime has let go
+		/// of its model, so that a client may call the runtime while it handles one.
+		/// </summary>
+		private void Emit(Delegate message, params object[] args)
+		{
+			_messages.Add((ThreadStart)delegate { message.DynamicInvoke(args); });
 		}
 
 		private void Post(ThreadStart work)
@@ -684,6 +694,19 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				catch (Exception e)
 				{
 					Console.Error.WriteLine("PickMaster runtime: " + e.Message);
+				}
+				ArrayList messages = _messages;
+				_messages = new ArrayList();
+				foreach (ThreadStart m in messages)
+				{
+					try
+					{
+						m();
+					}
+					catch (Exception e)
+					{
+						Console.Error.WriteLine("PickMaster runtime: " + e.Message);
+					}
 				}
 			}
 		}
