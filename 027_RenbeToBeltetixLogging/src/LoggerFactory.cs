@@ -32,7 +32,11 @@ namespace RenbeTo.Beltetix.Logging
             Process[] processes = Process.GetProcesses();
             foreach ( Process p in processes )
             {
-                if ( p.ProcessName.ToLower().CompareTo("blackbox") == 0)
+                string processName;
+                // A process that ended after the listing has no name any more.
+                try { processName = p.ProcessName; }
+                catch ( InvalidOperationException ) { continue; }
+                if ( processName.ToLower().CompareTo("blackbox") == 0)
                 {
                     blackBoxRunnging = true;
                     break;
