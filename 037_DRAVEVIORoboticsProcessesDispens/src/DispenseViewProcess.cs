@@ -92,12 +92,16 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 			_grpGuns.Controls.Clear();
 			_flowLabels.Clear();
 			_gunLamps.Clear();
+			GuiConfig_Equipment conf = null;
+			foreach(GuiConfig_Equipment c in _dispenseSystem.GuiConfigs)
+				if(c.EqNo == _currentEquipment.EqNo)
+					conf = c;
 			int y = 35;
 			foreach(FlowSignal flow in _currentEquipment.FlowSignals)
 			{
 				TpsLabel name = new TpsLabel();
 				name.Font = TpsFont.Font11b;
-				name.Text = flow.DefaultName;
+				name.Text = flow.DefaultName.EndsWith("F1") ? conf.Flow1Name : conf.Flow2Name;
 				name.Bounds = new Rectangle(20, y, 140, 24);
 				TpsLabel value = new TpsLabel();
 				value.Font = TpsFont.Font11b;
