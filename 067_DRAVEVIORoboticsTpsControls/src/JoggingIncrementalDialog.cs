@@ -356,6 +356,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
         private string _noneStr;
 
+        /// <summary>
+        /// The lock chosen in the dialog.
+        /// </summary>
+        public TpsJoystickDirectionLockType JoystickLock
+        {
+            get { return this._currentJoystickLock; }
+        }
+
         #endregion
 
         #region Construction / Destruction

@@ -55,7 +55,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		public string ItemText
 		{
 			get { return _itemText; }
-			set { _itemText = value; Invalidate(); }
+			set
+			{
+				_itemText = value;
+				TpsJoggingPropertyBrowser browser = Parent as TpsJoggingPropertyBrowser;
+				if (browser != null)
+				{
+					browser.Arrange();
+				}
+				Invalidate();
+			}
 		}
 
 		public bool Selected
@@ -208,7 +217,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			{
 				TpsJoggingPropertyBrowserItem item = _items[i];
 				Size img = item.image != null ? item.image.Size : new Size(64, 64);
-				Size size = new Size(Math.Max(64, img.Width + 8), img.Height + 2 * item.Font.Height + 8);
+				int textWidth = 0;
+				foreach (string line in item.ItemText.Split('\n'))
+				{
+					textWidth = Math.Max(textWidth, TextRenderer.MeasureText(line, item.Font).Width + 8);
+				}
+				Size size = new Size(Math.Max(64, Math.Max(img.Width + 8, textWidth)), img.Height + 2 * item.Font.Height + 8);
 				if (x > _offsetX && x + size.Width > Width)
 				{
 					x = _offsetX;
