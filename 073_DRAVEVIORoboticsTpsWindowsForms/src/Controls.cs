@@ -329,6 +329,19 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			ContentAlignment.TopLeft, ContentAlignment.TopCenter, ContentAlignment.TopRight,
 			ContentAlignment.MiddleLeft, ContentAlignment.MiddleCenter, ContentAlignment.MiddleRight,
 			ContentAlignment.BottomLeft, ContentAlignment.BottomCenter, ContentAlignment.BottomRight };
+
+		/// <summary>
+		/// Mono leaves out a text higher than the space 4 px in from the button's edges (a button as
+		/// high as a text box): such a text is drawn here, centred on the whole button.
+		/// </summary>
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint(e);
+			if(Height < Font.Height + 9)
+			{
+				TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
+			}
+		}
 	}
 
 	/// <summary>

@@ -141,6 +141,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		public TpsCtrlNumPadWrapper()
 		{
 			Size = new Size(168, 250);
+			// At the right edge of the pendant's 640 x 390 view, above its 44 px command bar; the
+			// views leave that side free and move it from there.
+			Location = new Point(640 - Width, 390 - 44 - Height);
 			BackColor = Color.FromArgb(235, 235, 240);
 			string[] keys = new string[] { "7", "8", "9", "4", "5", "6", "1", "2", "3", "0", "-", "." };
 			for(int i = 0; i < keys.Length; i++)

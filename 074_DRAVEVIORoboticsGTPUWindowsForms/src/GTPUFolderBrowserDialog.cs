@@ -1,15 +1,16 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
+using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Tps.Resources;
 
 namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 {
 	/// <summary>
-	/// Picks a folder: the list shows the folders of the current folder, a tap opens one, "Up" goes to
-	/// the parent. OK takes the current folder as SelectedPath.
+	/// Picks a folder of the controller's file system: the list shows the folders of the current folder,
+	/// a tap opens one, "Up" goes to the parent. OK takes the current folder, a controller path ending
+	/// with '/', as SelectedPath.
 	/// </summary>
 	public class GTPUFolderBrowserDialog : GTPUMasterDialog
 	{
@@ -19,6 +20,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		private string _initialDirectory = string.Empty;
 		private string _selectedPath = string.Empty;
 		private string _current;
+		private FileSystem _fs = new FileSystem();
 
 		public GTPUFolderBrowserDialog()
 		{
@@ -67,8 +69,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		public override void ShowMe(Control parent)
 		{
-			string start = Directory.Exists(_selectedPath) ? _selectedPath : _initialDirectory;
-			Browse(Directory.Exists(start) ? start : Directory.GetCurrentDirectory());
+			string start = _selectedPath != string.Empty && _fs.DirectoryExists(_selectedPath) ? _selectedPath : _initialDirectory;
+			Browse(start != string.Empty && _fs.DirectoryExists(start) ? start : _fs.CurrentDirectory);
 			base.ShowMe(parent);
 		}
 
@@ -80,18 +82,23 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		private void Browse(string path)
 		{
-			_current = Path.GetFullPath(path);
+			_fs.CurrentDirectory = path;
+			_current = _fs.CurrentDirectory;
 			_path.Text = _current;
 			_folders.Items.Clear();
-			string[] dirs = Directory.GetDirectories(_current);
-			Array.Sort(dirs, StringComparer.CurrentCultureIgnoreCase);
-			foreach(string dir in dirs)
+			DclFileInfo[] files;
+			_fs.GetFiles(string.Empty, out files);
+			Array.Sort(files, delegate (DclFileInfo a, DclFileInfo b) { return StringComparer.CurrentCultureIgnoreCase.Compare(a.Name, b.Name); });
+			foreach(DclFileInfo file in files)
 			{
-				ListViewItem item = new ListViewItem(Path.GetFileName(dir));
-				item.Tag = dir;
-				_folders.Items.Add(item);
+				if(file.Name != "." && file.Name != ".." && _fs.DirectoryExists(_current + file.Name))
+				{
+					ListViewItem item = new ListViewItem(file.Name);
+					item.Tag = _current + file.Name + "/";
+					_folders.Items.Add(item);
+				}
 			}
-			_up.Enabled = Directory.GetParent(_current) != null;
+			_up.Enabled = _current.TrimEnd('/').LastIndexOf('/') > 0;
 		}
 
 		private void OnFolderActivate(object sender, EventArgs e)
@@ -104,11 +111,20 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		private void OnUp(object sender, EventArgs e)
 		{
-			DirectoryInfo parent = Directory.GetParent(_current);
-			if(parent != null)
+			string parent = _fs.MoveUp();
+			if(parent != string.Empty)
 			{
-				Browse(parent.FullName);
+				Browse(parent);
 			}
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				_fs.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 
 		private void ArrangeList()
