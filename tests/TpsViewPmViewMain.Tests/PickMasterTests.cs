@@ -11,6 +11,9 @@ using DRAVEVIO.Robotics.Taf.Base;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
+using DRAVEVIO.Robotics.VirtualController;
+using DRAVEVIO.Robotics.WinCore.TPAppFwk;
+using DRAVEVIO.Robotics.WinCore.TPAppFwk.Base;
 
 using Button = DRAVEVIO.Robotics.Tps.Windows.Forms.Button;
 using ListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
@@ -139,6 +142,46 @@ namespace TpsViewPmViewMain.Tests
 		private static string FlowState(PmViewProduction prod, int row, int column)
 		{
 			return Get<ListView>(prod, "_lviewProject").Items[row].SubItems[column].Text;
+		}
+
+		/// <summary>M1: the pendant program offers PickMaster on its start panel and opens its desktop as the DRAVEVIO menu does.</summary>
+		[TestMethod]
+		public void PickMasterOpensFromTheStartPanelOfThePendantProgram()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "PickMasterPendant");
+			Directory.CreateDirectory(dir);
+			string seed = Path.Combine(dir, "VirtualController.xml"), config = Path.Combine(dir, "TpsConfiguration.xml");
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VirtualController.xml"), seed, true);
+			VcModel.Load(seed);
+			File.WriteAllText(config, "<TpsConfiguration><SystemItems><Item Assembly='DRAVEVIO.Robotics.Tps.dll' Type='DRAVEVIO.Robotics.Tps.TpsAppRootCtrl' InitData='/127.0.0.1'/>"
+				+ "</SystemItems><Assemblies><Assembly Name='TpsViewPmViewMain.dll'/></Assemblies></TpsConfiguration>");
+			MainFrame frame = (MainFrame)new TafVC(config).MainVCform;
+			object env = frame.GetType().GetProperty("RuntimeEnvironment", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frame, null);
+			object engine = env.GetType().GetProperty("RuntimeEngine").GetValue(env, null);
+			Func<string, object> part = n => engine.GetType().GetProperty(n).GetValue(engine, null);
+			part("TafComponentManager").GetType().GetMethod("LoadConfiguration", new[] { typeof(string) }).Invoke(part("TafComponentManager"), new object[] { config });
+			frame.Show();
+			try
+			{
+				TacStartPanelInfos infos;
+				((ITafTPAppControlInfoSite)part("Site")).GetStartPanelTypes(out infos);
+				TacStartPanelInfo item = infos.Cast<TacStartPanelInfo>().Single(i => i.ControlType == typeof(DRAVEVIO.Robotics.Processes.PickMaster.TpsViewPmViewMain).FullName);
+				TacLaunchInfo launch = new TacLaunchInfo(item.AssemblyName, item.ControlType, null, true, null);
+				TacContainerContext context;
+				Assert.IsTrue(((ITafSite)part("Site")).LaunchTPAppControl(ref launch, out context));
+				DRAVEVIO.Robotics.Processes.PickMaster.TpsViewPmViewMain main = Find<DRAVEVIO.Robotics.Processes.PickMaster.TpsViewPmViewMain>(frame);
+				Assert.IsTrue(Get<Button>(main, "_picOpenProject").Enabled);
+				Assert.IsFalse(Get<Button>(main, "_picProduction").Enabled);
+			}
+			finally
+			{
+				frame.Dispose();
+			}
+		}
+
+		private static T Find<T>(Control root) where T : Control
+		{
+			return root.Controls.OfType<T>().FirstOrDefault() ?? root.Controls.Cast<Control>().Select(c => Find<T>(c)).FirstOrDefault(c => c != null);
 		}
 
 		/// <summary>M1: the desktop offers Open only without a running project, the others with an open one.</summary>
