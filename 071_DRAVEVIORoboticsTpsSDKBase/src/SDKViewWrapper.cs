@@ -47,6 +47,8 @@ namespace DRAVEVIO.Robotics.Tps.SDK.Base
 				Text = control.Text;
 				control.Dock = DockStyle.Fill;
 				Controls.Add(control);
+				// A view that is a form starts hidden; hosted here it shows with the wrapper.
+				control.Visible = true;
 			}
 			ITpsViewSetup setup = _view as ITpsViewSetup;
 			if (setup != null)
