@@ -308,9 +308,11 @@ namespace TpsViewPmViewMain.Tests
 		{
 			PmProject p = Started("Pal");
 			PmViewProduction prod = Production(p, 0);
+			VcModel.Set(VcModel.Controller, "state", "MotorsOn");
 			Get<MenuItem>(prod, "_mitemRestartRapid").Enabled = true;
 			Get<MenuItem>(prod, "_mitemRestartRapid").PerformClick();
 			Assert.IsFalse(Get<MenuItem>(prod, "_mitemRestartRapid").Enabled);
+			Assert.IsTrue(new DRAVEVIO.Robotics.Controllers.Controller().Rapid.GetTasks().Any(t => t.ExecutionState == DRAVEVIO.Robotics.Controllers.RapidDomain.ExecutionState.Running));
 		}
 
 		/// <summary>M3: the project is stopped after confirmation and started again from the menu.</summary>
