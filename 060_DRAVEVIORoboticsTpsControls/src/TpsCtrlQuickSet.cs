@@ -9,10 +9,10 @@ using DRAVEVIO.Robotics.Tps.Resources;
 
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Dcl.Rapid;
-using DRAVEVIO.Robotics.Dcl.Controller;
+using static DRAVEVIO.Robotics.Dcl.Controller;
 using DRAVEVIO.Robotics.Dcl.Motion;
 using DRAVEVIO.Robotics.Dcl.Data;
-using DRAVEVIO.Robotics.Dcl.Jogging;
+using static DRAVEVIO.Robotics.Dcl.Jogging;
 
 namespace DRAVEVIO.Robotics.Tps.Controls {
 
@@ -967,7 +967,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
 				TpsQuickSetBase.TpsQuickBarInfo qBarInfo = new TpsQuickSetBase.TpsQuickBarInfo(qtoolTop, QuickB.Left, QuickB.Top, 384);
 				_qfrm = new TpsStepModeForm(_dclRapid, _dclController, _displayMode, qBarInfo);
 				// The form is given the quick bar button that opened it.
-				_qfrm.QuickBarButton = sender;
+				_qfrm.QuickBarButton = (TpsCtrlPicButtonEx)sender;
 				return _qfrm;
 			}
 			catch(Exception e)

@@ -9,8 +9,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     using System.Globalization;
     
 	using DRAVEVIO.Robotics.Dcl;
-    using DRAVEVIO.Robotics.Dcl.Jogging;
-	using DRAVEVIO.Robotics.Dcl.Controller;
+    using static DRAVEVIO.Robotics.Dcl.Jogging;
+	using static DRAVEVIO.Robotics.Dcl.Controller;
 	using DRAVEVIO.Robotics.Dcl.Motion;
     using DRAVEVIO.Robotics.Controllers.MotionDomain;
     using DRAVEVIO.Robotics.Dcl.Base;
@@ -22,6 +22,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     using ListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
     using ListViewItem = DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem;
     using GroupBox = DRAVEVIO.Robotics.Tps.Windows.Forms.GroupBox;
+    using TextBox = System.Windows.Forms.TextBox;
 
 	/// <summary>
 	/// Quick set - incremental mode form.

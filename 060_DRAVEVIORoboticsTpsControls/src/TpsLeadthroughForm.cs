@@ -131,7 +131,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			if (_mechUnits.Count == 0)
 			{
                 string strText = _tpsRM.GetString(TpsResourceKeys.TPSRM_NOROBMANIPOS);
-                GTPUMessageBox.ShowInformationMessageBox(this, null, strText);
+                GTPUMessageBox.Show(this, null, strText, string.Empty, MessageBoxIcon.Information);
                 throw new GeneralException(strText);
             }
 		}
@@ -179,7 +179,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					if (swOpFlag.ToUpper() == "DISABLED")
 					{
 						string errMsg = _tpsRM.GetString(TpsResourceKeys.TPSQS_TXT_LEADTHRUON_ERROR);
-                        GTPUMessageBox.ShowExclamationMessageBox(this, null, errMsg);
+                        GTPUMessageBox.Show(this, null, errMsg, string.Empty, MessageBoxIcon.Exclamation);
 
                         throw new GeneralException(errMsg);
 					}

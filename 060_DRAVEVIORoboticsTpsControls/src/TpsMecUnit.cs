@@ -169,7 +169,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					_qfrm = new TpsMecUnitForm(_dclJogging, _dclController, _displayMode, _quickBarInfo, _mecCoord, _timer);
 
 					_qfrm.TimerEnabledChanged += new EventHandler(_qfrm_TimerEnabledChanged);
-					_qfrm.QuickBarButton = sender;
+					_qfrm.QuickBarButton = (TpsCtrlPicButtonEx)sender;
 				}
 			}
 			catch(GeneralException gex)

@@ -1210,7 +1210,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
             catch (Exception ex)
             {
-                ExceptionHandler.GenerateException(this, "TruncateSingleString", ex);
+                ExceptionHelp.GenerateException(this, "TruncateSingleString", ex);
             }
             // null is returned only after an exception.
             return null;

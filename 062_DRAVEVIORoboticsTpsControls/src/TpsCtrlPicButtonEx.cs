@@ -103,6 +103,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
 
         /// <summary>
+        /// The unit shown moves coordinated with another (the QuickSet's mech unit button).
+        /// </summary>
+        public bool IsCoordinated { get; set; }
+
+        /// <summary>
         /// A disabled button is drawn with a cross over its image.
         /// </summary>
         public bool CrossDisabled

@@ -177,7 +177,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		}
 	}
 
-	public class Rapid : DclBase, IDisposable
+	public partial class Rapid : DclBase, IDisposable
 	{
 		public class HoldToRunArgs : EventArgs
 		{
