@@ -97,6 +97,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 
 		private TpsResourceManager _resMan;
 		private PmRuntime _runtime;
+		private PmrcUplink _link;
 		private PmUplink _uplink;
 		private StateID _state;
 		private PmFlowCollection _flows = new PmFlowCollection();
@@ -114,10 +115,11 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		{
 			_resMan = resMan;
 			_runtime = PmRuntime.Connect();
-			_uplink = new PmUplink(_runtime.Uplink);
-			_runtime.Uplink.ProjectState += OnProjectState;
-			_runtime.Uplink.FlowState += OnFlowState;
-			_runtime.Uplink.RequestFailed += OnRequestFailed;
+			_link = _runtime.Uplink;
+			_uplink = new PmUplink(_link);
+			_link.ProjectState += OnProjectState;
+			_link.FlowState += OnFlowState;
+			_link.RequestFailed += OnRequestFailed;
 			AvailableProjects = new PmAvailableProjects(_runtime);
 			string name = _runtime.LoadedProject;
 			if (name != null)
@@ -396,10 +398,9 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			if (_uplink == null)
 				return;
 			_uplink.Stop();
-			PmRuntime runtime = PmRuntime.Connect();
-			runtime.Uplink.ProjectState -= OnProjectState;
-			runtime.Uplink.FlowState -= OnFlowState;
-			runtime.Uplink.RequestFailed -= OnRequestFailed;
+			_link.ProjectState -= OnProjectState;
+			_link.FlowState -= OnFlowState;
+			_link.RequestFailed -= OnRequestFailed;
 		}
 
 		/// <summary>No more requests are sent to the runtime.</summary>
