@@ -515,7 +515,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 			VcItem rec = VcModel.Find("RecordType", type.Name);
 			if (rec != null)
 				foreach (VcItem c in rec.Items("Component"))
-					_components.Add(new RapidText.Value(c["type"]));
+					_components.Add(RapidText.Of(c["type"], c["type"]));
 		}
 
 		public object[] Components

@@ -120,6 +120,26 @@ namespace DRAVEVIO.Robotics.VirtualController
 				return _text;
 			}
 		}
+
+		// The value classes of the atomic RAPID types, named as the PC SDK names them: callers pick
+		// an editor by the class name of a record's components.
+		public class Num : Value { public Num(string text) : base(text) { } }
+		public class Dnum : Value { public Dnum(string text) : base(text) { } }
+		public class Bool : Value { public Bool(string text) : base(text) { } }
+		public class String : Value { public String(string text) : base(text) { } }
+
+		/// <summary>A value of the RAPID type named, as the class of that type where it has one.</summary>
+		public static Value Of(string type, string text)
+		{
+			switch (type)
+			{
+				case "num": return new Num(text);
+				case "dnum": return new Dnum(text);
+				case "bool": return new Bool(text);
+				case "string": return new String(text);
+				default: return new Value(text);
+			}
+		}
 	}
 }
 
