@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using DRAVEVIO.Robotics.Dcl;
+using DRAVEVIO.Robotics.Controllers.MotionDomain;
 using DRAVEVIO.Robotics.Dcl.Motion;
 using DRAVEVIO.Robotics.Taf.Base;
 using DRAVEVIO.Robotics.Tps.Resources;
@@ -25,6 +26,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		private Jogging _dclJogging;
 		private Controller _dclController;
 		private TpsJoystickDirectionLockType _joystickLock = TpsJoystickDirectionLockType.None;
+		private Panel _jogButtons = new Panel();
+		private TpsCtrlJoggingButton _mechUnitButton = new TpsCtrlJoggingButton();
+		private TpsCtrlJoystickButton _motionModeButton = new TpsCtrlJoystickButton(MotionModeType.LinearMode);
+		private TpsCtrlIncrButton _incrButton = new TpsCtrlIncrButton();
 
 		private static readonly string[] _labels = { "VIEWJOG_TXT_MECHANICALUNIT", "VIEWJOG_TXT_ITEMMOTION", "VIEWJOG_TXT_ITEMINCR",
 			"VIEWJOG_TXT_ITEMLOCK", "VIEWJOG_TXT_ITEMTOOL", "VIEWJOG_TXT_ITEMWOBJ", "VIEWJOG_TXT_ITEMLOAD" };
@@ -50,7 +55,20 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					_items[i].TpsJoggingPropertyBrowserItemPressed += new TpsJoggingPropertyBrowserEventHandler(Item_Pressed);
 					_browser.TpsJoggingPropertyBrowserItems.Add(_items[i]);
 				}
+				// The jog buttons below the list show the unit, motion mode and increment and open their dialogs.
+				_jogButtons.Dock = DockStyle.Bottom;
+				_jogButtons.Height = 70;
+				_jogButtons.BackColor = Color.White;
+				Control[] buttons = { _mechUnitButton, _motionModeButton, _incrButton };
+				for (int i = 0; i < buttons.Length; i++)
+				{
+					buttons[i].Location = new Point(20 + 90 * i, 4);
+					buttons[i].Tag = i;
+					buttons[i].Click += new EventHandler(JogButton_Click);
+					_jogButtons.Controls.Add(buttons[i]);
+				}
 				MainPanel.Controls.Add(_browser);
+				MainPanel.Controls.Add(_jogButtons);
 				Name = "Jog";
 			}
 			catch (Exception ex)
@@ -96,6 +114,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			string[] values = { _dclJogging.ActiveMechUnit.Name, _dclJogging.ActiveMotionMode.ToString(), _dclJogging.ActiveIncrement.ToString(),
 				_joystickLock.ToString(), _dclJogging.ActiveTool, _dclJogging.ActiveWorkObject, _dclJogging.ActivePayLoad };
+			_mechUnitButton.MechType = _dclJogging.ActiveMechUnit.Type;
+			_motionModeButton.MotionMode = _dclJogging.ActiveMotionMode;
+			_incrButton.IncrementalMode = _dclJogging.ActiveIncrement;
 			for (int i = 0; i < _items.Length; i++)
 			{
 				_items[i].Selected = false;
@@ -104,12 +125,17 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 		}
 
+		private void JogButton_Click(object sender, EventArgs e)
+		{
+			Item_Pressed(_items[(int)((Control)sender).Tag], null);
+		}
+
 		private void Item_Pressed(object sender, TpsJoggingPropertyBrowserEventArgs e)
 		{
 			try
 			{
 				GTPUMasterDialog dialog;
-				switch ((int)((TpsJoggingPropertyBrowserItem)sender).Tag)
+				switch ((int)((Control)sender).Tag)
 				{
 					case 0: dialog = new TpsJoggingMechUnitDlg(_dclJogging, _dclController); break;
 					case 1: dialog = new TpsJoggingMotionModeDlg(_dclJogging); break;

@@ -113,7 +113,8 @@ namespace JoggingView.Tests
 			TpsJoggingMotionModeDlg mode = Press<TpsJoggingMotionModeDlg>(1);
 			Press(Find<TpsJoggingPropertyBrowser>(mode), "QUICKSE_TXT_SELMR");
 			mode.ActionItem.PerformClick();
-			TpsJoggingIncrDlg incr = Press<TpsJoggingIncrDlg>(2);
+			Click(Find<TpsCtrlIncrButton>(_view));
+			TpsJoggingIncrDlg incr = Find<TpsJoggingIncrDlg>(_view);
 			Press(Find<TpsJoggingPropertyBrowser>(incr), "VIEWJOG_TXT_INCLARGE");
 			incr.ActionItem.PerformClick();
 			using (Jogging jogging = new Jogging())
@@ -121,6 +122,8 @@ namespace JoggingView.Tests
 				Assert.AreEqual(MotionModeType.Reorient, jogging.ActiveMotionMode);
 				Assert.AreEqual(IncrementalModeType.Large, jogging.ActiveIncrement);
 			}
+			Assert.AreEqual(MotionModeType.Reorient, Find<TpsCtrlJoystickButton>(_view).MotionMode);
+			Assert.AreEqual(IncrementalModeType.Large, Find<TpsCtrlIncrButton>(_view).IncrementalMode);
 
 			string[] names = { "tool1", "wobj1", "load1" };
 			for (int i = 0; i < 3; i++)
