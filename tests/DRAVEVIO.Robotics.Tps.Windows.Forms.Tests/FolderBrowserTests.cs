@@ -26,6 +26,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms.Tests
 			Assert.AreEqual(DialogResult.OK, dialog.DialogResult);
 			Assert.AreEqual("/hd0a/BACKUP/Picked/", dialog.SelectedPath);
 			dialog.Dispose();
+			using (FileSystem fs = new FileSystem())
+				fs.RemoveDirectory("/hd0a/BACKUP/Picked");
 		}
 	}
 }
