@@ -203,8 +203,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		public int OffsetY { get { return _offsetY; } set { _offsetY = value; Arrange(); } }
 
 		/// <summary>
-		/// Places the items: each as wide as its image (at least 64) and as high as the image with two text
-		/// lines; a row that would pass the right edge continues below.
+		/// Places the items: each as wide as its image or its text (at least 64) and as high as the image
+		/// with two text lines; a row that would pass the right edge continues below. The rows are centred
+		/// in the height left below OffsetY.
 		/// </summary>
 		internal void Arrange()
 		{
@@ -233,6 +234,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				item.BackColor = BackColor;
 				x += size.Width + _itemPaddingX;
 				rowHeight = Math.Max(rowHeight, size.Height);
+			}
+			int shift = Math.Max(0, (Height - y - rowHeight) / 2);
+			for (int i = 0; i < _items.Count; i++)
+			{
+				_items[i].Top += shift;
 			}
 		}
 
