@@ -284,8 +284,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				else if (state == MotionSwitchState.SWITCH_OFF &&
 					_dclMotSrv.LeadThroughMotionActivationState != MotionSwitchState.SWITCH_OFF)
 				{
-					_dclMotSrv.ApplyConfigurationChanges();	
 					_dclMotSrv.LeadThroughMotionActivationState = state;
+					_dclMotSrv.ApplyConfigurationChanges();	
 				}
 			}
 			catch (Exception ex)

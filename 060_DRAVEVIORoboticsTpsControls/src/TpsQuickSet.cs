@@ -841,6 +841,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				TpsTaskSet taskSet = new TpsTaskSet(_dclRapid, _dclController);
 				taskSet.Init();
 				_tpsQuickObjects.Add(taskSet);
+
+				// Lead-through
+				TpsLeadthrough leadthrough = new TpsLeadthrough(_dclController);
+				_tpsQuickObjects.Add(leadthrough);
 			}
             catch (GeneralException gex)
             {

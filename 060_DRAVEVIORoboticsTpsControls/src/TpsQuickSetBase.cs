@@ -48,6 +48,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			/// Where a control covering the quick bar button goes within that button.
 			/// </summary>
 			public Point ParentButtonPos { get { return Point.Empty; } }
+
+			/// <summary>
+			/// The quick bar button that opens the panel, handed to the panel as its QuickBarButton.
+			/// </summary>
+			public TpsCtrlPicButtonEx ParentButton { get; set; }
 		}
 
 		protected const int SmallWidth = 250;
@@ -71,6 +76,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		public TpsQuickSetBase(TpsQuickFormModes mode, TpsQuickBarInfo qBarInfo)
 		{
 			_tpsQuickBarInfo = qBarInfo;
+			_quickBarButton = qBarInfo.ParentButton;
 			BackColor = Color.FromArgb(255, 255, 192);
 			_lblLeftCaption = new System.Windows.Forms.Label();
 			_lblLeftCaption.Font = TpsFont.Font10b;

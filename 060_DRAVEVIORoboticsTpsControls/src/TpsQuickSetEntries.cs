@@ -186,6 +186,41 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 	}
 
 	/// <summary>
+	/// Quick bar entry for lead-through; its panel is TpsLeadthroughForm.
+	/// </summary>
+	public class TpsLeadthrough : TpsQuickObject
+	{
+		private Controller _dclController;
+		private TpsResourceManager _tpsRM = new TpsResourceManager();
+
+		public TpsLeadthrough(Controller dclController)
+		{
+			_dclController = dclController;
+		}
+
+		public override void Init()
+		{
+		}
+
+		public override void AddActiveUpAndDownImage()
+		{
+			bool on;
+			using (MotionServer server = new MotionServer())
+				on = server.LeadThroughMotionActivationState == MotionSwitchState.SWITCH_ON;
+			UpImage = _tpsRM.GetImage(on ? TpsResourceKeys.TPSQS_BMP_LEADTHRAUGHON_UP : TpsResourceKeys.TPSQS_BMP_LEADTHRAUGHOFF_UP);
+			DownImage = _tpsRM.GetImage(on ? TpsResourceKeys.TPSQS_BMP_LEADTHRAUGHON_DOWN : TpsResourceKeys.TPSQS_BMP_LEADTHRAUGHOFF_DOWN);
+		}
+
+		public override TpsQuickSetBase CreateOption(Control sender, Control QuickB)
+		{
+			Rectangle r = sender.RectangleToScreen(sender.ClientRectangle);
+			TpsQuickSetBase.TpsQuickBarInfo info = new TpsQuickSetBase.TpsQuickBarInfo(r.Y + sender.Height / 2 - QuickB.Top, QuickB.Left, QuickB.Top, 384);
+			info.ParentButton = (TpsCtrlPicButtonEx)sender;
+			return new TpsLeadthroughForm(_dclController, TpsQuickSetBase.TpsQuickFormModes.Small, info);
+		}
+	}
+
+	/// <summary>
 	/// The coordination of the mechanical units as the jogging reports it; the mech unit panel marks
 	/// the coordinated units.
 	/// </summary>

@@ -111,7 +111,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.QuickSet.Tests
 			Assert.IsNotNull(_quickSet);
 			Open(0);
 			Assert.IsNotNull(_bar, "the bar opens");
-			Assert.AreEqual(6, Find<Panel>(_bar).Controls.Count, "mech unit, increment, run mode, step mode, speed, tasks");
+			Assert.AreEqual(7, Find<Panel>(_bar).Controls.Count, "mech unit, increment, run mode, step mode, speed, tasks, lead-through");
 		}
 
 		[TestMethod]
@@ -139,7 +139,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.QuickSet.Tests
 		public void StepModeRunModeTasksAndMechUnitAreSet()
 		{
 			TpsQuickSetBase step = Open(3);
-			Tap((Control)step.GetType().GetField("_cmdStepOver", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(step));
+			Tap(Field(step, "_cmdStepOver"));
 			Assert.AreEqual(ExecutionMode.StepOver, Rapid.ExecutionMode);
 
 			TpsRunModeForm run = (TpsRunModeForm)Open(2);
@@ -159,10 +159,59 @@ namespace DRAVEVIO.Robotics.Tps.Controls.QuickSet.Tests
 		public void IncrementPanelSetsTheIncrementAndTheButtonImage()
 		{
 			TpsQuickSetBase incr = Open(1);
-			TpsCtrlPicButtonEx small = (TpsCtrlPicButtonEx)incr.GetType().GetField("_cmdSmall", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(incr);
+			TpsCtrlPicButtonEx small = (TpsCtrlPicButtonEx)Field(incr, "_cmdSmall");
 			Tap(small);
 			Assert.IsTrue(ExecuteWait(() => new Jogging().ActiveIncrement == IncrementalModeType.Small));
 			Assert.AreSame(small.UpImage, ((TpsCtrlPicButtonEx)Find<Panel>(_bar).Controls[1]).UpImage);
+		}
+
+		/// <summary>Edits the user-defined linear step (mm) on the numpad and presses OK.</summary>
+		private static void EditLinearStep(TpsQuickSetBase incr, string mm)
+		{
+			DRAVEVIO.Robotics.Tps.Windows.Forms.ListView list = (DRAVEVIO.Robotics.Tps.Windows.Forms.ListView)Field(incr, "_listView");
+			ExecuteWait(() =>
+			{
+				foreach (DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem item in list.Items)
+					if (item.Tag.ToString() == "INCLINEAR")
+						list.SelectedItem = item;
+				return list.SelectedItem != null;
+			});
+			incr.GetType().GetMethod("_OnItemClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(incr, new object[] { list, EventArgs.Empty });
+			Field(incr, "_numpadTextbox").Text = mm;
+			Control numpad = Field(incr, "_numpad");
+			foreach (Control key in numpad.Controls)
+				if (key is Button && key.Text == "OK")
+					((Button)key).PerformClick();
+		}
+
+		[TestMethod]
+		public void UserDefinedStepIsWrittenInMetresWithinItsLimit()
+		{
+			new Controller().Logon("Default User", "robotics");
+			TpsQuickSetBase incr = Open(1);
+			Tap(Field(incr, "_cmdUserDef"));
+			Assert.IsTrue(ExecuteWait(() => new Jogging().ActiveIncrement == IncrementalModeType.UserDef));
+			((Button)typeof(TpsQuickSetBase).GetField("_cmdHalfOrDouble", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(incr)).PerformClick();
+			EditLinearStep(incr, "9");
+			Assert.AreEqual("0.001", VcModel.Find("MechUnit", "ROB_1")["incrLinear"], "9 mm is above the 5 mm limit");
+			EditLinearStep(incr, "3");
+			Assert.AreEqual("0.003", VcModel.Find("MechUnit", "ROB_1")["incrLinear"]);
+		}
+
+		[TestMethod]
+		public void LeadthroughIsSwitchedOnAndOff()
+		{
+			TpsQuickSetBase lead = Open(6);
+			Assert.IsInstanceOfType(lead, typeof(TpsLeadthroughForm));
+			Tap(Field(lead, "_cmdOn"));
+			Assert.AreEqual("SWITCH_ON", VcModel.Root["leadThrough"]);
+			Tap(Field(lead, "_cmdOff"));
+			Assert.AreEqual("SWITCH_OFF", VcModel.Root["leadThrough"]);
+		}
+
+		private static Control Field(object o, string name)
+		{
+			return (Control)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 		}
 
 		[TestMethod]

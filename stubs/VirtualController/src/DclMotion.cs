@@ -523,6 +523,10 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
 
 		public void SetUserDefIncStepSize(UserDefIncStepSizeMode mode, double value)
 		{
+			// The largest step the controller takes (seed attributes incrLimitAxis, incrLimitLinear, incrLimitReorient).
+			string limit = VcModel.Root["incrLimit" + mode];
+			if (limit != string.Empty && (value < 0 || value > VcModel.Root.Num("incrLimit" + mode)))
+				throw new ArgumentOutOfRangeException("value", value, "0 to " + limit);
 			VcModel.Set(_info.Item, "incr" + mode, VcModel.Fmt(value));
 		}
 
