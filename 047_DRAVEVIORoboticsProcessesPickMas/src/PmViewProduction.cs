@@ -125,6 +125,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 
                 _controller = new Controller();
                 _regainmode = RegainMode.None;
+                CreateHandle();
 
                 // Order matters. InitializeComponent creates the list and column headers that
                 // DRAVEVIOInitialize labels. DRAVEVIOInitialize creates _pmWorkareaData, which Subscribe

@@ -46,6 +46,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             {
                 _ResMan = ResMan;
                 _pmProject = PmProj;
+                CreateHandle();
                 InitializeComponent();
 
                 DRAVEVIOInitialize();
