@@ -245,7 +245,9 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		public void Remove(ListViewItem item)
 		{
-			List.Remove(item);
+			// As in Windows Forms, an item not in the list is no error.
+			if (List.Contains(item))
+				List.Remove(item);
 		}
 
 		public int IndexOf(ListViewItem item)
