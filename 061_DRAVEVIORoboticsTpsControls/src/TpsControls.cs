@@ -257,7 +257,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			MainPanel.Controls.Add(_btn_ack_conditions);
 
 			FormAppearance = true;
-			Size = new Size(472, 333);
+			Size = new Size(472, 377);
 		}
 
 		//*************************************************************

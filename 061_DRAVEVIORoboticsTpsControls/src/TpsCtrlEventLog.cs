@@ -15,6 +15,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 	/// the details of an opened message, and saving the logs into a folder while the progress
 	/// window runs.
 	/// </summary>
+	[TacAttribute(TacContainerType.Task, "VIEWEVT_TXT_TAF_ABBMENU", "tpu-EventLog32.gif")]
 	public class TpsCtrlEventLog : TpsControl, ITacSetup
 	{
 		private EventLog _dclEventLog;
