@@ -181,6 +181,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	/// </summary>
 	public class GTPUMasterDialog_Input1 : GTPUMasterDialog
 	{
+		private const int HeaderHeight = 84;
+
 		private Label _labelItem = new Label();
 		private Label _labelItemType = new Label();
 		private Label _labelAction = new Label();
@@ -188,15 +190,15 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		public GTPUMasterDialog_Input1()
 		{
+			// The header stands above the main panel, so content placed at the panel's top stays visible.
 			foreach(Label l in new Label[] { _labelItem, _labelItemType, _labelAction, _labelDescription })
 			{
 				l.Font = TpsFont.Font10b;
 				l.AutoEllipsis = true;
-				MainPanel.Controls.Add(l);
+				Controls.Add(l);
 			}
 			_labelAction.Font = TpsFont.Font12b;
-			MainPanel.Resize += delegate { ArrangeHeader(); };
-			ArrangeHeader();
+			Arrange();
 		}
 
 		public Label LabelItem { get { return _labelItem; } }
@@ -204,13 +206,20 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		public Label LabelAction { get { return _labelAction; } }
 		public Label LabelDescription { get { return _labelDescription; } }
 
-		private void ArrangeHeader()
+		protected override void Arrange()
 		{
-			int w = MainPanel.Width;
-			_labelItem.Bounds = new Rectangle(8, 4, w * 2 / 3 - 8, 24);
-			_labelItemType.Bounds = new Rectangle(w * 2 / 3, 4, w / 3 - 8, 24);
-			_labelAction.Bounds = new Rectangle(8, 30, w - 16, 24);
-			_labelDescription.Bounds = new Rectangle(8, 56, w - 16, 24);
+			base.Arrange();
+			if(MainPanel == null)
+			{
+				return;
+			}
+			Rectangle r = MainPanel.Bounds;
+			int w = r.Width;
+			_labelItem.Bounds = new Rectangle(8, r.Y + 4, w * 2 / 3 - 8, 24);
+			_labelItemType.Bounds = new Rectangle(w * 2 / 3, r.Y + 4, w / 3 - 8, 24);
+			_labelAction.Bounds = new Rectangle(8, r.Y + 30, w - 16, 24);
+			_labelDescription.Bounds = new Rectangle(8, r.Y + 56, w - 16, 24);
+			MainPanel.Bounds = new Rectangle(r.X, r.Y + HeaderHeight, r.Width, Math.Max(0, r.Height - HeaderHeight));
 		}
 	}
 }
