@@ -127,6 +127,20 @@ namespace DRAVEVIO.Robotics.Tps.Controls.QuickSet.Tests
 		}
 
 		[TestMethod]
+		public void SpeedStaysWithin0And100()
+		{
+			TpsQuickSetBase speed = Open(4);
+			new Controller().SpeedRatio = 98;
+			Tap(ButtonOf(speed, "+ 5 %"));
+			Assert.AreEqual("100", Attr("speedRatio"));
+			Tap(ButtonOf(speed, "+ 1 %"));
+			Assert.AreEqual("100", Attr("speedRatio"));
+			new Controller().SpeedRatio = 3;
+			Tap(ButtonOf(speed, "- 5 %"));
+			Assert.AreEqual("0", Attr("speedRatio"));
+		}
+
+		[TestMethod]
 		public void SpeedInAutoAt100IsLockedWithoutTheGrant()
 		{
 			new Controller().Logon("Operator", "operator");
@@ -162,7 +176,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.QuickSet.Tests
 			TpsCtrlPicButtonEx small = (TpsCtrlPicButtonEx)Field(incr, "_cmdSmall");
 			Tap(small);
 			Assert.IsTrue(ExecuteWait(() => new Jogging().ActiveIncrement == IncrementalModeType.Small));
-			Assert.AreSame(small.UpImage, ((TpsCtrlPicButtonEx)Find<Panel>(_bar).Controls[1]).UpImage);
+			Assert.IsTrue(ExecuteWait(() => small.UpImage == ((TpsCtrlPicButtonEx)Find<Panel>(_bar).Controls[1]).UpImage), "the quick bar button shows the increment");
 		}
 
 		/// <summary>Edits the user-defined linear step (mm) on the numpad and presses OK.</summary>
