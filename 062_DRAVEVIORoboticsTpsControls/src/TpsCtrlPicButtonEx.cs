@@ -152,7 +152,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 return;
             }
             int textHeight = (_textPos == TpsCtrlPicButtonExTextPos.Below && Text.Length > 0) ? Font.Height + 2 : 0;
-            Size = new Size(Math.Max(Width, _upImage.Width), _upImage.Height + textHeight);
+            Size = new Size(_upImage.Width, _upImage.Height + textHeight);
         }
 
         private Rectangle _TextRect()
