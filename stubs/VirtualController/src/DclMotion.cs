@@ -405,6 +405,11 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
 
 	public class MechUnitInfoCollection : ArrayList
 	{
+		public new MechUnitInfo this[int index]
+		{
+			get { return (MechUnitInfo)base[index]; }
+			set { base[index] = value; }
+		}
 	}
 
 	/// <summary>Motion services of a controller.</summary>
