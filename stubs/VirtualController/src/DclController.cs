@@ -59,9 +59,9 @@ namespace DRAVEVIO.Robotics.Dcl
 			Init = 1,
 			ManualReduced = 2,
 			Manual = ManualReduced,
-			MANUAL = ManualReduced,
 			ManualFull = 3,
 			ManualFullSpeed = ManualFull,
+			MANUAL = ManualFull,
 			Auto = 4,
 			Automatic = Auto,
 			AUTO = Auto,
@@ -329,7 +329,8 @@ namespace DRAVEVIO.Robotics.Dcl
 		{
 			try
 			{
-				return (T)Enum.Parse(typeof(T), text, true);
+				// The exact name first: names that differ only in case (Manual, MANUAL) are other values.
+				return (T)Enum.Parse(typeof(T), text, !Enum.IsDefined(typeof(T), text));
 			}
 			catch (ArgumentException)
 			{

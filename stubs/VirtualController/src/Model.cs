@@ -180,6 +180,9 @@ namespace DRAVEVIO.Robotics.VirtualController
 			get
 			{
 				string dir = Path.Combine(_seedDirOrLoad(), Root["fileSystem"]);
+				// The folders that the controller's environment variables name (HOME, BACKUP, SYSTEM) exist.
+				foreach (VcItem v in Root.All("EnvVariable"))
+					Directory.CreateDirectory(Path.Combine(dir, v["value"].Trim('/')));
 				Directory.CreateDirectory(dir);
 				return dir;
 			}
