@@ -38,9 +38,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess.Tests
             var manager = new PDIManager();
             Assert.IsTrue(manager.Init(Plc("1"), "17", null, "TCP/IP:localhost"));
             Assert.AreEqual("X1", ((ITerminal)Item(manager, "OUT").GetParent()).GetDisplayLabel(0));
-            manager.GetController().EstablishConnection(manager.CommWay);
-            for (int i = 0; i < 40 && manager.GetController().State != Controller.ConnectionState.ONLINE; i++)
-                System.Threading.Thread.Sleep(50);
+            Connect(manager);
             ulong value;
             string message;
             Assert.IsTrue(Item(manager, "OUT").ReadValue(out value, out message));
@@ -57,6 +55,14 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess.Tests
             Assert.IsFalse(Item(manager, "OUT").ReadValue(out value, out message), "nothing is read after the release");
         }
 
+        // The controller's events arrive after the call returns: wait until the connection has settled.
+        private static void Connect(PDIManager manager)
+        {
+            manager.GetController().EstablishConnection(manager.CommWay);
+            for (int i = 0; i < 40 && manager.GetController().State == Controller.ConnectionState.CONNECTING; i++)
+                System.Threading.Thread.Sleep(50);
+        }
+
         [TestMethod]
         public void ConnectionToAnotherBusIsDropped()
         {
@@ -69,11 +75,11 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess.Tests
             manager.Init(dir, "17", null, "TCP/IP:localhost");
             ulong value;
             string message;
-            manager.GetController().EstablishConnection(manager.CommWay);
+            Connect(manager);
             Assert.IsTrue(Item(manager, "OUT").ReadValue(out value, out message), "same checksum");
             manager.GetController().ReleaseConnection();
             File.WriteAllText(Path.Combine(dir, "flash", "DATA.INI"), "[ConfigFile]\nChecksum=9999\n");
-            manager.GetController().EstablishConnection(manager.CommWay);
+            Connect(manager);
             Environment.SetEnvironmentVariable("CTRLCONN_FLASH", null);
             Assert.IsFalse(Item(manager, "OUT").ReadValue(out value, out message), "another checksum on the controller");
         }
