@@ -1,5 +1,6 @@
 // Stand-in for the robot controller's cabinet and the pendant's hardware: the "Virtual controller"
-// window with the operating-mode key, motors on/off, system failure and the hard keys. It opens when
+// window with the operating-mode key, motors on/off, system failure and the hard keys, and a row that
+// sets the value of a signal or RAPID datum, as the process's I/O and programs would. It opens when
 // the first Dcl Controller is created and the environment variable VC_WINDOW is 1.
 namespace DRAVEVIO.Robotics.VirtualController
 {
@@ -33,7 +34,7 @@ namespace DRAVEVIO.Robotics.VirtualController
 		public VirtualControllerWindow()
 		{
 			Text = "Virtual controller";
-			ClientSize = new Size(330, 430);
+			ClientSize = new Size(330, 470);
 			// Beside the pendant's 640 x 480 window.
 			StartPosition = FormStartPosition.Manual;
 			Location = new Point(680, 20);
@@ -78,6 +79,18 @@ namespace DRAVEVIO.Robotics.VirtualController
 			enable.CheckedChanged += delegate { Set("enableDevice", enable.Checked ? "true" : "false"); };
 			p.Controls.Add(enable);
 
+			ComboBox item = new ComboBox();
+			item.Width = 200;
+			foreach (string kind in new string[] { "Signal", "Data" })
+				foreach (VcItem i in VcModel.Root.All(kind))
+					item.Items.Add(kind + " " + i.Name);
+			TextBox value = new TextBox();
+			value.Width = 100;
+			item.SelectedIndexChanged += delegate { value.Text = Selected(item)["value"]; };
+			p.Controls.Add(item);
+			p.Controls.Add(value);
+			p.Controls.Add(Button("Set value", delegate { VcItem i = Selected(item); if (i != null) VcModel.Set(i, "value", value.Text); }));
+
 			VcModel.Changed += OnChanged;
 			ShowStatus();
 		}
@@ -85,6 +98,15 @@ namespace DRAVEVIO.Robotics.VirtualController
 		private static void Set(string attr, string value)
 		{
 			VcModel.Set(VcModel.Controller, attr, value);
+		}
+
+		/// <summary>The signal or datum picked or typed ("Signal name" or "Data name"); null if there is none.</summary>
+		private static VcItem Selected(ComboBox item)
+		{
+			string[] kindName = item.Text.Trim().Split(new char[] { ' ' }, 2);
+			if (kindName.Length < 2)
+				return null;
+			return VcModel.Find(kindName[0].ToLower() == "data" ? "Data" : "Signal", kindName[1].Trim());
 		}
 
 		private static Button Button(string text, EventHandler click)
