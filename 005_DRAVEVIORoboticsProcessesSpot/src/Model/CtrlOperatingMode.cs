@@ -13,4 +13,26 @@ namespace DRAVEVIO.Robotics.Processes
 		/// <summary>Starting up, or changing between modes.</summary>
 		Init
 	}
+
+	/// <summary>
+	/// The process options' view of the controller's operating mode.
+	/// </summary>
+	public static class CtrlOperatingModes
+	{
+		/// <summary>The mode a controller mode stands for; any mode in between is Init.</summary>
+		public static CtrlOperatingMode From(DRAVEVIO.Robotics.Controllers.ControllerOperatingMode mode)
+		{
+			switch(mode)
+			{
+				case DRAVEVIO.Robotics.Controllers.ControllerOperatingMode.Auto:
+					return CtrlOperatingMode.Auto;
+				case DRAVEVIO.Robotics.Controllers.ControllerOperatingMode.ManualReduced:
+					return CtrlOperatingMode.ManualReduced;
+				case DRAVEVIO.Robotics.Controllers.ControllerOperatingMode.ManualFullSpeed:
+					return CtrlOperatingMode.ManualFullSpeed;
+				default:
+					return CtrlOperatingMode.Init;
+			}
+		}
+	}
 }

@@ -111,17 +111,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 
 		private CtrlOperatingMode ReadOperatingMode()
 		{
-			switch(_controller.OperatingMode)
-			{
-				case ControllerOperatingMode.Auto:
-					return CtrlOperatingMode.Auto;
-				case ControllerOperatingMode.ManualReduced:
-					return CtrlOperatingMode.ManualReduced;
-				case ControllerOperatingMode.ManualFullSpeed:
-					return CtrlOperatingMode.ManualFullSpeed;
-				default:
-					return CtrlOperatingMode.Init;
-			}
+			return CtrlOperatingModes.From(_controller.OperatingMode);
 		}
 
 		private void OnOperatingModeChanged(object sender, EventArgs e)
