@@ -26,6 +26,7 @@ class Program
             foreach (ushort slot in new ushort[] { 1, 2 })
             {
                 var diag = ddi.GetDeviceDiagInfo(slot);
+                if (diag == null) { Console.WriteLine("diag slot " + slot + ": no diagnosis"); continue; }
                 Console.WriteLine("diag slot " + slot + ": 0x" + diag.ErrorCode.ToString("X4") + " " + (diag.ErrorText ?? "(unknown error code)").Trim()
                     + ", channel " + diag.Channel + ", " + diag.ModuleInfoToError);
             }

@@ -46,7 +46,10 @@ class Program
             var r = p.arrRanges[0];
             bool rejected = data.checkEnteredDatatypeRange(ref value, p, out failure);
             if (!rejected && p.arrRangeRelations.Length > 0)
-                rejected = data.checkRangeRelation(p.arrRangeRelations[0].sRelation, p.arrRangeRelations[0].sParamId, value, p.sDatatype, r.maxVal, r.minVal, r.stepVal, out relatedName, out failure);
+            {
+                try { rejected = data.checkRangeRelation(p.arrRangeRelations[0].sRelation, p.arrRangeRelations[0].sParamId, value, p.sDatatype, r.maxVal, r.minVal, r.stepVal, out relatedName, out failure); }
+                catch (Exception ex) { rejected = true; failure = ex.Message; }
+            }
             else if (!rejected)
                 rejected = data.checkRangeRelation(value, p.sDatatype, r.maxVal, r.minVal, r.stepVal, out failure);
             if (!rejected)
