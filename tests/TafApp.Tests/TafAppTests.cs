@@ -111,6 +111,23 @@ namespace Taf.Tests
 		}
 
 		[TestMethod]
+		public void ViewThatClosesItselfLeavesTheTaskBar()
+		{
+			RecordingView.Calls.Clear();
+			RuntimeEngine engine = Engine("", "");
+			TacContainerContext view;
+			Launch(engine, "Taf.Tests.RecordingView", true, out view);
+			Control control = null;
+			foreach (Control c in _frame.ClientArea.Controls)
+				if (c is RecordingView) control = c;
+
+			control.Parent.Controls.Remove(control);
+			Assert.IsNull(engine.TafMaster.GetActiveItem());
+			Assert.AreEqual(string.Empty, engine.TafMaster.GetTaskBarButtonText(ref view), "its button is gone");
+			Assert.IsTrue(RecordingView.Calls.Contains(" uninstall"));
+		}
+
+		[TestMethod]
 		public void SystemFailureClosesViewsAndStartsSysFailItems()
 		{
 			RecordingTac.Calls.Clear();

@@ -201,6 +201,9 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 			item.Button.TaskBarIcon = icon;
 			TafItem pressed = item;
 			item.Button.TaskBarButtonPressed += delegate { Activate(pressed); };
+			// A view that closes itself (taken from the client area or disposed) is closed here too, but
+			// not while the frame is disposed with its views.
+			control.ParentChanged += delegate { if (control.Parent == null && !_frame.Disposing && _items.Contains(pressed)) Close(pressed); };
 			_frame.AddTaskBarButton(item.Button);
 			return item;
 		}
