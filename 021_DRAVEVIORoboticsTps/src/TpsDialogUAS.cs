@@ -118,17 +118,6 @@ namespace DRAVEVIO.Robotics.Tps
 			dialog.Dock = DockStyle.Fill;
 			dialog.LoggedOn += new EventHandler(Dialog_LoggedOn);
 			Controls.Add(dialog);
-			Application.Idle += new EventHandler(Application_Idle);
-		}
-
-		/// <summary>
-		/// Raised above the main frame once the message loop runs, as the frame comes to the front
-		/// after the system items have started.
-		/// </summary>
-		private void Application_Idle(object sender, EventArgs e)
-		{
-			Application.Idle -= new EventHandler(Application_Idle);
-			BringToFront();
 		}
 
 		private void Dialog_LoggedOn(object sender, EventArgs e)

@@ -54,6 +54,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 			TafReflector.ShowCloseButton.Add(this, new EventHandler(Reflector_ShowCloseButton));
 			TafReflector.HideCloseButton.Add(this, new EventHandler(Reflector_HideCloseButton));
 			TafReflector.CloseTaf.Add(this, new TafReflectorEventHandler(Reflector_CloseTaf));
+			TafReflector.SubscribeCategory(this, new TafReflectorEventHandler(Reflector_FormNotify), "TafFormBase.Notify");
 
 			_runtimeEnvironment = new RuntimeEnvironment(this);
 		}
@@ -205,6 +206,29 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		private void Reflector_HideCloseButton(object sender, EventArgs e)
 		{
 			OnGui(delegate { _closeButton.Visible = false; });
+		}
+
+		/// <summary>
+		/// Raises the frame, then the forms that the pendant's platform keeps above it: the topmost
+		/// forms and the borderless popups. No window manager does that here.
+		/// </summary>
+		public new void BringToFront()
+		{
+			base.BringToFront();
+			foreach (Form form in Application.OpenForms)
+			{
+				if (form != this && form.Visible && (form.TopMost || form.FormBorderStyle == FormBorderStyle.None))
+					form.BringToFront();
+			}
+		}
+
+		/// <summary>
+		/// A popup that is shown (TafFormBase.Notify "True") comes up in front.
+		/// </summary>
+		private void Reflector_FormNotify(object sender, TafReflectionMessage message)
+		{
+			if (message.Message == bool.TrueString)
+				OnGui(delegate { BringToFront(); });
 		}
 
 		/// <summary>
