@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Dcl;
@@ -25,6 +26,10 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		private int _frameControlsRight;
 		private int _taskControlsLeft = 640;
 		private bool _shutDown;
+		/// <summary>
+		/// Each frame control's place before it was added: the edge that its removal gives back.
+		/// </summary>
+		private Hashtable _places = new Hashtable();
 
 		public MainFrame()
 		{
@@ -131,6 +136,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		/// </summary>
 		internal void AddFrameControl(Control control, TacContainerType containerType)
 		{
+			_places[control] = (containerType == TacContainerType.Task) ? _taskControlsLeft : _frameControlsRight;
 			if (containerType == TacContainerType.Task)
 			{
 				_taskControlsLeft -= control.Width;
@@ -143,6 +149,18 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 				_frameControlsRight += control.Width;
 				Controls.Add(control);
 			}
+		}
+
+		/// <summary>
+		/// Gives back a system item's place; the items close in the reverse order of their start.
+		/// </summary>
+		internal void RemoveFrameControl(Control control)
+		{
+			if (control.Parent == _taskBar)
+				_taskControlsLeft = (int)_places[control];
+			else
+				_frameControlsRight = (int)_places[control];
+			_places.Remove(control);
 		}
 
 		internal void AddTaskBarButton(TaskBarButton button)

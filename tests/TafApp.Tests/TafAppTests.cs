@@ -75,8 +75,8 @@ namespace Taf.Tests
 
 			Assert.IsTrue(engine.TafMaster.CreateSystemItems());
 			CollectionAssert.AreEqual(new string[] { "pre /127.0.0.1", "setup /127.0.0.1", "post /127.0.0.1" }, RecordingTac.Calls);
-			Assert.IsTrue(engine.TafMaster.CreateSystemItems(), "a running system item is not created again");
-			Assert.AreEqual(3, RecordingTac.Calls.Count);
+			Assert.IsTrue(engine.TafMaster.CreateSystemItems(), "a running system item starts again, as after a log-on");
+			CollectionAssert.AreEqual(new string[] { "uninstall", "pre /127.0.0.1", "setup /127.0.0.1", "post /127.0.0.1" }, RecordingTac.Calls.GetRange(3, 4));
 		}
 
 		[TestMethod]
@@ -147,7 +147,7 @@ namespace Taf.Tests
 			{
 				DclBase.SysFailState = false;
 			}
-			Assert.IsFalse(RecordingTac.Calls.Contains("uninstall"), "system items stay");
+			Assert.AreEqual("post ", RecordingTac.Calls[RecordingTac.Calls.Count - 1], "system items start again");
 			Assert.IsTrue(RecordingView.Calls.Contains(" uninstall"), "views are closed");
 			Assert.IsTrue(((ITafSite)engine.Site).IsCurrentApp_A_TestApp("Taf.Tests.OtherView"));
 		}

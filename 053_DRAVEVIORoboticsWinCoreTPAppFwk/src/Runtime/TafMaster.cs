@@ -71,13 +71,21 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		/// <summary>
 		/// Creates the configured system items that are not running (in system failure also the
 		/// sysfail items), then installs them: every ITacSetupPrePhase first, then every ITacSetup, then
-		/// every ITacSetupPostPhase. False when an item could not be created.
+		/// every ITacSetupPostPhase. The running system items but the root are closed first and start
+		/// again, as they read the user once: this runs again after every log-on. False when an item
+		/// could not be created.
 		/// </summary>
 		public bool CreateSystemItems()
 		{
 			bool ok = true;
 			Gui(delegate
 			{
+				for (int i = _items.Count - 1; i >= 0; i--)
+				{
+					TafItem running = (TafItem)_items[i];
+					if (running.System && running.ContainerType != TacContainerType.TpuTp)
+						Close(running);
+				}
 				ArrayList infos = new ArrayList(_componentManager.SystemItems);
 				if (DclBase.SysFailState)
 					infos.AddRange(_componentManager.SysFailItems);
@@ -270,6 +278,8 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 				_frame.RemoveTaskBarButton(item.Button);
 				item.Button.Dispose();
 			}
+			else if (item.System && item.Control != null)
+				_frame.RemoveFrameControl(item.Control);
 			if (item.Control != null)
 			{
 				if (item.Control.Parent != null)
