@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Tps;
+using DRAVEVIO.Robotics.Taf.Base;
 using DRAVEVIO.Robotics.VirtualController;
 using DRAVEVIO.Robotics.WinCore.TPAppFwk;
 using DRAVEVIO.Robotics.WinCore.TPAppFwk.Base;
@@ -17,17 +19,22 @@ namespace Taf.Tests
 	{
 		private static MainFrame Start()
 		{
+			return Start("");
+		}
+
+		private static MainFrame Start(string moreItems)
+		{
 			string dir = Path.Combine(Path.GetTempPath(), "TafAppRootTests");
 			Directory.CreateDirectory(dir);
 			string seed = Path.Combine(dir, "seed.xml");
 			File.WriteAllText(seed, "<VirtualController name='VC' fileSystem='vcfiles' state='MotorsOff' operatingMode='ManualReduced'>"
-				+ "<User name='Default User' password='robotics'/><User name='Operator' password='op'/></VirtualController>");
+				+ "<User name='Default User' password='robotics'/><User name='Operator' password='op'><Grant name='FP_UAS_DRAVEVIO_MENU_ACCESS' value='false'/></User></VirtualController>");
 			VcModel.Load(seed);
 			string config = Path.Combine(dir, "TpsConfiguration.xml");
 			File.WriteAllText(config, "<TpsConfiguration><SystemItems>"
 				+ "<Item Assembly='DRAVEVIO.Robotics.Tps.dll' Type='DRAVEVIO.Robotics.Tps.TpsAppRootCtrl' InitData='/127.0.0.1'/>"
 				+ "<Item Assembly='DRAVEVIO.Robotics.Tps.Windows.Forms.dll' Type='DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBoxServer'/>"
-				+ "</SystemItems></TpsConfiguration>");
+				+ moreItems + "</SystemItems></TpsConfiguration>");
 			MainFrame frame = (MainFrame)new TafVC(config).MainVCform;
 			frame.RuntimeEnvironment.RuntimeEngine.TafComponentManager.LoadConfiguration(config);
 			frame.Show();
@@ -80,6 +87,64 @@ namespace Taf.Tests
 				login.PerformClick();
 				Assert.AreEqual("Operator", User());
 				Assert.IsFalse(site.SystemDialogOpen);
+			}
+			finally
+			{
+				frame.RuntimeEnvironment.RuntimeEngine.TafMaster.CloseAllItems();
+				frame.Dispose();
+			}
+		}
+
+		private static void LogOn(MainFrame frame, string user, string password)
+		{
+			TpsDialogUAS dialog = (TpsDialogUAS)Array.Find(ToArray(frame.Controls), c => c is TpsDialogUAS);
+			TextBox[] boxes = Array.ConvertAll(Array.FindAll(ToArray(dialog.Controls), c => c is TextBox), c => (TextBox)c);
+			boxes[0].Text = user;
+			boxes[1].Text = password;
+			((Button)Array.Find(ToArray(dialog.Controls), c => c is Button)).PerformClick();
+		}
+
+		[TestMethod]
+		public void MenuButtonRefusesTheUserLoggedOnAfterItStarted()
+		{
+			MainFrame frame = Start("<Item Assembly='DRAVEVIO.Robotics.Tps.Controls.dll' Type='DRAVEVIO.Robotics.Tps.Controls.TpsDRAVEVIOPanel'/>");
+			ITafTPDialogSite site = frame.RuntimeEnvironment.RuntimeEngine.Site;
+			try
+			{
+				TafReflector.SendTafReflectorMessage(new TafReflectionMessage("UAS", "Logon"));
+				LogOn(frame, "Operator", "op");
+				Assert.IsFalse(site.SystemDialogOpen);
+
+				Control menuButton = Array.Find(ToArray(frame.Controls), c => c.GetType().Name == "TpsDRAVEVIOPanel");
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menuButton, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+				Assert.IsTrue(site.SystemDialogOpen, "the access-denied box");
+			}
+			finally
+			{
+				frame.RuntimeEnvironment.RuntimeEngine.TafMaster.CloseAllItems();
+				frame.Dispose();
+			}
+		}
+
+		[TestMethod]
+		public void ConfiguredLogOffItemOpensTheLogonDialog()
+		{
+			TafComponentManager manager = new TafComponentManager();
+			manager.LoadConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TpsConfiguration.xml"));
+			TacStartPanelInfo logOff = null;
+			foreach (TacStartPanelInfo item in manager.StartPanelInfos)
+				if (item.ItemTag == TacStartPanelItemTag.Lock) logOff = item;
+			Assert.AreEqual("VIEWUAS_TXT_LOGOUT", logOff.ItemDescription, "the key that the menu shows with the user's name");
+
+			MainFrame frame = Start();
+			ITafTPDialogSite site = frame.RuntimeEnvironment.RuntimeEngine.Site;
+			try
+			{
+				TacLaunchInfo info = new TacLaunchInfo(logOff.AssemblyName, logOff.ControlType, null, true, null);
+				TacContainerContext context;
+				((ITafSite)site).LaunchTPAppControl(ref info, out context);
+				Assert.AreEqual(string.Empty, User(), "logged off");
+				Assert.IsTrue(site.SystemDialogOpen, "the Log On dialog");
 			}
 			finally
 			{

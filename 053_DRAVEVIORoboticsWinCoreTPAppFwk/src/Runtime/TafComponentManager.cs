@@ -100,8 +100,9 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		}
 
 		/// <summary>
-		/// The configured start panel items, then those of every [TacStartPanelInfo] class of the
-		/// configured assemblies and the option folders.
+		/// The configured start panel items, their texts as written (the menu shows the log-off key
+		/// VIEWUAS_TXT_LOGOUT with the user's name), then those of every [TacStartPanelInfo] class of
+		/// the configured assemblies and the option folders.
 		/// </summary>
 		public TacStartPanelInfos StartPanelInfos
 		{
@@ -111,7 +112,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 				foreach (XmlElement e in _startPanelItems)
 				{
 					TacStartPanelItemTag tag = e.HasAttribute("ItemTag") ? (TacStartPanelItemTag)Enum.Parse(typeof(TacStartPanelItemTag), e.GetAttribute("ItemTag")) : TacStartPanelItemTag.Left;
-					infos.Add(new TacStartPanelInfo(Text(e.GetAttribute("Text")), e.GetAttribute("Assembly"), e.GetAttribute("Type"),
+					infos.Add(new TacStartPanelInfo(e.GetAttribute("Text"), e.GetAttribute("Assembly"), e.GetAttribute("Type"),
 						Image(e.GetAttribute("Image")), tag, e.GetAttribute("EnabledInSysFail") == "true", null, null, false));
 				}
 				foreach (Type type in AttributedTypes(typeof(TacStartPanelInfoAttribute)))
