@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Dcl;
@@ -25,6 +26,10 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		private int _frameControlsRight;
 		private int _taskControlsLeft = 640;
 		private bool _shutDown;
+		/// <summary>
+		/// Each frame control's place before it was added: the edge that its removal gives back.
+		/// </summary>
+		private Hashtable _places = new Hashtable();
 
 		public MainFrame()
 		{
@@ -54,6 +59,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 			TafReflector.ShowCloseButton.Add(this, new EventHandler(Reflector_ShowCloseButton));
 			TafReflector.HideCloseButton.Add(this, new EventHandler(Reflector_HideCloseButton));
 			TafReflector.CloseTaf.Add(this, new TafReflectorEventHandler(Reflector_CloseTaf));
+			TafReflector.SubscribeCategory(this, new TafReflectorEventHandler(Reflector_FormNotify), "TafFormBase.Notify");
 
 			_runtimeEnvironment = new RuntimeEnvironment(this);
 		}
@@ -130,6 +136,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		/// </summary>
 		internal void AddFrameControl(Control control, TacContainerType containerType)
 		{
+			_places[control] = (containerType == TacContainerType.Task) ? _taskControlsLeft : _frameControlsRight;
 			if (containerType == TacContainerType.Task)
 			{
 				_taskControlsLeft -= control.Width;
@@ -142,6 +149,18 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 				_frameControlsRight += control.Width;
 				Controls.Add(control);
 			}
+		}
+
+		/// <summary>
+		/// Gives back a system item's place; the items close in the reverse order of their start.
+		/// </summary>
+		internal void RemoveFrameControl(Control control)
+		{
+			if (control.Parent == _taskBar)
+				_taskControlsLeft = (int)_places[control];
+			else
+				_frameControlsRight = (int)_places[control];
+			_places.Remove(control);
 		}
 
 		internal void AddTaskBarButton(TaskBarButton button)
@@ -205,6 +224,29 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		private void Reflector_HideCloseButton(object sender, EventArgs e)
 		{
 			OnGui(delegate { _closeButton.Visible = false; });
+		}
+
+		/// <summary>
+		/// Raises the frame, then the forms that the pendant's platform keeps above it: the topmost
+		/// forms and the borderless popups. No window manager does that here.
+		/// </summary>
+		public new void BringToFront()
+		{
+			base.BringToFront();
+			foreach (Form form in Application.OpenForms)
+			{
+				if (form != this && form.Visible && (form.TopMost || form.FormBorderStyle == FormBorderStyle.None))
+					form.BringToFront();
+			}
+		}
+
+		/// <summary>
+		/// A popup that is shown (TafFormBase.Notify "True") comes up in front.
+		/// </summary>
+		private void Reflector_FormNotify(object sender, TafReflectionMessage message)
+		{
+			if (message.Message == bool.TrueString)
+				OnGui(delegate { BringToFront(); });
 		}
 
 		/// <summary>
