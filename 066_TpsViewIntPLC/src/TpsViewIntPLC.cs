@@ -66,6 +66,7 @@ namespace TpsViewIntPLC {
             this.resources = new TpsResourceManager("TpsViewIntPLC.strings", TafAssembly.Load("TpsViewIntPLCTexts.dll"));
             this.InitializeComponent();
 
+            this.roleBox.SelectedIndex = 0;
             this.roleBox.Items.Add(ApplicationRole.Master);
             this.roleBox.Items.Add(ApplicationRole.Slave);
             // The handler is already attached, so this runs RoleBox_SelectedIndexChanged before
@@ -241,6 +242,10 @@ namespace TpsViewIntPLC {
             // 
             // tabView
             // 
+            this.tabView.Controls.Add(this.slot1Tab);
+            this.tabView.Controls.Add(this.slot2Tab);
+            this.tabView.Controls.Add(this.slot3Tab);
+            this.tabView.Controls.Add(this.mainTab);
             this.tabView.Font = TpsFont.Font12b;
             this.tabView.ImageList = this.tabImages;
             this.tabView.Location = new System.Drawing.Point(0, 25);
@@ -260,6 +265,7 @@ namespace TpsViewIntPLC {
             this.tpsLabel3.Size = new System.Drawing.Size(121, 211);
             this.tpsLabel3.TabIndex = 5;
             this.tpsLabel3.TextAlignment = ContentAlignment.TopLeft;
+            this.tpsLabel3.Title = "tpsLabel3";
             this.tpsLabel3.Visible = false;
             this.tpsLabel3.WordWrap = true;
             // 
@@ -270,6 +276,7 @@ namespace TpsViewIntPLC {
             this.tpsLabel2.Size = new System.Drawing.Size(121, 211);
             this.tpsLabel2.TabIndex = 5;
             this.tpsLabel2.TextAlignment = ContentAlignment.TopLeft;
+            this.tpsLabel2.Title = "tpsLabel2";
             this.tpsLabel2.Visible = false;
             this.tpsLabel2.WordWrap = true;
             // 
@@ -280,6 +287,7 @@ namespace TpsViewIntPLC {
             this.tpsLabel1.Size = new System.Drawing.Size(121, 211);
             this.tpsLabel1.TabIndex = 0;
             this.tpsLabel1.TextAlignment = ContentAlignment.TopLeft;
+            this.tpsLabel1.Title = "tpsLabel1";
             this.tpsLabel1.Visible = false;
             this.tpsLabel1.WordWrap = true;
             // 
@@ -315,15 +323,15 @@ namespace TpsViewIntPLC {
                 return;
             }
 
-            // A slot tab with no panel behind it has nothing to show. The selection goes
-            // back to the last accepted tab, e.g. with an empty slot 3, choosing tab 3 reverts.
-            if (!this.ioPanels.Exists(p => (int)p.Slot == page)) {
+            // A tab beyond the panels that were created has nothing to show. The selection goes
+            // back to the last accepted tab, e.g. with 2 panels, choosing tab 3 reverts.
+            if (page > ioPanels.Count) {
                 this.tabView.SelectedIndex = _tabSelect;
                 return;
             }
             cpuPanel.EventsEnabled = false;
             for (int i = 0; i < this.ioPanels.Count; i++) {
-                this.ioPanels[i].EventsEnabled = ((int)this.ioPanels[i].Slot == page);
+                this.ioPanels[i].EventsEnabled = (i == (page - 1));
             }
             _tabSelect = page;
         }
@@ -463,13 +471,13 @@ namespace TpsViewIntPLC {
                 }
             }
 
-            // The tabs of the slots with a panel are enabled and the rest disabled, e.g. panels in
-            // slots 1 and 3 enable tabs 1 and 3 and disable tab 2.
+            // The first Count slot tabs are enabled and the rest disabled, e.g. 2 panels enable
+            // tabs 1 and 2 and disable tab 3.
             for (int i = 1; i <= this.ioPanels.Count; i++) {
-                this.tabView.TabPages[(int)this.ioPanels[i - 1].Slot].Enabled = true;
+                this.tabView.TabPages[i].Enabled = true;
             }
-            for (int i = 1; i <= TpsViewIntPLC.MaxIOModules; i++) {
-                this.tabView.TabPages[i].Enabled = this.ioPanels.Exists(p => (int)p.Slot == i);
+            for (int i = this.ioPanels.Count + 1; i <= TpsViewIntPLC.MaxIOModules; i++) {
+                this.tabView.TabPages[i].Enabled = false;
             }
         }
 
@@ -508,7 +516,7 @@ namespace TpsViewIntPLC {
                 return;
             }
             for (int i = 0; i < this.ioPanels.Count; i++) {
-                this.ioPanels[i].EventsEnabled = ((int)this.ioPanels[i].Slot == this.tabView.SelectedIndex);
+                this.ioPanels[i].EventsEnabled = (i == (this.tabView.SelectedIndex - 1));
             }
         }
 

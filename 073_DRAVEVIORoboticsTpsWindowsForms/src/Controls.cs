@@ -216,11 +216,10 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	}
 
 	/// <summary>
-	/// A label with an optional title line above its text.
+	/// A label whose text is also its Title.
 	/// </summary>
 	public class TpsLabel : Label
 	{
-		private string _title;
 		private bool _wordWrap = true;
 
 		public TpsLabel()
@@ -230,16 +229,12 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		}
 
 		/// <summary>
-		/// The title line, none when null or empty.
+		/// The text, as the designer names it.
 		/// </summary>
 		public string Title
 		{
-			get { return _title; }
-			set
-			{
-				_title = value;
-				Invalidate();
-			}
+			get { return Text; }
+			set { Text = value; }
 		}
 
 		/// <summary>
@@ -266,13 +261,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			Rectangle rc = ClientRectangle;
-			if(_title != null && _title.Length > 0)
-			{
-				int h = TextRenderer.MeasureText(_title, Font).Height;
-				TextRenderer.DrawText(e.Graphics, _title, Font, new Rectangle(rc.X, rc.Y, rc.Width, h), ForeColor, TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
-				rc = new Rectangle(rc.X, rc.Y + h, rc.Width, Math.Max(0, rc.Height - h));
-			}
 			TextFormatFlags flags = _wordWrap ? TextFormatFlags.WordBreak : (TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
 			switch(TextAlign)
 			{
@@ -285,7 +273,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 				case ContentAlignment.BottomCenter: flags |= TextFormatFlags.Bottom | TextFormatFlags.HorizontalCenter; break;
 				case ContentAlignment.BottomRight: flags |= TextFormatFlags.Bottom | TextFormatFlags.Right; break;
 			}
-			TextRenderer.DrawText(e.Graphics, Text, Font, rc, Enabled ? ForeColor : SystemColors.GrayText, flags);
+			TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText, flags);
 		}
 	}
 
@@ -406,6 +394,14 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	/// </summary>
 	public class ComboBox : System.Windows.Forms.ComboBox
 	{
+		/// <summary>
+		/// An index that no item has yet selects nothing, so a view may set it before it fills the list.
+		/// </summary>
+		public override int SelectedIndex
+		{
+			get { return base.SelectedIndex; }
+			set { base.SelectedIndex = value < Items.Count ? value : -1; }
+		}
 	}
 
 	/// <summary>
@@ -420,6 +416,28 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	/// </summary>
 	public class TabControl : System.Windows.Forms.TabControl
 	{
+		protected override Control.ControlCollection CreateControlsInstance()
+		{
+			return new PageCollection(this);
+		}
+
+		/// <summary>
+		/// A page that is added again moves to the end, as a view's designer code adds each page to
+		/// Controls and then, in the order shown, to TabPages.
+		/// </summary>
+		private class PageCollection : ControlCollection
+		{
+			public PageCollection(TabControl owner) : base(owner)
+			{
+			}
+
+			public override void Add(Control value)
+			{
+				if(Contains(value))
+					Remove(value);
+				base.Add(value);
+			}
+		}
 	}
 
 	/// <summary>

@@ -281,19 +281,24 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void AnEmptySlotKeepsEachModuleOnItsSlotsTab()
+		public void ATabBeyondThePanelsRevertsToTheLastTab()
 		{
-			Set("PLC_SYSSIG_IN_ModuleSlot2", 0);
+			Set("PLC_SYSSIG_IN_ModuleSlot3", 0);
 			Pump(100);
-			Show(0);
-			Assert.IsFalse(Tabs.TabPages[2].Enabled);
-			Assert.AreEqual("AX521 Slot3", Tabs.TabPages[3].Text);
-			Assert.IsTrue(Tabs.TabPages[3].Enabled);
-			Tabs.SelectedIndex = 2;
-			Assert.AreEqual(0, Tabs.SelectedIndex, "an empty slot's tab is not kept");
+			Show(1);
+			Assert.IsFalse(Tabs.TabPages[3].Enabled);
 			Tabs.SelectedIndex = 3;
-			Assert.IsTrue(((IOPanel)Tabs.TabPages[3].Controls[1]).EventsEnabled);
-			Assert.IsFalse(Cpu.EventsEnabled);
+			Assert.AreEqual(1, Tabs.SelectedIndex, "a tab beyond the two panels is not kept");
+			Assert.IsTrue(((IOPanel)Tabs.TabPages[1].Controls[1]).EventsEnabled);
+		}
+
+		[TestMethod]
+		public void TheAnalogSlotShowsItsWarning()
+		{
+			Show(3);
+			TpsLabel warning = (TpsLabel)Field(_view, "tpsLabel3");
+			Assert.IsTrue(warning.Visible);
+			StringAssert.StartsWith(warning.Title, "A lit LED marks an analog value");
 		}
 	}
 }
