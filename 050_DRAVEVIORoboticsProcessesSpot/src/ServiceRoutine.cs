@@ -372,6 +372,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
         {
             if (_activRoutineMsg != null) _activRoutineMsg.Dispose();
             _activRoutineMsg = null;
+            _tpsRm = null;
         }
 
         #endregion
