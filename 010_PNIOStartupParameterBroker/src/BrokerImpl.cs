@@ -158,9 +158,20 @@ namespace PNIOStartupParameterBroker
                 MSXML2.IXMLDOMDocument2 xmlDocumentChild = (MSXML2.IXMLDOMDocument2)iConfigBuilder.GetPNIOXMLObj();
 
                 //Getsoftware-topoloy
+                Type type;
+                try
+                {
+                    type = Type.GetTypeFromProgID(hkeyTopology);
+                }
+                catch (NotImplementedException)
+                {
+                    // Mono has no unmanaged activation and gives no type for a ProgID: the
+                    // engineering host's topology class is taken instead.
+                    type = typeof(TopologyLib.TopologyClass);
+                }
                 // Creation happens outside the try. An unregistered ProgID, or an object that is
                 // not a Topology, makes this or the next line throw to the caller.
-                TopologyLib.Topology topology = new TopologyLib.TopologyClass(); // hkeyTopology: no COM activation on Mono
+                TopologyLib.Topology topology = Activator.CreateInstance(type) as TopologyLib.Topology;
                 topology.Initialize();
 
                 //ibs-topology
