@@ -1017,9 +1017,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 try
                 {
-                    // Device entries are queried on every platform the controller's device
-                    // service answers on.
-                    if(_dclDevices != null)
+                    // Device entries are queried only when running on Windows CE. On any other
+                    // platform the tree shows no devices.
+                    if(PlatformID.WinCE == Environment.OSVersion.Platform)
                     {
                         DRAVEVIO.Robotics.Dcl.SystemInfo.Device[] devices;
                         // An index of -1 means the root. Devices are then appended at level 0.

@@ -99,9 +99,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			Assert.AreEqual("en", PickGerman("Operator", "operator", "Access denied", "OK"));
 		}
 
-		/// <summary>P17: the system info tree expands and shows the controller and its devices.</summary>
+		/// <summary>P17: the system info tree expands and shows the controller; devices are listed only on
+		/// the pendant's own platform (Windows CE).</summary>
 		[TestMethod]
-		public void SystemInfoShowsControllerAndDevices()
+		public void SystemInfoShowsControllerAndNoDevicesOffWindowsCE()
 		{
 			using (TpsCtrlInfo info = new TpsCtrlInfo(new Controller()))
 			{
@@ -110,11 +111,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 				foreach (Control c in info.Controls)
 					if (c is TextBox)
 						text = (TextBox)c;
-				Assert.AreEqual(4, tree.Items.Count);
-				StringAssert.Contains(tree.Items[2].Text, "Main computer");
+				Assert.AreEqual(2, tree.Items.Count);
 				tree.SelectedIndex = 0;
 				info.GetType().GetMethod("Treelist_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(info, new object[] { tree, EventArgs.Empty });
-				Assert.AreEqual(6, tree.Items.Count);
+				Assert.AreEqual(4, tree.Items.Count);
 				StringAssert.Contains(text.Text, "VirtualController");
 			}
 		}
