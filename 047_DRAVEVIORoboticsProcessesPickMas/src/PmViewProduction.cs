@@ -459,9 +459,6 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
             _mitemMessage = new MenuItem(_ResMan.GetString("OPTPM_PROD_MESS"));
             _mitemView.MenuItems.Add(_mitemStatus);
             _mitemView.MenuItems.Add(_mitemMessage);
-            var mitemStatistics = new MenuItem(_ResMan.GetString("OPTPM_PROD_STATISTICS"));
-            _mitemView.MenuItems.Add(mitemStatistics);
-            mitemStatistics.Click += (s, a) => new PmViewStatistics().ShowMe(this);
 
             // stop/restart menu
             _mitemUndo = new MenuItem(_ResMan.GetString("OPTPM_PROD_UNDO"));

@@ -372,16 +372,11 @@ namespace TpsViewPmViewMain.Tests
 			Assert.AreEqual("15", Get<ListView>(tune, "_lviewWorkareas").Items[1].SubItems[1].Text);
 		}
 
-		/// <summary>M6: statistics open from the production view menu; the test view is reached from tune and switches lists.</summary>
+		/// <summary>M6: the test view is reached from tune and switches lists.</summary>
 		[TestMethod]
-		public void StatisticsAndTestViews()
+		public void TestViewFromTuneSwitchesLists()
 		{
 			PmProject p = Started("Pal");
-			PmViewProduction prod = Production(p, 0);
-			MenuItem view = Get<MenuItem>(prod, "_mitemView");
-			view.MenuItems.Cast<MenuItem>().First(m => m.Text == "Statistics").PerformClick();
-			Assert.AreEqual(1, prod.Controls.OfType<PmViewStatistics>().Count());
-
 			PmViewTune tune = Shown(new PmViewTune(p, Res));
 			Call(tune, "Test_Click", null, EventArgs.Empty);
 			PmViewTest test = Get<PmViewTest>(tune, "_pmViewTest");
