@@ -168,7 +168,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
             _lvData.Location = new Point(0, 100);
             _lvData.Size = new Size(640, 222);
             _lvData.View = View.Details;
-            _lvData.Sorting = SortOrder.None;
+            _lvData.Sorting = SortOrder.Ascending;
             _lvData.ItemActivate += new EventHandler(_lvData_ItemActivate);
 
             //_lblEditValue

@@ -612,7 +612,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					_pBar.Value = 0; 
 				}
-				_pBar.Value++;
 
 				// The save is started at most once per flag cycle: the delegate runs before the
 				// flag is set, so if it throws, SaveLogFile stays false and the next tick tries

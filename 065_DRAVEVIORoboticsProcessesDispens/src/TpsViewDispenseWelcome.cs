@@ -93,7 +93,6 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         // add panel to master dialog
         this.Controls.Add(_introPanel);
         _introPanel.BringToFront();
-        return;
       }
 
       try

@@ -118,6 +118,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls.StatusBar.Tests
 			Assert.IsTrue(WaitFor(() => bar.StatusText.StartsWith("Auto")));
 		}
 
+		/// <summary>The confirmation's buttons stand in its main panel, above the dialog's command bar.</summary>
+		[TestMethod]
+		public void ModeConfirmationButtonsAreAboveTheCommandBar()
+		{
+			Controller.TurnModeKey("Auto");
+			Assert.IsTrue(WaitFor(() => Dialog() != null));
+			Assert.IsTrue(ButtonOf(Dialog(), "OK").Bottom <= Dialog().MainPanel.ClientSize.Height);
+			Assert.IsTrue(ButtonOf(Dialog(), "Acknowledge condition").Bottom <= Dialog().MainPanel.ClientSize.Height);
+		}
+
 		[TestMethod]
 		public void ModeChangesThatNeedNoAcknowledgeCloseTheDialog()
 		{
