@@ -171,7 +171,6 @@ namespace DDIWrapper
             catch (Exception ex) 
             {
                 Error(GetType(), ex.Message, ex);
-                iRetCode = (int) DDIErr.ERR_ACCESS_TO_DEVICE_FAILED;
             }
             // Only the low 28 bits are returned, e.g. 0xA0001234 becomes 0x00001234. sLastStatus
             // still shows the full driver code in hex.
@@ -398,7 +397,6 @@ namespace DDIWrapper
             catch (Exception e)
             {
                 Error(GetType(), e.Message, e);
-                iRetCode = (int) DDIErr.ERR_ACCESS_TO_DEVICE_FAILED;
             }
             finally
             {
@@ -480,7 +478,6 @@ namespace DDIWrapper
             catch (Exception e)
             {
                 Error(GetType(), e.Message, e);
-                iRetCode = (int) DDIErr.ERR_ACCESS_TO_DEVICE_FAILED;
             }
             finally
             {
