@@ -703,7 +703,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         {
                             return false;
                         }
-                        // Motion mastership is requested only in AutoMotorsOff, and hasMaster
+                        // Motion mastership is requested only in Auto, and hasMaster
                         // makes sure the finally block releases it on every exit path, including
                         // the early return for no tasks.
                         _dclController.RequestMaster(MastershipResource.Motion);
@@ -711,7 +711,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     }
                     else
                     {
-                        // Outside AutoMotorsOff, the current app must match one of the
+                        // Outside Auto, the current app must match one of the
                         // comma-separated views in the AdditionalTestView setting. If none
                         // matches, the warning is shown at most once at a time and no start is
                         // made.
@@ -764,7 +764,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     }
                     else
                     {
-                        // In AutoMotorsOff, _startTasks is always No, whatever the task panel
+                        // In Auto, _startTasks is always No, whatever the task panel
                         // level says.
                         _startTasks = RobUseTSPState.No;        // MotorsOff: always task with same color as program
                     }
@@ -1724,7 +1724,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
 
         /// <summary>
-        /// Runs on the UI thread for every operating mode change. AutoMotorsOff and ManualFull
+        /// Runs on the UI thread for every operating mode change. Auto and ManualFull
         /// views are opened inside _closeMsg, and ManualReduced is handled here, so each configured
         /// mode gets its view.
         /// </summary>
@@ -2011,7 +2011,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             catch (GeneralException ge)
             {
 
-                // A TpuAborted code on a button or toggle button means the controller rejected the
+                // A TpuAborted code on an input or output key means the controller rejected the
                 // IO action; the rejection box is shown and the error traced. Other codes are
                 // rethrown, and for other key types the exception is handled here.
                 if (_progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output || _progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Input)
@@ -2049,8 +2049,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 _progKeys.GetKeyDataFromXMLFile();
                 _progKeys.keyID[0].Mode = TpsProgrammableKeys.KeyMode.Up;
-                // On release, the action runs again only for a toggle button whose setting is
-                // Pressed_. A plain press-only key does nothing on release.
+                // On release, the action runs again only for an output key whose setting is
+                // PressRelease. A plain press-only key does nothing on release.
                 if (_progKeys.keyID[0].KeyPressed == TpsProgrammableKeys.KeyPressedEnum.PressRelease && _progKeys.keyID[0].KeyType == TpsProgrammableKeys.ProgKeyTypeEnum.Output)
                 {
                     keyExec(_progKeys.keyID[0]);

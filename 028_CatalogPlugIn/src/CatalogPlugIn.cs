@@ -180,7 +180,13 @@ namespace CatalogPlugIn
 					}
 
 					arrDeviceFiles = strFDCML;
-					foreach (string fdcml in strFDCML) if (FileReady != null) FileReady(fdcml);
+					foreach (string fdcml in strFDCML)
+					{
+						if (FileReady != null)
+						{
+							FileReady(fdcml);
+						}
+					}
 					
 					return blnResult;
 				}
@@ -222,7 +228,13 @@ namespace CatalogPlugIn
 
 					
 					arrDeviceFiles = strFDCML;
-					foreach (string fdcml in strFDCML) if (FileReady != null) FileReady(fdcml);
+					foreach (string fdcml in strFDCML)
+					{
+						if (FileReady != null)
+						{
+							FileReady(fdcml);
+						}
+					}
 
 					return blnResult;
 				}

@@ -79,8 +79,8 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 				string pointStr;
 
 				// The same index picks the moved point from pointsParam2, so both collections must
-				// list their points in matching order. Entries that are not ROBTARGET are skipped
-				// but still advance index.
+				// list their points in matching order. Entries that are neither ROBTARGET nor Pose
+				// are skipped but still advance index.
 				foreach(MethodParameter point in pointsParam)
 				{
 					if (index >= maxPoints)

@@ -178,8 +178,8 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
                 _result = me.Result;
                 _success = me.Success;
 
-                // Subscribe to MethodReady before RunMethod. With no handler this invoke throws,
-                // and the exception goes to the generic catch after the result has been stored.
+                // Subscribe to MethodReady before RunMethod. With no handler nothing is raised;
+                // the result has been stored either way.
                 _evtMethodReady?.Invoke(this, me);
             }
             catch (DRAVEVIO.Robotics.GeneralException ex)

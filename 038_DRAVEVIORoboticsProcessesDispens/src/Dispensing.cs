@@ -42,7 +42,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             } 
             else 
             {
-                // An empty CurrentEq gives NonActive without reading any signal.
+                // CurrentEq "0" (no equipment) gives NonActive without reading any signal.
                 if (DispenseViewStatus.SelectedDPTask.CurrentEq == "0")
                 {
                     _status = Status.NonActive;
@@ -205,7 +205,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 
         internal void UpdateDispensing()
         {
-            // Same decision order as the constructor: dry first, then empty CurrentEq, then the
+            // Same decision order as the constructor: dry first, then CurrentEq "0", then the
             // signals.
             if (_dispenseSystem.GlobalState.IsDry)
             {

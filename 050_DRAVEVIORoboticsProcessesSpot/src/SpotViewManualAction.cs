@@ -306,8 +306,8 @@ CancelItem.Text = _tpsRm.GetString("SPOT_COMMON_TXT_CLOSE");
 		{
 			try 
 			{
-				// Auto appearance means a mode other than NONE and no execution running, so
-				// executing or NONE gives false. The panel is shifted only when this value
+				// Auto appearance means a mode other than Automatic and no execution running, so
+				// executing or Automatic gives false. The panel is shifted only when this value
 				// actually flips, never on repeated events with the same result.
 				if (SpotViewManualAction.AutoAppearance != (_spotSystem.GlobalState.OperatingMode != CtrlOperatingMode.Automatic && !_spotSystem.GlobalState.IsExecuting)) 
 				{

@@ -624,7 +624,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     if (null != butt)
                     {
                         base.Remove(obj);
-                        if (null != _owner) { _owner.Controls.Remove(butt); _owner.TpsCtrlToolBarButton_Resize(null, null); }
+                        if (null != _owner)
+                        {
+                            _owner.Controls.Remove(butt);
+                            _owner.TpsCtrlToolBarButton_Resize(null, null);
+                        }
 
                         if ((null != _hashCollection))
                         {
@@ -659,7 +663,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         // For an unknown key delObj stays null, and removing null leaves the list
                         // unchanged.
                         base.Remove(delObj);
-                        if (null != _owner && null != delObj) { _owner.Controls.Remove((Control)delObj); _owner.TpsCtrlToolBarButton_Resize(null, null); }
+                        if (null != _owner && null != delObj)
+                        {
+                            _owner.Controls.Remove((Control)delObj);
+                            _owner.TpsCtrlToolBarButton_Resize(null, null);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -697,9 +705,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         }
                     }
 
-                    if (null != _owner) _owner.Controls.Remove(this[index]);
+                    if (null != _owner)
+                        _owner.Controls.Remove(this[index]);
                     base.RemoveAt(index);
-                    if (null != _owner) _owner.TpsCtrlToolBarButton_Resize(null, null);
+                    if (null != _owner)
+                        _owner.TpsCtrlToolBarButton_Resize(null, null);
                 }
                 catch (Exception ex)
                 {

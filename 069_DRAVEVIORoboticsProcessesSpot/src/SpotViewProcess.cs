@@ -255,12 +255,6 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			MainPanel.Controls.Add(_lblActiveGunTypeValue);
 		}
 		
-		/// <summary>
-		/// This method is used to get the gun type name based on the 
-		/// gun number passed
-		/// </summary>
-		/// <param name="gunNum"> obtained from db based on the equipment </param>
-		/// <returns>gun type name</returns>
 		private void SetCmdBarItemClickHandler(EventHandler handler, int index)
 		{
 			if(_curCmdBarItemHandlers[index] != null)
@@ -270,6 +264,12 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			_curCmdBarItemHandlers[index] = handler;
 		}
 
+		/// <summary>
+		/// This method is used to get the gun type name based on the 
+		/// gun number passed
+		/// </summary>
+		/// <param name="gunNum"> obtained from db based on the equipment </param>
+		/// <returns>gun type name</returns>
 		private string GetGunTypeName(int gunNum)
 		{
 			try
