@@ -39,11 +39,12 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 				}
 				top += 44;
 			}
-			AddKey("Shift", new Rectangle(10, top, 104, 40));
-			AddKey(" ", new Rectangle(118, top, 212, 40));
-			AddKey("<-", new Rectangle(334, top, 104, 40));
-			AddKey("OK", new Rectangle(442, top - 44, 104, 40));
-			AddKey("Cancel", new Rectangle(442, top, 104, 40));
+			// The last row holds OK and Cancel beside the others, clear of the letter rows.
+			AddKey("Shift", new Rectangle(10, top, 86, 40));
+			AddKey(" ", new Rectangle(100, top, 160, 40));
+			AddKey("<-", new Rectangle(264, top, 86, 40));
+			AddKey("OK", new Rectangle(354, top, 94, 40));
+			AddKey("Cancel", new Rectangle(452, top, 94, 40));
 		}
 
 		/// <summary>
