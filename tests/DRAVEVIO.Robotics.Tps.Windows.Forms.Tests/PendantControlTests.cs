@@ -22,5 +22,25 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms.Tests
 				}
 			}
 		}
+
+		[TestMethod]
+		public void AControlAddedBeforeItsParentHasAHandleShowsInTheParent()
+		{
+			// The status panel of the PickMaster production view: added hidden to a view that is shown later.
+			using (Form form = new Form())
+			{
+				form.StartPosition = FormStartPosition.Manual;
+				form.Location = new Point(200, 150);
+				ListView list = new ListView();
+				list.Bounds = new Rectangle(10, 20, 100, 60);
+				list.Visible = false;
+				form.Controls.Add(list);
+				form.Show();
+				Assert.IsTrue(list.IsHandleCreated);
+				list.Visible = true;
+				Application.DoEvents();
+				Assert.AreEqual(form.PointToScreen(list.Location), list.PointToScreen(Point.Empty));
+			}
+		}
 	}
 }
