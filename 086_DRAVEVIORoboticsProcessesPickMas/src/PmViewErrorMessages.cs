@@ -28,6 +28,8 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		{
 			_pmProject = PmProj;
 			_ResMan = ResMan;
+			// The errors come before the dialog is first shown, and are Invoked onto its handle.
+			CreateHandle();
 			Text = _pmProject.CaptionText(_ResMan.GetString("OPTPM_PROD_MESS"));
 			Menu = new MainMenu();
 			CancelItemEnabled = true;

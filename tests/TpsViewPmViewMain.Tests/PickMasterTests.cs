@@ -302,6 +302,19 @@ namespace TpsViewPmViewMain.Tests
 			Assert.IsFalse(p.FlowStopInfo[0].Stop);
 		}
 
+		/// <summary>M3: an error raised before Messages is first opened is listed there.</summary>
+		[TestMethod]
+		public void AnErrorBeforeMessagesIsOpenedIsListed()
+		{
+			PmProject p = Started("Pal");
+			PmViewProduction prod = Production(p, 0);
+			Call(prod, "StartFlow_Click", null, EventArgs.Empty);
+			Pump(() => FlowState(prod, 0, 1) == "Running");
+			p.RequestJobStart("A", 1, 0, 0);
+			ListView messages = Get<ListView>(Get<PmViewErrorMessages>(prod, "_errMsg"), "_lviewMessages");
+			Pump(() => messages.Items.Count > 0);
+		}
+
 		/// <summary>M3: the RAPID program is restarted from the project menu.</summary>
 		[TestMethod]
 		public void RestartProgramStartsRapid()
