@@ -53,6 +53,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	public class ListViewSubItem
 	{
 		private string _text = string.Empty;
+		internal ListViewItem Item;
 
 		public ListViewSubItem()
 		{
@@ -66,7 +67,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		public string Text
 		{
 			get { return _text; }
-			set { _text = value == null ? string.Empty : value; }
+			set { _text = value == null ? string.Empty : value; if(Item != null) Item.Invalidate(); }
 		}
 	}
 
@@ -75,6 +76,13 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	/// </summary>
 	public class ListViewSubItemCollection : CollectionBase
 	{
+		private ListViewItem _item;
+
+		internal ListViewSubItemCollection(ListViewItem item)
+		{
+			_item = item;
+		}
+
 		public ListViewSubItem this[int index]
 		{
 			get { return (ListViewSubItem)List[index]; }
@@ -87,6 +95,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		public ListViewSubItem Add(ListViewSubItem item)
 		{
+			item.Item = _item;
 			List.Add(item);
 			return item;
 		}
@@ -97,7 +106,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	/// </summary>
 	public class ListViewItem : IDisposable
 	{
-		private ListViewSubItemCollection _subItems = new ListViewSubItemCollection();
+		private ListViewSubItemCollection _subItems;
 		private object _tag;
 		private int _imageIndex = -1;
 		private bool _enabled = true;
@@ -110,6 +119,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		public ListViewItem(string text)
 		{
+			_subItems = new ListViewSubItemCollection(this);
 			_subItems.Add(text);
 		}
 
@@ -119,7 +129,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		public string Text
 		{
 			get { return _subItems[0].Text; }
-			set { _subItems[0].Text = value; Invalidate(); }
+			set { _subItems[0].Text = value; }
 		}
 
 		/// <summary>
@@ -196,7 +206,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			get { return Owner == null ? Rectangle.Empty : Owner.GetItemRect(Index); }
 		}
 
-		private void Invalidate()
+		internal void Invalidate()
 		{
 			if(Owner != null)
 			{
@@ -330,17 +340,21 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	}
 
 	/// <summary>
-	/// The pendant's list: rows of ItemHeigth pixels, one selected row, scroll buttons at the right
-	/// when the rows overflow. A tap on a row selects it and raises ItemActivate; a tap held for a
-	/// second raises TapAndHold.
+	/// The pendant's list: rows of ItemHeigth pixels under a header of HeaderRowHeight, one selected
+	/// row, scroll buttons at the right when the rows overflow. A tap on a row selects it; released
+	/// within a second it raises ItemActivate, held longer TapAndHold.
 	/// </summary>
 	public class ListView : TpsControl
 	{
 		private const int ScrollButtonWidth = 40;
+		private const int DefaultItemHeight = 32;
+		// With the 1 pixel border a list of n rows is n * 32 + 28 pixels high.
+		private const int HeaderRowHeight = 26;
+		private const int HoldTime = 1000;
 
 		private ListViewItemCollection _items;
 		private ColumnHeaderCollection _columns;
-		private int _itemHeight = 32;
+		private int _itemHeight = DefaultItemHeight;
 		private int _selectedIndex = -1;
 		private int _topIndex;
 		private bool _showSelection = true;
@@ -358,12 +372,13 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		private ImageList _smallImageList;
 		private ImageList _largeImageList;
 		private ImageList _subItemsImageList;
-		private Timer _holdTimer;
+		private bool _pressed;
+		private int _pressTime;
 		private Image _imgScrollUp;
 		private Image _imgScrollDown;
 
 		/// <summary>
-		/// Raised when a row is tapped.
+		/// Raised when a row is tapped and released within a second.
 		/// </summary>
 		public event EventHandler ItemActivate;
 
@@ -373,7 +388,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		public event EventHandler SelectedIndexChanged;
 
 		/// <summary>
-		/// Raised when a row is held down for a second.
+		/// Raised when a row is released after being held down for a second.
 		/// </summary>
 		public event EventHandler TapAndHold;
 
@@ -384,9 +399,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
 			BackColor = Color.White;
 			Font = TpsFont.Font10b;
-			_holdTimer = new Timer();
-			_holdTimer.Interval = 1000;
-			_holdTimer.Tick += new EventHandler(OnHoldTimerTick);
 			TpsResourceManager rm = new TpsResourceManager();
 			_imgScrollUp = rm.GetImage("TpsRapidEditorScrollUp.bmp");
 			_imgScrollDown = rm.GetImage("TpsRapidEditorScrollDown.bmp");
@@ -396,12 +408,12 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		public ColumnHeaderCollection Columns { get { return _columns; } }
 
 		/// <summary>
-		/// The height of a row.
+		/// The height of a row; -1 sets the default height.
 		/// </summary>
 		public int ItemHeigth
 		{
 			get { return _itemHeight; }
-			set { _itemHeight = Math.Max(1, value); Invalidate(); }
+			set { _itemHeight = value < 0 ? DefaultItemHeight : Math.Max(1, value); Invalidate(); }
 		}
 
 		public View View { get { return _view; } set { _view = value; Invalidate(); } }
@@ -475,7 +487,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		}
 
 		/// <summary>
-		/// The index of the selected item, -1 for none. A disabled item cannot be selected.
+		/// The index of the selected item, -1 for none; an index outside the items selects none. A
+		/// disabled item cannot be selected.
 		/// </summary>
 		public int SelectedIndex
 		{
@@ -484,7 +497,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			{
 				if(value < -1 || value >= _items.Count)
 				{
-					throw new ArgumentOutOfRangeException("value");
+					value = -1;
 				}
 				if(value >= 0 && !_items[value].Enabled)
 				{
@@ -567,7 +580,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		private int HeaderHeight
 		{
-			get { return (_view == View.Details && _headerStyle != ColumnHeaderStyle.None && _columns.Count > 0) ? _itemHeight : 0; }
+			get { return (_view == View.Details && _headerStyle != ColumnHeaderStyle.None && _columns.Count > 0) ? HeaderRowHeight : 0; }
 		}
 
 		/// <summary>
@@ -643,30 +656,23 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			if(index >= 0 && _items[index].Enabled)
 			{
 				SelectedIndex = index;
-				_holdTimer.Start();
+				_pressed = true;
+				_pressTime = Environment.TickCount;
 			}
 		}
 
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
-			if(_holdTimer.Enabled)
+			if(_pressed)
 			{
-				_holdTimer.Stop();
+				_pressed = false;
 				int index = IndexAt(e.Y);
-				if(index >= 0 && index == _selectedIndex && ItemActivate != null)
+				EventHandler handler = Environment.TickCount - _pressTime < HoldTime ? ItemActivate : TapAndHold;
+				if(index >= 0 && index == _selectedIndex && handler != null)
 				{
-					ItemActivate(this, EventArgs.Empty);
+					handler(this, EventArgs.Empty);
 				}
-			}
-		}
-
-		private void OnHoldTimerTick(object sender, EventArgs e)
-		{
-			_holdTimer.Stop();
-			if(TapAndHold != null)
-			{
-				TapAndHold(this, EventArgs.Empty);
 			}
 		}
 
@@ -769,16 +775,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			{
 				g.DrawImage(img, rc.X + (rc.Width - img.Width) / 2, rc.Y + (rc.Height - img.Height) / 2, img.Width, img.Height);
 			}
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if(disposing && _holdTimer != null)
-			{
-				_holdTimer.Dispose();
-				_holdTimer = null;
-			}
-			base.Dispose(disposing);
 		}
 	}
 }

@@ -42,5 +42,49 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms.Tests
 				Assert.AreEqual(form.PointToScreen(list.Location), list.PointToScreen(Point.Empty));
 			}
 		}
+
+		[TestMethod]
+		public void ListRowsHeaderAndSelection()
+		{
+			ListView list = new ListView();
+			// -1 asks for the default row height, as the PickMaster project info does.
+			list.ItemHeigth = -1;
+			Assert.AreEqual(32, list.ItemHeigth);
+			list.Columns.Add("Increment", 100, HorizontalAlignment.Left);
+			for (int i = 0; i < 3; i++)
+				list.Items.Add(new ListViewItem("row " + i));
+			// The increment list's height: three rows under the header.
+			list.Height = list.Items.Count * 32 + 28;
+			Assert.IsFalse(list.Items[2].Bounds.IsEmpty);
+			list.SelectedIndex = 1;
+			// A task with fewer rows: the index restored past the rows selects none.
+			list.Items.Clear();
+			list.Items.Add(new ListViewItem("only"));
+			list.SelectedIndex = 1;
+			Assert.AreEqual(-1, list.SelectedIndex);
+			list.Dispose();
+		}
+
+		[TestMethod]
+		public void ASubItemsNewTextRedrawsItsList()
+		{
+			using (Form form = new Form())
+			{
+				ListView list = new ListView();
+				list.Columns.Add("Workarea", 100, HorizontalAlignment.Left);
+				list.Columns.Add("State", 100, HorizontalAlignment.Left);
+				ListViewItem item = new ListViewItem("Pallet A");
+				item.SubItems.Add("Stopped");
+				list.Items.Add(item);
+				list.Bounds = new Rectangle(0, 0, 200, 100);
+				form.Controls.Add(list);
+				form.Show();
+				Application.DoEvents();
+				bool invalidated = false;
+				list.Invalidated += (s, e) => invalidated = true;
+				item.SubItems[1].Text = "Running";
+				Assert.IsTrue(invalidated);
+			}
+		}
 	}
 }
