@@ -291,6 +291,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 	public class Quickbar : TafFormBase
 	{
 		private const int BarWidth = 90;
+		// Seven quick buttons fit the bar's 385 pixels.
+		private const int ButtonSpacing = 54;
 		internal System.Windows.Forms.Panel _pnlButtons;
 		private TpsQuickSet _owner;
 		private TpsQuickSetBase _option;
@@ -313,7 +315,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		/// </summary>
 		public void AddButton(TpsCtrlPicButtonEx btn)
 		{
-			btn.Bounds = new Rectangle(4, 4 + _pnlButtons.Controls.Count * 63, BarWidth - 8, 60);
+			btn.Bounds = new Rectangle(4, 4 + _pnlButtons.Controls.Count * ButtonSpacing, BarWidth - 8, ButtonSpacing - 3);
 			_pnlButtons.Controls.Add(btn);
 		}
 
@@ -327,18 +329,25 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		}
 
 		/// <summary>
-		/// Shows the option panel left of the buttons; the bar widens to hold it.
+		/// Shows the option panel left of the buttons; the bar widens to hold it, also when the panel
+		/// changes its width.
 		/// </summary>
 		public void ShowOption(TpsQuickSetBase option)
 		{
 			CloseOption();
 			_option = option;
-			int right = Right;
-			Width = BarWidth + option.Width;
-			Left = right - Width;
 			option.Location = new Point(0, 0);
-			_pnlButtons.Left = option.Width;
 			Controls.Add(option);
+			LayOutOption(option, EventArgs.Empty);
+			option.SizeChanged += new EventHandler(LayOutOption);
+		}
+
+		private void LayOutOption(object sender, EventArgs e)
+		{
+			int right = Right;
+			Width = BarWidth + _option.Width;
+			Left = right - Width;
+			_pnlButtons.Left = _option.Width;
 		}
 
 		/// <summary>
@@ -348,6 +357,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			if (_option == null)
 				return;
+			_option.SizeChanged -= new EventHandler(LayOutOption);
 			Controls.Remove(_option);
 			_option.Dispose();
 			_option = null;
