@@ -35,13 +35,14 @@ namespace DRAVEVIO.Robotics.Tps.Calibration
 
 		protected TpsCtrlDataCalib()
 		{
-			_listView.Bounds = new Rectangle(2, 84, 636, 150);
+			// The main panel lies under the header: the list of up to four points and the field fit in it.
+			_listView.Bounds = new Rectangle(2, 4, 636, 4 * 32 + 28);
 			_listView.View = View.Details;
 			_listView.Columns.Add(_tpsRM.GetString("VIEWCAL_TXT_POINT"), 200, HorizontalAlignment.Left);
 			_listView.Columns.Add(_tpsRM.GetString("VIEWCAL_TXT_POSITION"), 436, HorizontalAlignment.Left);
 			_listView.ShowSelection = true;
 			_listView.Name = "CalibPointsLV";
-			_input.Bounds = new Rectangle(8, 240, 620, 28);
+			_input.Bounds = new Rectangle(8, _listView.Bottom + 8, 620, 28);
 			_input.Name = "CalibPointInput";
 			_miModify.Text = _tpsRM.GetString("VIEWCAL_TXT_MODPOS");
 			_miModify.Click += new EventHandler(Modify_Click);

@@ -214,6 +214,19 @@ namespace JoggingView.Tests
 		}
 
 		[TestMethod]
+		public void Define_PointsAndPositionFieldLieInsideTheMainPanel()
+		{
+			TpsJoggingDialog tools = Press<TpsJoggingDialog>(4);
+			Select(Find<ListView>(tools, "JogLV"), "tool1");
+			Item(Item(tools.Menu.MenuItems, "VIEWJOG_TXT_DATA").MenuItems, "VIEWJOG_TXT_DEFINE").PerformClick();
+			TpsCtrlToolCalib calib = Find<TpsCtrlToolCalib>(tools);
+			Control field = Find<Control>(calib.MainPanel, "CalibPointInput");
+
+			Assert.IsTrue(calib.MainPanel.ClientRectangle.Contains(field.Bounds));
+			Assert.IsFalse(calib.PointList.Items[calib.PointList.Items.Count - 1].Bounds.IsEmpty);
+		}
+
+		[TestMethod]
 		public void WorkObject_UserFrameDefinedFromThreePoints()
 		{
 			TpsJoggingDialog wobjs = Press<TpsJoggingDialog>(5);
