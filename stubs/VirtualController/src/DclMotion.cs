@@ -268,25 +268,26 @@ namespace DRAVEVIO.Robotics.Dcl.Motion
 	using DRAVEVIO.Robotics.Dcl;
 	using DRAVEVIO.Robotics.VirtualController;
 
-	/// <summary>Motion (jog) modes. Names spelled several ways have equal values.</summary>
+	/// <summary>Motion (jog) modes. Names spelled several ways have equal values: None, Off and LinearMode are
+	/// linear jogging; Joint, ExaxAx4Ax6 and ExaxAx7Ax9 are the axis groups 1-3, 4-6 and 7-9.</summary>
 	public enum MotionModeType
 	{
 		None = 0,
 		Off = None,
-		LinearMode = 1,
+		LinearMode = None,
 		Reorient = 2,
 		ReorientMode = Reorient,
 		Axes1_3 = 3,
-		Axis123 = Axes1_3,
 		ActiveAxes13 = Axes1_3,
+		Joint = Axes1_3,
 		Axes4_6 = 4,
-		Axis456 = Axes4_6,
 		ActiveAxes46 = Axes4_6,
+		ExaxAx4Ax6 = Axes4_6,
 		Axes7_9 = 5,
 		ActiveAxes79 = Axes7_9,
-		Joint = 6,
-		ExaxAx4Ax6 = 7,
-		ExaxAx7Ax9 = 8,
+		ExaxAx7Ax9 = Axes7_9,
+		Axis123 = 6,
+		Axis456 = 7,
 		Arm = 9,
 		ArmMode = Arm
 	}
