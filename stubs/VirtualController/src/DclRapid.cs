@@ -244,11 +244,16 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 			return list.ToArray();
 		}
 
-		/// <summary>The hold-to-run command last given (root attribute holdToRun).</summary>
+		/// <summary>The hold-to-run command last given (root attribute holdToRun); Stop stops the tasks.</summary>
 		public HoldToRunCommand HoldToRun
 		{
 			get { return Controller.Parse(VcModel.Root["holdToRun"], HoldToRunCommand.Check); }
-			set { VcModel.Set(VcModel.Root, "holdToRun", value.ToString()); }
+			set
+			{
+				VcModel.Set(VcModel.Root, "holdToRun", value.ToString());
+				if (value == HoldToRunCommand.Stop)
+					Stop(StopMode.Instruction, RobUseTSPState.No);
+			}
 		}
 
 		/// <summary>Starts execution: RAPID is not interpreted, the selected tasks (all normal tasks when
