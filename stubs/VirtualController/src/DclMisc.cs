@@ -427,9 +427,13 @@ namespace DRAVEVIO.Robotics.Dcl
 			return FileExists(p) || DirectoryExists(p);
 		}
 
+		/// <summary>Creates a folder; refused with RuntimemgrTargetAlreadyExists when the name is taken.</summary>
 		public void CreateDirectory(string path)
 		{
-			System.IO.Directory.CreateDirectory(ConvertFilePath(path));
+			string p = ConvertFilePath(path);
+			if (System.IO.Directory.Exists(p) || System.IO.File.Exists(p))
+				throw new GeneralException((int)ReturnCodeRobAPI.RuntimemgrTargetAlreadyExists, "CreateDirectory", "FileSystem", path);
+			System.IO.Directory.CreateDirectory(p);
 		}
 
 		public void RemoveDirectory(string path)
@@ -442,9 +446,13 @@ namespace DRAVEVIO.Robotics.Dcl
 			System.IO.File.Delete(ConvertFilePath(path));
 		}
 
+		/// <summary>Renames a file or folder; a name that is taken is refused with RuntimemgrPathNotFound, as the
+		/// controller answers.</summary>
 		public void RenameFile(string from, string to)
 		{
 			string f = ConvertFilePath(from), t = ConvertFilePath(to);
+			if (System.IO.Directory.Exists(t) || System.IO.File.Exists(t))
+				throw new GeneralException((int)ReturnCodeRobAPI.RuntimemgrPathNotFound, "RenameFile", "FileSystem", to);
 			if (System.IO.Directory.Exists(f))
 				System.IO.Directory.Move(f, t);
 			else
