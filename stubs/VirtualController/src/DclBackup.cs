@@ -204,12 +204,15 @@ namespace DRAVEVIO.Robotics.Dcl
 			units = list.ToArray();
 		}
 
-		/// <summary>Stores the configuration code of a unit; 0 when done, a negative code for an unknown unit.</summary>
+		/// <summary>Stores the configuration code of a unit; 0 when done, a negative code for an unknown unit
+		/// or a code that is not the unit's pin.</summary>
 		public int SetPSCConfigCode(int id, string code)
 		{
 			foreach (VcItem u in VcModel.Root.Items("PscUnit"))
 				if ((int)u.Num("id") == id)
 				{
+					if (code != u["pin"])
+						return unchecked((int)ReturnCodeRobAPI.SYS_CTRL_E_INVALIDARG);
 					VcModel.Set(u, "configCode", code);
 					return 0;
 				}
