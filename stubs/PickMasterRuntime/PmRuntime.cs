@@ -428,7 +428,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			{
 				if (f.Job != PMRC_JOB_STATE.RunningJob)
 				{
-					Emit(_uplink.OnRequestFailed, "JobStart", "PickMaster: no job to stop.");
+					Emit(_uplink.OnRequestFailed, "JobStop", "PickMaster: no job to stop.");
 					return;
 				}
 				f.Job = PMRC_JOB_STATE.StoppingJob;
