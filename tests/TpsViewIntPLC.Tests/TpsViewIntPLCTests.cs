@@ -184,7 +184,7 @@ namespace TpsViewIntPLC.Tests
 			CollectionAssert.Contains(Watch("PLC_SYSSIG_OUT_ProgStop", () => Click("RunButton_Click")), 1f);
 			Set("PLC_SYSSIG_OUT_IsConnected", 0);
 			Assert.IsTrue(Until(() => Cpu.RunMode == RunMode.Reseted));
-			Assert.AreEqual(0, Watch("PLC_SYSSIG_OUT_ProgStart", () => Click("RunButton_Click")).Count);
+			CollectionAssert.DoesNotContain(Watch("PLC_SYSSIG_OUT_ProgStart", () => Click("RunButton_Click")), 1f);
 		}
 
 		[TestMethod]

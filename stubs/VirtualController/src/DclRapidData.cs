@@ -213,9 +213,12 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 			return false;
 		}
 
-		/// <summary>Stores the value; the model announces the change from its worker thread.</summary>
+		/// <summary>Stores the value; the model announces the change from its worker thread. Text that is not a
+		/// value of the datum's type is refused (RAPID syntax error).</summary>
 		public void Write(string value, ValueType type)
 		{
+			if (!RapidText.Fits(_info.Item["value"], value))
+				throw new GeneralException((int)ReturnCodeRobAPI.SYS_CTRL_E_RAPID_SYNTAX_ERROR, "Write", "RapidData", value);
 			VcModel.Set(_info.Item, "value", value);
 		}
 	}

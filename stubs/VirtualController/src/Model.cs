@@ -117,7 +117,7 @@ namespace DRAVEVIO.Robotics.VirtualController
 		public static readonly object Lock = new object();
 		private static VcItem _root;
 		private static string _seedDir;
-		private static readonly Queue<KeyValuePair<VcItem, string>> _pending = new Queue<KeyValuePair<VcItem, string>>();
+		private static readonly Queue<ThreadStart> _pending = new Queue<ThreadStart>();
 		private static Thread _worker;
 
 		/// <summary>Raised from the model's worker thread after each write, in the order of the writes.</summary>
@@ -230,12 +230,43 @@ namespace DRAVEVIO.Robotics.VirtualController
 			Raise(item, attr);
 		}
 
+		/// <summary>Stores the value of a signal or RAPID datum as the controller takes it: a signal's number
+		/// within its limits (0 or 1 for a digital signal, else the attributes min and max where given), a
+		/// datum's text of its type (RapidText.Fits); other values are refused.</summary>
+		public static void SetValue(VcItem item, string text)
+		{
+			if (item.Kind == "Signal")
+			{
+				double d;
+				bool digital = item["type"].StartsWith("Digital");
+				if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out d)
+					|| (digital || item["min"] != string.Empty) && d < item.Num("min")
+					|| (digital ? d > 1 : item["max"] != string.Empty && d > item.Num("max")))
+					throw new ArgumentOutOfRangeException(item.Name, text, "The value is outside the signal's limits.");
+				text = Fmt(d);
+			}
+			else if (!RapidText.Fits(item["value"], text))
+				throw new ArgumentException("Not a value of type " + item["type"] + ": " + text, item.Name);
+			Set(item, "value", text);
+		}
+
 		/// <summary>Announces a change from the worker thread.</summary>
 		public static void Raise(VcItem item, string attr)
 		{
+			Post(delegate
+			{
+				VcChangedHandler h = Changed;
+				if (h != null)
+					h(item, attr);
+			});
+		}
+
+		/// <summary>Runs work on the worker thread, in order with the announced changes.</summary>
+		public static void Post(ThreadStart work)
+		{
 			lock (_pending)
 			{
-				_pending.Enqueue(new KeyValuePair<VcItem, string>(item, attr));
+				_pending.Enqueue(work);
 				if (_worker == null)
 				{
 					_worker = new Thread(Work);
@@ -251,7 +282,7 @@ namespace DRAVEVIO.Robotics.VirtualController
 		{
 			while (true)
 			{
-				KeyValuePair<VcItem, string> next;
+				ThreadStart next;
 				lock (_pending)
 				{
 					while (_pending.Count == 0)
@@ -260,9 +291,7 @@ namespace DRAVEVIO.Robotics.VirtualController
 				}
 				try
 				{
-					VcChangedHandler h = Changed;
-					if (h != null)
-						h(next.Key, next.Value);
+					next();
 				}
 				catch (Exception ex)
 				{

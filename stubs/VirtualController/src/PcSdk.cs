@@ -138,10 +138,24 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			get { return Controller.Parse(Item["type"], SignalType.DigitalInput); }
 		}
 
+		/// <summary>Writing is refused (UAS reject 0xc0048415) when the logged-on user's UAS_IO_WRITE grant is
+		/// false, and for a value outside the signal's limits.</summary>
 		public float Value
 		{
 			get { return (float)Item.Num("value"); }
-			set { VcModel.Set(Item, "value", VcModel.Fmt(value)); }
+			set
+			{
+				CheckIoWrite();
+				VcModel.SetValue(Item, VcModel.Fmt(value));
+			}
+		}
+
+		private static void CheckIoWrite()
+		{
+			VcItem user = VcModel.Find("User", VcModel.Controller["user"]);
+			VcItem grant = user != null ? user.Child("Grant", "UAS_IO_WRITE") : null;
+			if (grant != null && grant["value"] == "false")
+				throw new DRAVEVIO.Robotics.UasRejectException(unchecked((int)0xc0048415), "Value", "Signal", "I/O write refused for " + user.Name + ": UAS reject 0xc0048415");
 		}
 
 		public float MaxValue
@@ -161,6 +175,8 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 				if (_changed == null)
 					VcModel.Changed += OnChanged;
 				_changed += value;
+				// A new subscriber is answered with the signal's current value first.
+				VcModel.Post(delegate { value(this, new SignalChangedEventArgs(new SignalState(Value))); });
 			}
 			remove
 			{
@@ -193,7 +209,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		public void Pulse(int ms)
 		{
 			Value = 1;
-			new System.Threading.Timer(delegate (object o) { Value = 0; }, null, ms, System.Threading.Timeout.Infinite);
+			new System.Threading.Timer(delegate (object o) { VcModel.Set(Item, "value", "0"); }, null, ms, System.Threading.Timeout.Infinite);
 		}
 
 		public void Invert()
@@ -201,26 +217,15 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			Value = Value == 0 ? 1 : 0;
 		}
 
-		/// <summary>Sets the output; refused (UAS reject 0xc0048415) when the logged-on user's
-		/// UAS_IO_WRITE grant is false.</summary>
+		/// <summary>Sets the output (refused as a write of Value is).</summary>
 		public void Set()
 		{
-			CheckIoWrite();
 			Value = 1;
 		}
 
 		public void Reset()
 		{
-			CheckIoWrite();
 			Value = 0;
-		}
-
-		private static void CheckIoWrite()
-		{
-			VcItem user = VcModel.Find("User", VcModel.Controller["user"]);
-			VcItem grant = user != null ? user.Child("Grant", "UAS_IO_WRITE") : null;
-			if (grant != null && grant["value"] == "false")
-				throw new InvalidOperationException("I/O write refused for " + user.Name + ": UAS reject 0xc0048415");
 		}
 	}
 

@@ -100,6 +100,37 @@ namespace DRAVEVIO.Robotics.VirtualController
 			return list;
 		}
 
+		/// <summary>Whether text is a value of the same type as template, a value of the datum: a record or
+		/// array has as many components, each of the kind of the template's (num, bool, string); a template
+		/// part of another kind (a type name, a constant) or an empty one takes any text.</summary>
+		public static bool Fits(string template, string text)
+		{
+			string t = template.Trim(), v = text.Trim();
+			if (t.StartsWith("["))
+			{
+				List<string> tp = Split(t), vp = Split(v);
+				if (!v.StartsWith("[") || !v.EndsWith("]") || tp.Count != vp.Count)
+					return false;
+				for (int i = 0; i < tp.Count; i++)
+					if (!Fits(tp[i], vp[i]))
+						return false;
+				return true;
+			}
+			if (t.StartsWith("\""))
+				return v.Length > 1 && v.StartsWith("\"") && v.EndsWith("\"") && v.IndexOf('"', 1) == v.Length - 1;
+			if (IsBool(t))
+				return IsBool(v);
+			double d;
+			if (double.TryParse(t, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
+				return double.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d);
+			return true;
+		}
+
+		private static bool IsBool(string text)
+		{
+			return string.Compare(text, "TRUE", true) == 0 || string.Compare(text, "FALSE", true) == 0;
+		}
+
 		/// <summary>A RAPID value held as text (the PC SDK's IRapidData).</summary>
 		public class Value : DRAVEVIO.Robotics.Controllers.RapidDomain.IRapidData
 		{
@@ -110,9 +141,18 @@ namespace DRAVEVIO.Robotics.VirtualController
 				_text = text;
 			}
 
+			/// <summary>Replaces the value; text that is not a value of the same type is refused.</summary>
 			public void FillFromString(string value)
 			{
+				if (!Fits(Template, value))
+					throw new System.ArgumentException("Not a valid value: " + value);
 				_text = value;
+			}
+
+			/// <summary>A value of the type: the value itself, or one of the atomic type.</summary>
+			protected virtual string Template
+			{
+				get { return _text; }
 			}
 
 			public override string ToString()
@@ -123,10 +163,10 @@ namespace DRAVEVIO.Robotics.VirtualController
 
 		// The value classes of the atomic RAPID types, named as the PC SDK names them: callers pick
 		// an editor by the class name of a record's components.
-		public class Num : Value { public Num(string text) : base(text) { } }
-		public class Dnum : Value { public Dnum(string text) : base(text) { } }
-		public class Bool : Value { public Bool(string text) : base(text) { } }
-		public class String : Value { public String(string text) : base(text) { } }
+		public class Num : Value { public Num(string text) : base(text) { } protected override string Template { get { return "0"; } } }
+		public class Dnum : Value { public Dnum(string text) : base(text) { } protected override string Template { get { return "0"; } } }
+		public class Bool : Value { public Bool(string text) : base(text) { } protected override string Template { get { return "TRUE"; } } }
+		public class String : Value { public String(string text) : base(text) { } protected override string Template { get { return "\"\""; } } }
 
 		/// <summary>A value of the RAPID type named, as the class of that type where it has one.</summary>
 		public static Value Of(string type, string text)
