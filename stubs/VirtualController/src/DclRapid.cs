@@ -258,18 +258,31 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 
 		/// <summary>Starts execution: RAPID is not interpreted, the selected tasks (all normal tasks when
 		/// the task panel is not used) get the execution state Running. Refused with motors off or in
-		/// system failure.</summary>
+		/// system failure; off the path (RegainNeeded) without a regain mode it answers RegainError.</summary>
 		public StartResult Start(RegainMode regain, StartCheck check, RobUseTSPState useTaskPanel, ExecutionMode mode)
 		{
 			Controller.StateType state = Controller.Parse(VcModel.Controller["state"], Controller.StateType.Unknown);
 			if (state != Controller.StateType.MotorsOn)
 				return StartResult.NotStarted;
+			if (RegainNeeded(regain != RegainMode.None))
+				return StartResult.RegainError;
 			ExecutionMode = mode;
 			foreach (TaskPanelItem t in GetTaskPanel())
 				if (useTaskPanel == RobUseTSPState.No || t.State == TaskSelectionState.Selected)
 					VcModel.Set(t.Item, "executionState", ExecutionState.Running.ToString());
 			VcModel.Set(VcModel.Controller, "executionState", ExecutionState.Running.ToString());
 			return StartResult.Started;
+		}
+
+		/// <summary>Whether a start must first regain the path: the robot is off its path (controller attribute
+		/// offPath, the window's "Off path") and the start gives no regain mode. A start with one clears it.</summary>
+		internal static bool RegainNeeded(bool regain)
+		{
+			if (!VcModel.Controller.Flag("offPath"))
+				return false;
+			if (regain)
+				VcModel.Set(VcModel.Controller, "offPath", "false");
+			return !regain;
 		}
 
 		/// <summary>Stops all tasks.</summary>

@@ -216,9 +216,12 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 				h(this, EventArgs.Empty);
 		}
 
-		/// <summary>Starts all enabled normal tasks (RAPID is not interpreted); refused unless motors are on.</summary>
+		/// <summary>Starts all enabled normal tasks (RAPID is not interpreted); refused unless motors are on.
+		/// Off the path without a regain mode it answers RegainModeFileMismatch.</summary>
 		public StartResult Start(RegainMode regain, ExecutionMode mode)
 		{
+			if (VcModel.Controller["state"] == "MotorsOn" && DRAVEVIO.Robotics.Dcl.Rapid.Rapid.RegainNeeded(regain != RegainMode.None))
+				return StartResult.RegainModeFileMismatch;
 			DRAVEVIO.Robotics.Dcl.Rapid.Rapid r = new DRAVEVIO.Robotics.Dcl.Rapid.Rapid();
 			DRAVEVIO.Robotics.Dcl.Rapid.StartResult res = r.Start(DRAVEVIO.Robotics.Dcl.Rapid.RegainMode.None, DRAVEVIO.Robotics.Dcl.Rapid.StartCheck.DefaultCheck,
 				DRAVEVIO.Robotics.Dcl.Rapid.RobUseTSPState.No, DRAVEVIO.Robotics.Dcl.Rapid.ExecutionMode.Continuous);
@@ -282,11 +285,14 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 		}
 
 		/// <summary>Records the call of a service routine (task attribute calledRoutine); RAPID is not
-		/// interpreted. Refused unless the motors are on.</summary>
+		/// interpreted. Refused unless the motors are on; off the path without a regain mode it answers
+		/// NotPossibleForward.</summary>
 		public StartResult CallRoutine(string routine, RegainMode regain)
 		{
 			if (VcModel.Controller["state"] != "MotorsOn")
 				return StartResult.NotStarted;
+			if (DRAVEVIO.Robotics.Dcl.Rapid.Rapid.RegainNeeded(regain != RegainMode.None))
+				return StartResult.NotPossibleForward;
 			VcModel.Set(Item, "calledRoutine", routine);
 			return StartResult.Started;
 		}
