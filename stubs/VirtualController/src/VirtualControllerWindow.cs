@@ -1,12 +1,12 @@
 // Stand-in for the robot controller's cabinet and the pendant's hardware: the "Virtual controller"
 // window with the operating-mode key, motors on/off, system failure and the hard keys, and a row that
-// sets the value of a signal or RAPID datum, as the process's I/O and programs would. It opens when
-// the first Dcl Controller is created and the environment variable VC_WINDOW is 1.
+// sets the value of a signal or RAPID datum, as the process's I/O and programs would. When the first Dcl
+// Controller is created and the environment variable VC_WINDOW is 1, it opens on the pendant's UI thread
+// (Mono's WinForms has one GUI thread); the model's events still come from its worker thread.
 namespace DRAVEVIO.Robotics.VirtualController
 {
 	using System;
 	using System.Drawing;
-	using System.Threading;
 	using System.Windows.Forms;
 	using DRAVEVIO.Robotics.Dcl;
 	using DRAVEVIO.Robotics.Dcl.Internal;
@@ -15,8 +15,10 @@ namespace DRAVEVIO.Robotics.VirtualController
 	{
 		private static bool _opened;
 		private Label _status;
+		private CheckBox _offPath;
 
-		/// <summary>Opens the window on a thread of its own, once, when VC_WINDOW is 1.</summary>
+		/// <summary>Opens the window once, when VC_WINDOW is 1: non-modal, shown by the pendant's message loop
+		/// when it is first idle, so on the pendant's UI thread.</summary>
 		public static void OpenIfWanted()
 		{
 			lock (typeof(VirtualControllerWindow))
@@ -25,16 +27,19 @@ namespace DRAVEVIO.Robotics.VirtualController
 					return;
 				_opened = true;
 			}
-			Thread t = new Thread(delegate () { Application.Run(new VirtualControllerWindow()); });
-			t.IsBackground = true;
-			t.SetApartmentState(ApartmentState.STA);
-			t.Start();
+			Application.Idle += ShowOnIdle;
+		}
+
+		private static void ShowOnIdle(object sender, EventArgs e)
+		{
+			Application.Idle -= ShowOnIdle;
+			new VirtualControllerWindow().Show();
 		}
 
 		public VirtualControllerWindow()
 		{
 			Text = "Virtual controller";
-			ClientSize = new Size(330, 470);
+			ClientSize = new Size(330, 495);
 			// Beside the pendant's 640 x 480 window.
 			StartPosition = FormStartPosition.Manual;
 			Location = new Point(680, 20);
@@ -59,6 +64,11 @@ namespace DRAVEVIO.Robotics.VirtualController
 			fail.Text = "System failure";
 			fail.CheckedChanged += delegate { Set("state", fail.Checked ? "SysFail" : "MotorsOff"); };
 			p.Controls.Add(fail);
+			// The robot off its path: a start without a regain mode is answered as one that must regain it.
+			_offPath = new CheckBox();
+			_offPath.Text = "Off path";
+			_offPath.CheckedChanged += delegate { Set("offPath", _offPath.Checked ? "true" : "false"); };
+			p.Controls.Add(_offPath);
 
 			p.Controls.Add(Button("Remote request", delegate { Controller.RemoteMastershipRequest(true); }));
 			p.Controls.Add(Button("Remote release", delegate { Controller.RemoteMastershipRequest(false); }));
@@ -89,7 +99,7 @@ namespace DRAVEVIO.Robotics.VirtualController
 			item.SelectedIndexChanged += delegate { value.Text = Selected(item)["value"]; };
 			p.Controls.Add(item);
 			p.Controls.Add(value);
-			p.Controls.Add(Button("Set value", delegate { VcItem i = Selected(item); if (i != null) VcModel.Set(i, "value", value.Text); }));
+			p.Controls.Add(Button("Set value", delegate { SetValue(Selected(item), value.Text); }));
 
 			VcModel.Changed += OnChanged;
 			ShowStatus();
@@ -98,6 +108,20 @@ namespace DRAVEVIO.Robotics.VirtualController
 		private static void Set(string attr, string value)
 		{
 			VcModel.Set(VcModel.Controller, attr, value);
+		}
+
+		/// <summary>Sets a value as the controller takes it; a refused one is shown.</summary>
+		private void SetValue(VcItem item, string value)
+		{
+			try
+			{
+				if (item != null)
+					VcModel.SetValue(item, value.Trim());
+			}
+			catch (ArgumentException ex)
+			{
+				MessageBox.Show(this, ex.Message, Text);
+			}
 		}
 
 		/// <summary>The signal or datum picked or typed ("Signal name" or "Data name"); null if there is none.</summary>
@@ -139,6 +163,7 @@ namespace DRAVEVIO.Robotics.VirtualController
 		{
 			VcItem c = VcModel.Controller;
 			VcItem u = VcModel.Find("MechUnit", c["jogUnit"]) ?? new VcItem("MechUnit", null);
+			_offPath.Checked = c.Flag("offPath");
 			_status.Text = string.Format("{0}: {1}, {2}, {3}, {4}%\nUser: {5}\nJog {6}: {7}, increment {8}\n{9}, {10}, {11}",
 				c.Name, c["state"], c["operatingMode"], c["executionState"], c["speedRatio"], c["user"],
 				u.Name, u["motionMode"], u["increment"], u["tool"], u["wobj"], u["payload"]);
