@@ -89,6 +89,44 @@ namespace TpsViewFileExplorer.Tests
 		}
 
 		[TestMethod]
+		public void P20_ANewFolderOrRenameOntoAnExistingNameShowsTheExistsMessage()
+		{
+			Call("_createDirectory", "PROGS");
+			Assert.IsTrue(EnterName("NewFolder", "PROGS"), "the pad stays open");
+			Assert.IsTrue(BoxShown(_view, "VIEWEXP_TXT_DIREXIST"));
+			Select("user.mod");
+			typeof(DRAVEVIO.Robotics.Tps.FileExplorer.TpsViewFileExplorer).GetField("_selFileInfo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_view, List.SelectedItem.Tag);
+			Assert.IsTrue(EnterName("Rename", "PROGS"), "the pad stays open");
+			Assert.IsTrue(BoxShown(_view, "VIEWEXP_TXT_FILEEXIST"));
+			Assert.IsTrue(File.Exists(Path.Combine(_homeDir, "user.mod")));
+		}
+
+		/// <summary>Closes the alpha pad with OK on a name for a new folder or a rename; true when the view keeps it open.</summary>
+		private bool EnterName(string target, string name)
+		{
+			FieldInfo f = typeof(DRAVEVIO.Robotics.Tps.FileExplorer.TpsViewFileExplorer).GetField("_apadTargetType", BindingFlags.Instance | BindingFlags.NonPublic);
+			f.SetValue(_view, Enum.Parse(f.FieldType, target));
+			AlphaPad pad = new AlphaPad();
+			pad.SelectedText = name;
+			pad.DialogResult = DialogResult.OK;
+			System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs();
+			Call("_alphaPad_Closing", pad, e);
+			return e.Cancel;
+		}
+
+		private bool BoxShown(Control c, string key)
+		{
+			object rm = Field("_tpsRM");
+			string text = (string)rm.GetType().GetMethod("GetString", new[] { typeof(string) }).Invoke(rm, new object[] { key });
+			if (c is GTPUMessageBox && (string)c.GetType().GetField("_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c) == text)
+				return true;
+			foreach (Control child in c.Controls)
+				if (BoxShown(child, key))
+					return true;
+			return false;
+		}
+
+		[TestMethod]
 		public void FolderNamesWithReservedCharactersOrDotsAtTheEndsAreRefused()
 		{
 			Assert.IsTrue((bool)Call("_directoryNameOk", "PROGS 2"));

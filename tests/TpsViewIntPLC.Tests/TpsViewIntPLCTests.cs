@@ -251,6 +251,34 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
+		public void I7_WithoutTheIoWriteGrantATapOnAnOutputShowsTheRefusal()
+		{
+			DRAVEVIO.Robotics.Dcl.Controller c = new DRAVEVIO.Robotics.Dcl.Controller();
+			c.Logon("Operator", "operator");
+			try
+			{
+				Show(1);
+				Tap(1, 196, 20);
+				Assert.IsTrue(Until(() => RefusalShown(_form)));
+				Assert.AreEqual(0f, Get("PLC_FWDSIG_OUT_Slot1_DO1"));
+			}
+			finally
+			{
+				c.Logon("Default User", "robotics");
+			}
+		}
+
+		private static bool RefusalShown(Control c)
+		{
+			if (c is GTPUMessageBox && ((string)Field(c, "_text")).Contains("0xc0048415"))
+				return true;
+			foreach (Control child in c.Controls)
+				if (RefusalShown(child))
+					return true;
+			return false;
+		}
+
+		[TestMethod]
 		public void I8_AnalogOutputSteppedUpDownAndZeroed()
 		{
 			Show(3);
