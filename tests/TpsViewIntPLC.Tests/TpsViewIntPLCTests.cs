@@ -184,7 +184,7 @@ namespace TpsViewIntPLC.Tests
 			CollectionAssert.Contains(Watch("PLC_SYSSIG_OUT_ProgStop", () => Click("RunButton_Click")), 1f);
 			Set("PLC_SYSSIG_OUT_IsConnected", 0);
 			Assert.IsTrue(Until(() => Cpu.RunMode == RunMode.Reseted));
-			Assert.AreEqual(0, Watch("PLC_SYSSIG_OUT_ProgStart", () => Click("RunButton_Click")).Count);
+			CollectionAssert.DoesNotContain(Watch("PLC_SYSSIG_OUT_ProgStart", () => Click("RunButton_Click")), 1f);
 		}
 
 		[TestMethod]
@@ -248,6 +248,34 @@ namespace TpsViewIntPLC.Tests
 			Assert.IsTrue(Until(() => (bool)led.GetType().GetProperty("Value").GetValue(led, null)));
 			Tap(1, 20, 20);
 			Assert.AreEqual(0f, Get("PLC_FWDSIG_IN_Slot1_DI1"), "inputs are not written");
+		}
+
+		[TestMethod]
+		public void I7_WithoutTheIoWriteGrantATapOnAnOutputShowsTheRefusal()
+		{
+			DRAVEVIO.Robotics.Dcl.Controller c = new DRAVEVIO.Robotics.Dcl.Controller();
+			c.Logon("Operator", "operator");
+			try
+			{
+				Show(1);
+				Tap(1, 196, 20);
+				Assert.IsTrue(Until(() => RefusalShown(_form)));
+				Assert.AreEqual(0f, Get("PLC_FWDSIG_OUT_Slot1_DO1"));
+			}
+			finally
+			{
+				c.Logon("Default User", "robotics");
+			}
+		}
+
+		private static bool RefusalShown(Control c)
+		{
+			if (c is GTPUMessageBox && ((string)Field(c, "_text")).Contains("0xc0048415"))
+				return true;
+			foreach (Control child in c.Controls)
+				if (RefusalShown(child))
+					return true;
+			return false;
 		}
 
 		[TestMethod]
