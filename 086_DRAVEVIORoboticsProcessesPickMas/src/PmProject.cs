@@ -445,7 +445,8 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				case "FlowStop": h = FlowStopRequestFailed; break;
 				case "FlowState": h = FlowStateRequestFailed; break;
 				case "JobStart": h = JobStartRequestFailed; break;
-				default: h = ProjectStateRequestFailed; break;
+				case "ProjectState": h = ProjectStateRequestFailed; break;
+				default: return;
 			}
 			if (h != null)
 				h();
