@@ -11,6 +11,7 @@ using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Taf;
 using DRAVEVIO.Robotics.VirtualController;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using static DRAVEVIO.Robotics.Processes.Tests.ViewDriver;
 using ListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
 
 namespace DRAVEVIO.Robotics.Processes.Spot.Tests
@@ -320,24 +321,9 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			return false;
 		}
 
-		private static void Root(string attr, string value)
-		{
-			VcModel.Set(VcModel.Controller, attr, value);
-		}
-
 		private static VcItem TaskItem()
 		{
 			return VcModel.Find("Task", "T_ROB1");
-		}
-
-		private static void Data(string name, string value)
-		{
-			VcModel.Set(VcModel.Find("Data", name), "value", value);
-		}
-
-		private static string Value(string name)
-		{
-			return VcModel.Find("Data", name)["value"];
 		}
 
 		private static void Set(string name, float value)
@@ -347,50 +333,6 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 				((GroupSignal)s).GroupValue = (uint)value;
 			else
 				s.Value = value;
-		}
-
-		private static void Pump(int ms)
-		{
-			DateTime end = DateTime.Now.AddMilliseconds(ms);
-			while (DateTime.Now < end)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(10);
-			}
-		}
-
-		private static bool Until(Func<bool> done)
-		{
-			DateTime end = DateTime.Now.AddSeconds(3);
-			while (!done() && DateTime.Now < end)
-				Pump(20);
-			return done();
-		}
-
-		private static object Field(object o, string name)
-		{
-			for (Type t = o.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic);
-				if (f != null)
-					return f.GetValue(o);
-			}
-			throw new MissingFieldException(name);
-		}
-
-		private static void Call(object o, string method, params object[] args)
-		{
-			for (Type t = o.GetType(); t != null; t = t.BaseType)
-			{
-				MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
-				if (m != null)
-				{
-					m.Invoke(o, args);
-					Pump(50);
-					return;
-				}
-			}
-			throw new MissingMethodException(method);
 		}
 	}
 }
