@@ -607,7 +607,7 @@ namespace DRAVEVIO.Robotics.Dcl.SystemInfo
 	/// (attributes major, minor, patch, build, dash, revision), Module, Option and Device items.</summary>
 	public static class SystemInfo
 	{
-		private static VcItem Info
+		internal static VcItem Info
 		{
 			get { return VcModel.Ensure(VcModel.Root, "SystemInfo", "SystemInfo"); }
 		}
@@ -718,7 +718,7 @@ namespace DRAVEVIO.Robotics.Dcl.SystemInfo
 	{
 		public Device[] GetDevices()
 		{
-			return Device.Of(VcModel.Ensure(VcModel.Root, "SystemInfo", "SystemInfo"));
+			return Device.Of(SystemInfo.Info);
 		}
 
 		public Device[] GetDevices(Device parent)

@@ -307,10 +307,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 
 		public static Task GetTaskReference(string name)
 		{
-			VcItem t = VcModel.Find("Task", name);
-			if (t == null)
-				throw new ArgumentException("No task " + name);
-			return new Task(t);
+			return new Task(new TaskInfo(name).Item);
 		}
 
 		public TaskInfo[] Tasks

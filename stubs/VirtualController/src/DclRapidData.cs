@@ -14,11 +14,17 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
 		public RapidDataInfo(string url)
 		{
 			string[] p = url.Split('/');
-			VcItem task = p.Length > 1 ? VcModel.Find("Task", p[1]) : null;
-			VcItem module = task != null && p.Length > 2 ? task.Child("Module", p[2]) : null;
-			Item = module != null && p.Length > 3 ? module.Child("Data", p[3]) : null;
+			Item = p.Length > 3 ? Find(p[1], p[2], p[3]) : null;
 			if (Item == null)
 				throw new ArgumentException("No RAPID data " + url);
+		}
+
+		/// <summary>The datum of the task and module, null where one of them is missing.</summary>
+		internal static VcItem Find(string task, string module, string name)
+		{
+			VcItem t = VcModel.Find("Task", task);
+			VcItem m = t != null ? t.Child("Module", module) : null;
+			return m != null ? m.Child("Data", name) : null;
 		}
 
 		internal RapidDataInfo(VcItem item)

@@ -171,18 +171,13 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 
 		public Task GetTask(string name)
 		{
-			VcItem t = VcModel.Find("Task", name);
-			if (t == null)
-				throw new ArgumentException("No task " + name);
-			return new Task(t);
+			return new Task(new DRAVEVIO.Robotics.Dcl.Rapid.TaskInfo(name).Item);
 		}
 
 		/// <summary>The datum at task/module/name.</summary>
 		public RapidData GetRapidData(params string[] path)
 		{
-			VcItem task = path.Length > 0 ? VcModel.Find("Task", path[0]) : null;
-			VcItem module = task != null && path.Length > 1 ? task.Child("Module", path[1]) : null;
-			VcItem data = module != null && path.Length > 2 ? module.Child("Data", path[2]) : null;
+			VcItem data = path.Length > 2 ? DRAVEVIO.Robotics.Dcl.Rapid.RapidDataInfo.Find(path[0], path[1], path[2]) : null;
 			if (data == null)
 				throw new ArgumentException("No RAPID data " + string.Join("/", path));
 			return new RapidData(data);
@@ -582,9 +577,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 		/// <summary>Replaces element index (from 1) of an array datum.</summary>
 		public void WriteItem(IRapidData value, int index)
 		{
-			List<string> parts = RapidText.Split(Item["value"]);
-			parts[index - 1] = value.ToString();
-			VcModel.Set(Item, "value", "[" + string.Join(",", parts.ToArray()) + "]");
+			VcModel.Set(Item, "value", RapidText.Replace(Item["value"], index - 1, value.ToString()));
 		}
 
 		/// <summary>Element index (from 1) of an array datum.</summary>

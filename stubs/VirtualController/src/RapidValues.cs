@@ -100,6 +100,14 @@ namespace DRAVEVIO.Robotics.VirtualController
 			return list;
 		}
 
+		/// <summary>Replaces one top-level part (by index) of a RAPID value.</summary>
+		public static string Replace(string value, int index, string part)
+		{
+			List<string> parts = Split(value);
+			parts[index] = part;
+			return "[" + string.Join(",", parts.ToArray()) + "]";
+		}
+
 		/// <summary>Whether text is a value of the same type as template, a value of the datum: a record or
 		/// array has as many components, each of the kind of the template's (num, bool, string); a template
 		/// part of another kind (a type name, a constant) or an empty one takes any text.</summary>
