@@ -162,7 +162,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			if (_progressWnd != null)
 			{
-				_progressWnd._timer.Enabled = false;
 				Controls.Remove(_progressWnd);
 				_progressWnd.Dispose();
 				_progressWnd = null;

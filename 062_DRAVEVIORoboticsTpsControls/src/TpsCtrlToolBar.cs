@@ -625,10 +625,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     {
                         base.Remove(obj);
                         if (null != _owner)
-                        {
-                            _owner.Controls.Remove(butt);
-                            _owner.TpsCtrlToolBarButton_Resize(null, null);
-                        }
+                            _owner.RemoveButton(butt);
 
                         if ((null != _hashCollection))
                         {
@@ -664,10 +661,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         // unchanged.
                         base.Remove(delObj);
                         if (null != _owner && null != delObj)
-                        {
-                            _owner.Controls.Remove((Control)delObj);
-                            _owner.TpsCtrlToolBarButton_Resize(null, null);
-                        }
+                            _owner.RemoveButton((Control)delObj);
                     }
                 }
                 catch (Exception ex)
@@ -705,11 +699,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         }
                     }
 
-                    if (null != _owner)
-                        _owner.Controls.Remove(this[index]);
+                    Control button = (Control)this[index];
                     base.RemoveAt(index);
                     if (null != _owner)
-                        _owner.TpsCtrlToolBarButton_Resize(null, null);
+                        _owner.RemoveButton(button);
                 }
                 catch (Exception ex)
                 {
@@ -858,6 +851,15 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 ExceptionHelp.GenerateException(this, "Dispose", ex);
             }
+        }
+
+        /// <summary>
+        /// Takes a removed button off the bar and lays the others out again.
+        /// </summary>
+        internal void RemoveButton(Control button)
+        {
+            this.Controls.Remove(button);
+            TpsCtrlToolBarButton_Resize(null, null);
         }
 
         internal void AddButton(TpsCtrlToolBarButton button)

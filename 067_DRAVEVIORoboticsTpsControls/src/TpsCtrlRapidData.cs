@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -106,30 +107,24 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			LabelItem.Text = moduleUrl.Substring(moduleUrl.LastIndexOf('/') + 1);
 			LabelItemType.Text = dataTypeName;
 			string stem = dataTypeName.Replace("data", string.Empty);
-			int n = 1;
-			while (Exists(stem + n))
-			{
-				n++;
-			}
-			InputText = stem + n;
-		}
-
-		private bool Exists(string name)
-		{
+			// The names of the tools, work objects and payloads, read once; case is ignored.
+			HashSet<string> names = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
 			using (Jogging jogging = new Jogging())
 			{
 				foreach (RapidDataInfo[] list in new RapidDataInfo[][] { jogging.GetTools(), jogging.GetWorkObjects(), jogging.GetPayLoadObjects() })
 				{
 					foreach (RapidDataInfo info in list)
 					{
-						if (string.Compare(info.Name, name, true) == 0)
-						{
-							return true;
-						}
+						names.Add(info.Name);
 					}
 				}
 			}
-			return false;
+			int n = 1;
+			while (names.Contains(stem + n))
+			{
+				n++;
+			}
+			InputText = stem + n;
 		}
 
 		protected override void Apply()

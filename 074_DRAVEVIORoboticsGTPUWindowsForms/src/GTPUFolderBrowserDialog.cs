@@ -86,17 +86,15 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			_current = _fs.CurrentDirectory;
 			_path.Text = _current;
 			_folders.Items.Clear();
-			DclFileInfo[] files;
+			DclFileInfoExCollection files;
 			_fs.GetFiles(string.Empty, out files);
-			Array.Sort(files, delegate (DclFileInfo a, DclFileInfo b) { return StringComparer.CurrentCultureIgnoreCase.Compare(a.Name, b.Name); });
-			foreach(DclFileInfo file in files)
+			files.RemoveAll(delegate (DclFileInfoEx f) { return f.Type != FileType.Directory; });
+			files.Sort(delegate (DclFileInfoEx a, DclFileInfoEx b) { return StringComparer.CurrentCultureIgnoreCase.Compare(a.Name, b.Name); });
+			foreach(DclFileInfoEx file in files)
 			{
-				if(file.Name != "." && file.Name != ".." && _fs.DirectoryExists(_current + file.Name))
-				{
-					ListViewItem item = new ListViewItem(file.Name);
-					item.Tag = _current + file.Name + "/";
-					_folders.Items.Add(item);
-				}
+				ListViewItem item = new ListViewItem(file.Name);
+				item.Tag = _current + file.Name + "/";
+				_folders.Items.Add(item);
 			}
 			_up.Enabled = _current.TrimEnd('/').LastIndexOf('/') > 0;
 		}
