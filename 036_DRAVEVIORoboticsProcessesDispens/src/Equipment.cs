@@ -74,6 +74,10 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		{
 			get{return _eqNumber;}
 		}
+		internal GuiConfig_Equipment GuiConfig
+		{
+			get{return _guiConfig;}
+		}
 
 		public ActiveSignal ActiveSignal
 		{

@@ -92,10 +92,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 			_grpGuns.Controls.Clear();
 			_flowLabels.Clear();
 			_gunLamps.Clear();
-			GuiConfig_Equipment conf = null;
-			foreach(GuiConfig_Equipment c in _dispenseSystem.GuiConfigs)
-				if(c.EqNo == _currentEquipment.EqNo)
-					conf = c;
+			GuiConfig_Equipment conf = _currentEquipment.GuiConfig;
 			int y = 35;
 			foreach(FlowSignal flow in _currentEquipment.FlowSignals)
 			{

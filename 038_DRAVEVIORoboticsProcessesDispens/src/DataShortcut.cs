@@ -68,15 +68,18 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		private TpsResourceManager _tpsRm;
 		private RapidData _data;
 		private TextBox[] _boxes;
+		// Which components are strings, quoted again in the edited record.
+		private bool[] _quoted;
 
 		public DataEditView(TpsResourceManager tpsRm, RapidData data)
 		{
 			_tpsRm = tpsRm;
 			_data = data;
 			Text = string.Format(_tpsRm.GetString("OPTGLD_DATA_TXT_EDITCAPTION"), data.Name);
-			string[] values = GuiConfig_Equipment.SplitRecord(data.Value.ToString());
+			string[] values = GuiConfig_Equipment.SplitRecord(data.Value.ToString(), true);
 			string[] names = ComponentNames(data.DataType.Name, values.Length);
 			_boxes = new TextBox[values.Length];
+			_quoted = new bool[values.Length];
 			for(int i = 0; i < values.Length; i++)
 			{
 				TpsLabel label = new TpsLabel();
@@ -86,7 +89,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 				_boxes[i] = new TextBox();
 				_boxes[i].Font = TpsFont.Font11b;
 				_boxes[i].Bounds = new Rectangle(230, 8 + i * 34, 300, 26);
-				_boxes[i].Text = values[i];
+				_quoted[i] = values[i].StartsWith("\"");
+				_boxes[i].Text = values[i].Replace("\"", "");
 				MainPanel.Controls.Add(label);
 				MainPanel.Controls.Add(_boxes[i]);
 			}
@@ -110,10 +114,9 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 		{
 			get
 			{
-				string[] raw = GuiConfig_Equipment.SplitRecord(_data.Value.ToString(), true);
 				string[] parts = new string[_boxes.Length];
 				for(int i = 0; i < _boxes.Length; i++)
-					parts[i] = i < raw.Length && raw[i].StartsWith("\"") ? "\"" + _boxes[i].Text + "\"" : _boxes[i].Text;
+					parts[i] = _quoted[i] ? "\"" + _boxes[i].Text + "\"" : _boxes[i].Text;
 				return "[" + string.Join(",", parts) + "]";
 			}
 		}

@@ -212,8 +212,8 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		{
 			_runtime.Open(name);
 			_state = StateID.Ready;
-			Load(name);
-			ArrayList missing = MissingSignals();
+			XmlElement p = Load(name);
+			ArrayList missing = MissingSignals(p);
 			ReportMissingWorkAreaSignal = false;
 			ReportMissingEventSignal = false;
 			foreach (PmWorkarea w in _workareas)
@@ -222,11 +222,12 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				ReportMissingEventSignal |= missing.Contains(w.EventSignal);
 			}
 			_grippers.Clear();
-			foreach (XmlElement g in Definition(name).SelectNodes("Gripper"))
+			foreach (XmlElement g in p.SelectNodes("Gripper"))
 				_grippers.Add(new PmGripper(g.GetAttribute("groupOutput"), !missing.Contains(g.GetAttribute("groupOutput"))));
 		}
 
-		private void Load(string name)
+		/// <summary>Reads the project's parts from its definition, which it returns.</summary>
+		private XmlElement Load(string name)
 		{
 			XmlElement p = Definition(name);
 			ProjectName = name;
@@ -258,10 +259,12 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				_flowStopInfo[i] = new FlowInfo();
 				_flowStopInfo[i].FlowName = _flows.Item(i).Name;
 			}
+			return p;
 		}
 
-		/// <summary>The signals of the project's workareas and grippers that the controller does not have.</summary>
-		private ArrayList MissingSignals()
+		/// <summary>The signals of the project's workareas and grippers (of its definition p) that the
+		/// controller does not have.</summary>
+		private ArrayList MissingSignals(XmlElement p)
 		{
 			ArrayList missing = new ArrayList();
 			ArrayList names = new ArrayList();
@@ -270,7 +273,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				names.Add(w.Signal);
 				names.Add(w.EventSignal);
 			}
-			foreach (XmlElement g in Definition(ProjectName).SelectNodes("Gripper"))
+			foreach (XmlElement g in p.SelectNodes("Gripper"))
 				names.Add(g.GetAttribute("groupOutput"));
 			Controller controller = new Controller();
 			try
