@@ -215,12 +215,12 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 		/// Off the path without a regain mode it answers RegainModeFileMismatch.</summary>
 		public StartResult Start(RegainMode regain, ExecutionMode mode)
 		{
-			if (VcModel.Controller["state"] == "MotorsOn" && DRAVEVIO.Robotics.Dcl.Rapid.Rapid.RegainNeeded(regain != RegainMode.None))
-				return StartResult.RegainModeFileMismatch;
 			DRAVEVIO.Robotics.Dcl.Rapid.Rapid r = new DRAVEVIO.Robotics.Dcl.Rapid.Rapid();
-			DRAVEVIO.Robotics.Dcl.Rapid.StartResult res = r.Start(DRAVEVIO.Robotics.Dcl.Rapid.RegainMode.None, DRAVEVIO.Robotics.Dcl.Rapid.StartCheck.DefaultCheck,
-				DRAVEVIO.Robotics.Dcl.Rapid.RobUseTSPState.No, DRAVEVIO.Robotics.Dcl.Rapid.ExecutionMode.Continuous);
+			DRAVEVIO.Robotics.Dcl.Rapid.StartResult res = r.Start(regain != RegainMode.None ? DRAVEVIO.Robotics.Dcl.Rapid.RegainMode.Normal : DRAVEVIO.Robotics.Dcl.Rapid.RegainMode.None,
+				DRAVEVIO.Robotics.Dcl.Rapid.StartCheck.DefaultCheck, DRAVEVIO.Robotics.Dcl.Rapid.RobUseTSPState.No, DRAVEVIO.Robotics.Dcl.Rapid.ExecutionMode.Continuous);
 			r.Dispose();
+			if (res == DRAVEVIO.Robotics.Dcl.Rapid.StartResult.RegainError)
+				return StartResult.RegainModeFileMismatch;
 			return res == DRAVEVIO.Robotics.Dcl.Rapid.StartResult.Started ? StartResult.Started : StartResult.NotStarted;
 		}
 
