@@ -365,8 +365,8 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 				// Reread on each click so the routine runs on the task selected at press time.
 				_selectedTask = SpotViewManualAction.SelectedTask;
 
-				// The finally block disposes this object whether Start succeeded, threw or no
-				// button matched.
+				// The routine lives until the panel is disposed, so an open regain prompt can
+				// still start it again with the chosen regain mode.
 				if (_spotServiceRoutine == null)
 				{
 					_spotServiceRoutine = new ServiceRoutine(_tpsRm);
@@ -379,8 +379,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 					if (sender == _btnWeld)
 					{
 						_spotServiceRoutine.Start(_selectedTask, "ManSpot");
-						// The return still passes through finally, which restores the cursor and
-						// disposes the routine.
+						// The return still passes through finally, which restores the cursor.
 						return;
 					}
 					else if (sender == _btnSetForce)
@@ -423,12 +422,6 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			finally
 			{
 				Cursor.Current = Cursors.Default;
-
-				if (_spotServiceRoutine != null)
-				{
-					_spotServiceRoutine.Dispose();
-					_spotServiceRoutine = null;
-				}
 			}
 		}
 

@@ -453,16 +453,6 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			finally
 			{
 				Cursor.Current = System.Windows.Forms.Cursors.Default;
-			
-				// The routine is disposed after every click, whether the start succeeded or
-				// failed, so the next click builds a new one.
-				if (_spotServiceRoutine != null)
-				{
-					_spotServiceRoutine.Dispose();
-					_spotServiceRoutine = null;
-				}
-				
-
 			}
 		}
 

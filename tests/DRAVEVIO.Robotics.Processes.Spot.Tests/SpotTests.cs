@@ -33,6 +33,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 		{
 			Root("operatingMode", "ManualReduced");
 			Root("state", "MotorsOn");
+			Root("offPath", "false");
 			VcModel.Set(TaskItem(), "executionState", "Stopped");
 			VcModel.Set(VcModel.Find("MechUnit", "STN_1"), "calibrated", "true");
 			Data("curr_spot_name", "[\"spot10\",\"\"]");
@@ -208,6 +209,23 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsTrue(Until(() => BoxShown(Rm.GetString("COMMON_TXT_STATEMOFF"))));
 		}
 
+		// S7: off its path, a manual action asks how to regain it, and Yes runs the routine with a regain.
+		[TestMethod]
+		public void ManualActionOffPathRunsRoutineAfterRegainAnswer()
+		{
+			Root("offPath", "true");
+			SpotViewManualAction view = Open(new SpotViewManualAction(_spot, Rm, CtrlOperatingMode.ManualReduced, "T_ROB1"));
+			object panel = Field(view, "_spotPneumaticGunPanel");
+			Call(panel, "ManualActionClicked", Field(panel, "_btnWeld"), EventArgs.Empty);
+			Assert.IsTrue(Until(() => Box(Rm.GetString("VIEWRCO_TXT_REGAINMSG2")) != null));
+			Assert.AreEqual(string.Empty, TaskItem()["calledRoutine"]);
+
+			Press(Box(Rm.GetString("VIEWRCO_TXT_REGAINMSG2")), Rm.GetString("COMMON_TXT_YES"));
+
+			Assert.IsTrue(Until(() => TaskItem()["calledRoutine"] == "ManSpot"));
+			Assert.IsFalse(VcModel.Controller.Flag("offPath"));
+		}
+
 		// S8: a routine running forward is reported when manual actions open; No cancels it.
 		[TestMethod]
 		public void RunningRoutineIsOfferedAndCancelledWithNo()
@@ -305,20 +323,31 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 
 		private static bool BoxShown(string text)
 		{
-			foreach (Form f in Application.OpenForms)
-				if (Contains(f, text))
-					return true;
-			return false;
+			return Box(text) != null;
 		}
 
-		private static bool Contains(Control c, string text)
+		private static Control Box(string text)
+		{
+			foreach (Form f in Application.OpenForms)
+			{
+				Control box = Find(f, text);
+				if (box != null)
+					return box;
+			}
+			return null;
+		}
+
+		private static Control Find(Control c, string text)
 		{
 			if (c is DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBox && (string)Field(c, "_text") == text)
-				return true;
+				return c;
 			foreach (Control child in c.Controls)
-				if (Contains(child, text))
-					return true;
-			return false;
+			{
+				Control box = Find(child, text);
+				if (box != null)
+					return box;
+			}
+			return null;
 		}
 
 		private static VcItem TaskItem()
