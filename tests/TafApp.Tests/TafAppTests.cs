@@ -23,6 +23,15 @@ namespace Taf.Tests
 		void ITacSetup.Uninstall() { Calls.Add("uninstall"); }
 	}
 
+	/// <summary>A root TAC that records whether it was closed.</summary>
+	[Tac(TacContainerType.TpuTp)]
+	public class RootTac : ITacSetup
+	{
+		public static bool Closed;
+		public bool Install(object site, object initData) { Closed = false; return true; }
+		public void Uninstall() { Closed = true; }
+	}
+
 	/// <summary>A view that records its activation calls.</summary>
 	public class RecordingView : UserControl, ITacSetup, ITacActivation
 	{
@@ -150,6 +159,20 @@ namespace Taf.Tests
 			Assert.AreEqual("post ", RecordingTac.Calls[RecordingTac.Calls.Count - 1], "system items start again");
 			Assert.IsTrue(RecordingView.Calls.Contains(" uninstall"), "views are closed");
 			Assert.IsTrue(((ITafSite)engine.Site).IsCurrentApp_A_TestApp("Taf.Tests.OtherView"));
+		}
+
+		// P5: the root TAC closes the items before it logs off; only the root TAC stays, so nothing is offered.
+		[TestMethod]
+		public void LogOffClosesEverySystemItemButTheRootTac()
+		{
+			RecordingTac.Calls.Clear();
+			RuntimeEngine engine = Engine("<Item Assembly='" + Me + "' Type='Taf.Tests.RootTac' /><Item Assembly='" + Me + "' Type='Taf.Tests.RecordingTac' />", "");
+			engine.TafMaster.CreateSystemItems();
+
+			((ITafSite)engine.Site).CloseItemsEx();
+
+			Assert.AreEqual("uninstall", RecordingTac.Calls[RecordingTac.Calls.Count - 1]);
+			Assert.IsFalse(RootTac.Closed);
 		}
 
 		[TestMethod]

@@ -334,7 +334,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 		}
 
 		/// <summary>
-		/// Closes every item but the system items.
+		/// Closes every item but the root TAC, system items included; StartSysItems starts them again.
 		/// </summary>
 		public void CloseAllItemsEx()
 		{
@@ -342,7 +342,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwk
 			{
 				for (int i = _items.Count - 1; i >= 0; i--)
 				{
-					if (!((TafItem)_items[i]).System)
+					if (((TafItem)_items[i]).ContainerType != TacContainerType.TpuTp)
 						Close((TafItem)_items[i]);
 				}
 			});
