@@ -29,6 +29,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 		[TestInitialize]
 		public void Start()
 		{
+			new DRAVEVIO.Robotics.Dcl.Controller().Logon("Default User", "robotics");
 			Root("operatingMode", "ManualReduced");
 			VcModel.Set(VcModel.Controller, "executionState", "Stopped");
 			Data("cur_bead", "\"bead1\"");

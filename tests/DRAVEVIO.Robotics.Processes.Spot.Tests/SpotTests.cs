@@ -31,6 +31,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 		[TestInitialize]
 		public void Start()
 		{
+			new DRAVEVIO.Robotics.Dcl.Controller().Logon("Default User", "robotics");
 			Root("operatingMode", "ManualReduced");
 			Root("state", "MotorsOn");
 			Root("offPath", "false");

@@ -29,6 +29,7 @@ namespace TpsViewIntPLC.Tests
 		[TestInitialize]
 		public void Open()
 		{
+			new DRAVEVIO.Robotics.Dcl.Controller().Logon("Default User", "robotics");
 			Set("PLC_SYSSIG_IN_ModuleSlot1", 1);
 			Set("PLC_SYSSIG_IN_ModuleSlot2", 2);
 			Set("PLC_SYSSIG_IN_ModuleSlot3", 3);

@@ -138,8 +138,9 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			get { return Controller.Parse(Item["type"], SignalType.DigitalInput); }
 		}
 
-		/// <summary>Writing is refused (UAS reject 0xc0048415) when the logged-on user's UAS_IO_WRITE grant is
-		/// false, and for a value outside the signal's limits.</summary>
+		/// <summary>Writing is refused (UAS reject 0xc0048415) when the logged-on user does not hold the
+		/// UAS_IO_WRITE grant (as the Dcl controller's CheckUASRights tells), and for a value outside the
+		/// signal's limits.</summary>
 		public float Value
 		{
 			get { return (float)Item.Num("value"); }
@@ -152,10 +153,9 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 
 		private static void CheckIoWrite()
 		{
-			VcItem user = VcModel.Find("User", VcModel.Controller["user"]);
-			VcItem grant = user != null ? user.Child("Grant", "UAS_IO_WRITE") : null;
-			if (grant != null && grant["value"] == "false")
-				throw new DRAVEVIO.Robotics.UasRejectException(unchecked((int)0xc0048415), "Value", "Signal", "I/O write refused for " + user.Name + ": UAS reject 0xc0048415");
+			using (DRAVEVIO.Robotics.Dcl.Controller c = new DRAVEVIO.Robotics.Dcl.Controller())
+				if (c.CheckUASRights("UAS_IO_WRITE") == null)
+					throw new DRAVEVIO.Robotics.UasRejectException(unchecked((int)0xc0048415), "Value", "Signal", "I/O write refused for " + VcModel.Controller["user"] + ": UAS reject 0xc0048415");
 		}
 
 		public float MaxValue
