@@ -215,22 +215,27 @@ namespace DRAVEVIO.Robotics.Dcl.Internal
 			base.Dispose(disposing);
 		}
 
-		/// <summary>Raises the key event of that name on every device server, from a worker thread.</summary>
+		/// <summary>The delivery of the key pressed last; the next key follows it.</summary>
+		private static System.Threading.Tasks.Task _lastKey = System.Threading.Tasks.Task.FromResult(0);
+
+		/// <summary>Raises the key event of that name on every device server, from a worker thread, after the
+		/// keys pressed before it.</summary>
 		public static void Press(string key)
 		{
-			DeviceServer[] all;
 			lock (_servers)
-				all = _servers.ToArray();
-			System.Threading.ThreadPool.QueueUserWorkItem(delegate (object o)
 			{
-				foreach (DeviceServer d in all)
+				DeviceServer[] all = _servers.ToArray();
+				_lastKey = _lastKey.ContinueWith(delegate
 				{
-					System.Reflection.FieldInfo f = typeof(DeviceServer).GetField(key, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-					DeviceKeyEventHandler h = f == null ? null : (DeviceKeyEventHandler)f.GetValue(d);
-					if (h != null)
-						h();
-				}
-			});
+					foreach (DeviceServer d in all)
+					{
+						System.Reflection.FieldInfo f = typeof(DeviceServer).GetField(key, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+						DeviceKeyEventHandler h = f == null ? null : (DeviceKeyEventHandler)f.GetValue(d);
+						if (h != null)
+							h();
+					}
+				});
+			}
 		}
 
 		/// <summary>Stores the joystick deflection limits of a joystick in the model.</summary>

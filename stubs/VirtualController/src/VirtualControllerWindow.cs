@@ -1,8 +1,9 @@
 // Stand-in for the robot controller's cabinet and the pendant's hardware: the "Virtual controller"
-// window with the operating-mode key, motors on/off, system failure and the hard keys, and a row that
-// sets the value of a signal or RAPID datum, as the process's I/O and programs would. When the first Dcl
-// Controller is created and the environment variable VC_WINDOW is 1, it opens on the pendant's UI thread
-// (Mono's WinForms has one GUI thread); the model's events still come from its worker thread.
+// window with the operating-mode key, motors on/off, system failure and the hard keys, a row that
+// sets the value of a signal or RAPID datum, as the process's I/O and programs would, and one that
+// announces a simulated instruction of a task. When the first Dcl Controller is created and the
+// environment variable VC_WINDOW is 1, it opens on the pendant's UI thread (Mono's WinForms has one GUI
+// thread); the model's events still come from its worker thread.
 namespace DRAVEVIO.Robotics.VirtualController
 {
 	using System;
@@ -16,6 +17,8 @@ namespace DRAVEVIO.Robotics.VirtualController
 		private static bool _opened;
 		private Label _status;
 		private CheckBox _offPath;
+		private Label _answer;
+		private int _simulated;
 
 		/// <summary>Opens the window once, when VC_WINDOW is 1: non-modal, shown by the pendant's message loop
 		/// when it is first idle, so on the pendant's UI thread.</summary>
@@ -101,6 +104,21 @@ namespace DRAVEVIO.Robotics.VirtualController
 			p.Controls.Add(value);
 			p.Controls.Add(Button("Set value", delegate { SetValue(Selected(item), value.Text); }));
 
+			TextBox instruction = new TextBox();
+			instruction.Width = 200;
+			ComboBox task = new ComboBox();
+			task.DropDownStyle = ComboBoxStyle.DropDownList;
+			task.Width = 100;
+			foreach (VcItem t in VcModel.Root.Items("Task"))
+				task.Items.Add(t.Name);
+			task.SelectedIndex = 0;
+			p.Controls.Add(instruction);
+			p.Controls.Add(task);
+			p.Controls.Add(Button("Simulate", delegate { Simulate(instruction.Text, task.SelectedIndex + 1); }));
+			_answer = new Label();
+			_answer.Width = 200;
+			p.Controls.Add(_answer);
+
 			VcModel.Changed += OnChanged;
 			ShowStatus();
 		}
@@ -122,6 +140,20 @@ namespace DRAVEVIO.Robotics.VirtualController
 			{
 				MessageBox.Show(this, ex.Message, Text);
 			}
+		}
+
+		/// <summary>Announces a simulated instruction, its name and arguments as typed ("TPReadFK reg1, ...;"), in
+		/// the task of that number, as a program running it would; the pendant's answer is shown below.</summary>
+		private void Simulate(string instruction, int taskNumber)
+		{
+			string[] nameArgs = instruction.Trim().Split(new char[] { ' ' }, 2);
+			if (nameArgs[0] == string.Empty)
+				return;
+			VcItem sim = VcModel.Ensure(VcModel.Root, "SimEvent", "window" + (++_simulated));
+			VcModel.Set(sim, "text", nameArgs[0] + "\n" + (nameArgs.Length > 1 ? nameArgs[1] : string.Empty));
+			VcModel.Set(sim, "taskNumber", taskNumber.ToString());
+			_answer.Text = nameArgs[0] + ": waiting for the answer";
+			VcModel.Set(sim, "instruction", nameArgs[0]);
 		}
 
 		/// <summary>The signal or datum picked or typed ("Signal name" or "Data name"); null if there is none.</summary>
@@ -157,6 +189,8 @@ namespace DRAVEVIO.Robotics.VirtualController
 		{
 			if ((item == VcModel.Controller || item.Kind == "MechUnit") && IsHandleCreated)
 				BeginInvoke(new MethodInvoker(ShowStatus));
+			else if (item.Kind == "SimEvent" && attr == "response" && IsHandleCreated)
+				BeginInvoke(new MethodInvoker(delegate { _answer.Text = item["instruction"] + ": answered " + item["response"]; }));
 		}
 
 		private void ShowStatus()
