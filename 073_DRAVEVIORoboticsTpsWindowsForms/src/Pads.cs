@@ -115,9 +115,9 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 namespace DRAVEVIO.Robotics.Tps.Controls
 {
 	/// <summary>
-	/// The pendant's numeric keypad. Its keys edit the text of Target; OK accepts a number within
-	/// Min and Max, Cancel restores the text Target had when it was attached. Both set DialogResult
-	/// and raise Closed; the keypad stays where it is.
+	/// The pendant's numeric keypad. Its keys edit the text of Target, the first one replacing the
+	/// text selected in it; OK accepts a number within Min and Max, Cancel restores the text Target
+	/// had when it was attached. Both set DialogResult and raise Closed; the keypad stays where it is.
 	/// </summary>
 	public class TpsCtrlNumPadWrapper : TpsControl
 	{
@@ -156,7 +156,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			AddKey("<-", new Rectangle(4, 172, 50, 38));
 			AddKey("OK", new Rectangle(58, 172, 50, 38));
 			AddKey("Cancel", new Rectangle(112, 172, 50, 38)).Font = TpsFont.Font8b;
-			_limits.Bounds = new Rectangle(4, 214, 160, 32);
+			_limits.Bounds = new Rectangle(4, 212, 160, 38);
 			_limits.Visible = false;
 			Controls.Add(_limits);
 		}
@@ -222,6 +222,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 			string key = ((Control)sender).Text;
 			string text = _target.Text;
+			if(key != "OK" && key != "Cancel" && _target.SelectionLength > 0)
+			{
+				// The views select the old value for overwrite: the first key replaces the selection.
+				text = text.Remove(_target.SelectionStart, _target.SelectionLength);
+				if(key == "<-")
+				{
+					_target.Text = text;
+					return;
+				}
+			}
 			switch(key)
 			{
 				case "OK":
