@@ -60,12 +60,15 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			MainPanel.Controls.Add(_lviewWorkareas);
 
 			_tbxValue.Visible = false;
+			_tbxValue.Font = _lviewWorkareas.Font;
 			MainPanel.Controls.Add(_tbxValue);
+			// The keypad sits on the view, above its command bar, and takes the runtime's whole numbers.
 			_numPad.Visible = false;
 			_numPad.EnablePoint = false;
-			_numPad.Target = _tbxValue;
+			_numPad.Min = int.MinValue;
+			_numPad.Max = int.MaxValue;
 			_numPad.Closed += new EventHandler(NumPad_Closed);
-			MainPanel.Controls.Add(_numPad);
+			Controls.Add(_numPad);
 			FillList();
 		}
 
@@ -90,7 +93,15 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		{
 			if (_lviewWorkareas.SelectedItem == null)
 				return;
+			// The value is typed over its cell, left of the keypad, with the old value selected for overwrite.
+			Rectangle r = _lviewWorkareas.SelectedItem.Bounds;
+			_tbxValue.Bounds = new Rectangle(_columnHeaderWorkarea.Width, r.Top, _numPad.Left - _columnHeaderWorkarea.Width, r.Height);
 			_tbxValue.Text = _lviewWorkareas.SelectedItem.SubItems[1].Text;
+			_numPad.Target = _tbxValue;
+			_tbxValue.Visible = true;
+			_tbxValue.BringToFront();
+			_tbxValue.SelectAll();
+			_tbxValue.Focus();
 			_numPad.Visible = true;
 			_numPad.BringToFront();
 			_lviewWorkareas.Enabled = false;
@@ -100,6 +111,7 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		private void NumPad_Closed(object sender, EventArgs e)
 		{
 			_numPad.Visible = false;
+			_tbxValue.Visible = false;
 			_lviewWorkareas.Enabled = true;
 			ListViewItem item = _lviewWorkareas.SelectedItem;
 			if (_numPad.DialogResult != DialogResult.OK || item == null)

@@ -385,6 +385,20 @@ namespace TpsViewPmViewMain.Tests
 			Assert.AreEqual("15", Get<ListView>(tune, "_lviewWorkareas").Items[1].SubItems[1].Text);
 		}
 
+		/// <summary>M5: the keys typed over a tune value replace it, and the runtime gets what was typed.</summary>
+		[TestMethod]
+		public void TuneValueTypedOverTheOldOneIsWritten()
+		{
+			PmProject p = new PmProject(Res);
+			p.OpenProject("Pal");
+			p.SetTune(2, 12);
+			PmViewTune tune = Shown(new PmViewTune(p, Res));
+			Get<ListView>(tune, "_lviewWorkareas").SelectedIndex = 1;
+			Call(tune, "Edit_Click", null, EventArgs.Empty);
+			Keys(Get<TpsCtrlNumPadWrapper>(tune, "_numPad"), "2", "0", "OK");
+			Assert.AreEqual(20, p.GetTune(2));
+		}
+
 		/// <summary>M6: the test view is reached from tune and switches lists.</summary>
 		[TestMethod]
 		public void TestViewFromTuneSwitchesLists()
