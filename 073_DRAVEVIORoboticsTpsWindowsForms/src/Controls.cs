@@ -90,7 +90,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		}
 
 		/// <summary>
-		/// The commands on the bar along the bottom of the view; the bar appears with the first use.
+		/// The commands on the bar along the bottom of the view; the bar is made with the first use and
+		/// shows while it holds a visible command.
 		/// </summary>
 		public MainMenu MainMenu
 		{

@@ -328,7 +328,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 	/// <summary>
 	/// A bar of command buttons, one per menu item; DockToRight items stand at the right end. An item
-	/// with items of its own opens them as a popup menu above the bar.
+	/// with items of its own opens them as a popup menu above the bar. Without a visible item the bar is hidden.
 	/// </summary>
 	public class CommandBar : TpsControl
 	{
@@ -385,6 +385,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			{
 				if(item.Visible) count++;
 			}
+			Visible = count > 0;
 			if(count > 0)
 			{
 				int share = Width / Math.Max(4, count);

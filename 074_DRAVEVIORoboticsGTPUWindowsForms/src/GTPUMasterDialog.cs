@@ -22,6 +22,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		private Panel _mainPanel = new Panel();
 		private MenuItem _actionItem;
 		private MenuItem _cancelItem;
+		private MainMenu _menu;
+		private bool _commands;
 
 		public GTPUMasterDialog()
 		{
@@ -54,23 +56,33 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		}
 
 		/// <summary>
-		/// The commands on the bar. A menu assigned here gets ActionItem and CancelItem as its first items.
+		/// The commands on the bar. A menu assigned here gets ActionItem and CancelItem as its first items;
+		/// null leaves the dialog without commands.
 		/// </summary>
 		public new MainMenu Menu
 		{
 			get { return MainMenu; }
 			set
 			{
-				MainMenu menu = value == null ? new MainMenu() : value;
-				if(!menu.MenuItems.Contains(_actionItem))
+				if(_menu != null)
 				{
-					menu.MenuItems.Insert(0, _actionItem);
+					_menu.MenuItems.Changed -= new EventHandler(OnMenuChanged);
 				}
-				if(!menu.MenuItems.Contains(_cancelItem))
+				_menu = value;
+				if(value != null)
 				{
-					menu.MenuItems.Insert(1, _cancelItem);
+					if(!value.MenuItems.Contains(_actionItem))
+					{
+						value.MenuItems.Insert(0, _actionItem);
+					}
+					if(!value.MenuItems.Contains(_cancelItem))
+					{
+						value.MenuItems.Insert(1, _cancelItem);
+					}
+					value.MenuItems.Changed += new EventHandler(OnMenuChanged);
 				}
-				MainMenu = menu;
+				MainMenu = value;
+				Arrange();
 			}
 		}
 
@@ -145,6 +157,29 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			CancelItem_Click(sender, e);
 		}
 
+		private void OnMenuChanged(object sender, EventArgs e)
+		{
+			if(HasCommands() != _commands)
+			{
+				Arrange();
+			}
+		}
+
+		/// <summary>
+		/// Whether the menu shows a command; without one the dialog has no bar.
+		/// </summary>
+		private bool HasCommands()
+		{
+			if(_menu != null)
+			{
+				foreach(MenuItem item in _menu.MenuItems)
+				{
+					if(item.Visible) return true;
+				}
+			}
+			return false;
+		}
+
 		protected override void OnTextChanged(EventArgs e)
 		{
 			base.OnTextChanged(e);
@@ -158,7 +193,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		}
 
 		/// <summary>
-		/// Lays out title, main panel and bar for the dialog's size.
+		/// Lays out title, main panel and bar for the dialog's size; without commands the main panel
+		/// reaches the bottom.
 		/// </summary>
 		protected virtual void Arrange()
 		{
@@ -171,7 +207,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			_icon.Bounds = new Rectangle(2, 2, TitleHeight - 4, TitleHeight - 4);
 			_title.Text = (_icon.Image != null ? "      " : string.Empty) + Text;
 			int top = TitleHeight;
-			_mainPanel.Bounds = new Rectangle(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top - BarHeight));
+			_commands = HasCommands();
+			_mainPanel.Bounds = new Rectangle(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top - (_commands ? BarHeight : 0)));
 		}
 	}
 
