@@ -35,6 +35,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			"VIEWJOG_TXT_ITEMLOCK", "VIEWJOG_TXT_ITEMTOOL", "VIEWJOG_TXT_ITEMWOBJ", "VIEWJOG_TXT_ITEMLOAD" };
 		private static readonly string[] _images = { "TpsQuickSetMechUnitRobot.gif", "TpsQuickSetMotionLinear.jpg", "TpsQuickSetIncrNo.gif",
 			"TpsJoystickLockUnlocked.jpg", "TpsQuickSetCoordTool.gif", "TpsQuickSetCoordWobj.gif", "TpsQuickSetEmpty.gif" };
+		// The increments by value, named as the increment dialog names them.
+		private static readonly string[] _increments = { "VIEWJOG_TXT_INCNONE", "VIEWJOG_TXT_INCSMALL", "VIEWJOG_TXT_INCMEDIUM",
+			"VIEWJOG_TXT_INCLARGE", "VIEWJOG_TXT_INCUSER" };
 
 		public TpsViewJogging()
 		{
@@ -112,7 +115,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		/// </summary>
 		private void UpdateProperties()
 		{
-			string[] values = { _dclJogging.ActiveMechUnit.Name, _dclJogging.ActiveMotionMode.ToString(), _dclJogging.ActiveIncrement.ToString(),
+			string[] values = { _dclJogging.ActiveMechUnit.Name, MotionModeText(_dclJogging.ActiveMotionMode), _tpsRM.GetString(_increments[(int)_dclJogging.ActiveIncrement]),
 				_joystickLock.ToString(), _dclJogging.ActiveTool, _dclJogging.ActiveWorkObject, _dclJogging.ActivePayLoad };
 			_mechUnitButton.MechType = _dclJogging.ActiveMechUnit.Type;
 			_motionModeButton.MotionMode = _dclJogging.ActiveMotionMode;
@@ -122,6 +125,23 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				_items[i].Selected = false;
 				_items[i].Pressed = false;
 				_items[i].ItemText = _tpsRM.GetString(_labels[i]) + "\n" + values[i];
+			}
+		}
+
+		/// <summary>
+		/// The motion mode named as the motion-mode dialog names it.
+		/// </summary>
+		private string MotionModeText(MotionModeType mode)
+		{
+			switch (mode)
+			{
+				case MotionModeType.LinearMode: return _tpsRM.GetString("QUICKSE_TXT_SELML");
+				case MotionModeType.ActiveAxes13: return _tpsRM.GetString("QUICKSE_TXT_SELMA1");
+				case MotionModeType.ActiveAxes46: return _tpsRM.GetString("QUICKSE_TXT_SELMA2");
+				case MotionModeType.ActiveAxes79: return _tpsRM.GetString("QUICKSE_TXT_SELMA3");
+				case MotionModeType.Reorient: return _tpsRM.GetString("QUICKSE_TXT_SELMR");
+				case MotionModeType.Arm: return _tpsRM.GetString("QUICKSE_TXT_SELMARM");
+				default: return mode.ToString();
 			}
 		}
 

@@ -137,6 +137,22 @@ namespace JoggingView.Tests
 			Assert.AreEqual("tool1 wobj1 load1", rob["tool"] + " " + rob["wobj"] + " " + rob["payload"]);
 		}
 
+		/// <summary>Linear mode and no increment share their values with other enum names; the view names them as the dialogs do.</summary>
+		[TestMethod]
+		public void LinearModeAndNoIncrement_NamedAsInTheirDialogs()
+		{
+			using (Jogging jogging = new Jogging())
+			{
+				jogging.ActiveMotionMode = MotionModeType.LinearMode;
+				jogging.ActiveIncrement = IncrementalModeType.None;
+			}
+			_view.Uninstall();
+			_view.Install(null, null);
+			TpsResourceManager rm = new TpsResourceManager();
+			StringAssert.EndsWith(_view.Properties.TpsJoggingPropertyBrowserItems[1].ItemText, "\n" + rm.GetString("QUICKSE_TXT_SELML"));
+			StringAssert.EndsWith(_view.Properties.TpsJoggingPropertyBrowserItems[2].ItemText, "\n" + rm.GetString("VIEWJOG_TXT_INCNONE"));
+		}
+
 		[TestMethod]
 		public void ToolData_AddedChangedAndDeleted()
 		{
