@@ -254,6 +254,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				AnchorRightAdd(_cmdNextMove);
 				Controls.Add(_cmdNextMove);
 
+				// The texts are wider than the images: each button takes its text's width, still centred.
+				foreach (TpsCtrlPicButtonEx btn in new TpsCtrlPicButtonEx[] { _cmdStepIn, _cmdStepOut, _cmdStepOver, _cmdNextMove })
+				{
+					int width = Math.Max(btn.Width, TextRenderer.MeasureText(btn.Text, btn.Font).Width);
+					btn.Bounds = new Rectangle((250 - width) / 2, btn.Top, width, btn.Height);
+				}
+
 				LeftCaption = _tpsRM.GetString("QUICKSE_TXT_SELPRG");
 				RightCaption = _tpsRM.GetString("QUICKSE_TXT_STEPTITLE");
 			} 

@@ -217,9 +217,15 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 {
                     Rectangle text = _TextRect();
                     int y = text.Top + text.Height / 2;
+                    int x = ImageLeft + (img == null ? 0 : img.Width);
+                    if (_textPos == TpsCtrlPicButtonExTextPos.Below && Text.Length > 0)
+                    {
+                        // A text below the image may be wider than it: the line starts where the text ends.
+                        x = Math.Max(x, (Width + TextRenderer.MeasureText(Text, Font).Width) / 2);
+                    }
                     using (Pen pen = new Pen(_connectionLineColor, _connectionLineWidth))
                     {
-                        g.DrawLine(pen, ImageLeft + (img == null ? 0 : img.Width), y, Width, y);
+                        g.DrawLine(pen, x, y, Width, y);
                     }
                 }
                 base.OnPaint(e);
