@@ -300,20 +300,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 
 		private static bool BoxShown(string text)
 		{
-			foreach (Form f in Application.OpenForms)
-				if (Contains(f, text))
-					return true;
-			return false;
-		}
-
-		private static bool Contains(Control c, string text)
-		{
-			if (c is DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBox && ((string)Field(c, "_text")).StartsWith(text.Trim()))
-				return true;
-			foreach (Control child in c.Controls)
-				if (Contains(child, text))
-					return true;
-			return false;
+			return Box(t => t.StartsWith(text.Trim())) != null;
 		}
 	}
 }

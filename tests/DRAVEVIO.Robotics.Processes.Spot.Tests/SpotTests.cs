@@ -218,10 +218,10 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			SpotViewManualAction view = Open(new SpotViewManualAction(_spot, Rm, CtrlOperatingMode.ManualReduced, "T_ROB1"));
 			object panel = Field(view, "_spotPneumaticGunPanel");
 			Call(panel, "ManualActionClicked", Field(panel, "_btnWeld"), EventArgs.Empty);
-			Assert.IsTrue(Until(() => Box(Rm.GetString("VIEWRCO_TXT_REGAINMSG2")) != null));
+			Assert.IsTrue(Until(() => BoxShown(Rm.GetString("VIEWRCO_TXT_REGAINMSG2"))));
 			Assert.AreEqual(string.Empty, TaskItem()["calledRoutine"]);
 
-			Press(Box(Rm.GetString("VIEWRCO_TXT_REGAINMSG2")), Rm.GetString("COMMON_TXT_YES"));
+			Press(Box(t => t == Rm.GetString("VIEWRCO_TXT_REGAINMSG2")), Rm.GetString("COMMON_TXT_YES"));
 
 			Assert.IsTrue(Until(() => TaskItem()["calledRoutine"] == "ManSpot"));
 			Assert.IsFalse(VcModel.Controller.Flag("offPath"));
@@ -324,31 +324,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 
 		private static bool BoxShown(string text)
 		{
-			return Box(text) != null;
-		}
-
-		private static Control Box(string text)
-		{
-			foreach (Form f in Application.OpenForms)
-			{
-				Control box = Find(f, text);
-				if (box != null)
-					return box;
-			}
-			return null;
-		}
-
-		private static Control Find(Control c, string text)
-		{
-			if (c is DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBox && (string)Field(c, "_text") == text)
-				return c;
-			foreach (Control child in c.Controls)
-			{
-				Control box = Find(child, text);
-				if (box != null)
-					return box;
-			}
-			return null;
+			return Box(t => t == text) != null;
 		}
 
 		private static VcItem TaskItem()

@@ -6,8 +6,8 @@ using DRAVEVIO.Robotics.VirtualController;
 namespace DRAVEVIO.Robotics.Processes.Tests
 {
 	/// <summary>
-	/// What the Spot and Dispense tests do to the controller and the views: set its values, run the
-	/// message loop, reach a view's fields and run its handlers.
+	/// What the Spot, Dispense and Integrated PLC tests do to the controller and the views: set its
+	/// values, run the message loop, reach a view's fields, run its handlers and find its message boxes.
 	/// </summary>
 	internal static class ViewDriver
 	{
@@ -53,6 +53,31 @@ namespace DRAVEVIO.Robotics.Processes.Tests
 					return f.GetValue(o);
 			}
 			throw new MissingFieldException(name);
+		}
+
+		/// <summary>The open message box whose text matches, or null.</summary>
+		public static Control Box(Func<string, bool> matches)
+		{
+			foreach (Form f in Application.OpenForms)
+			{
+				Control box = Find(f, matches);
+				if (box != null)
+					return box;
+			}
+			return null;
+		}
+
+		private static Control Find(Control c, Func<string, bool> matches)
+		{
+			if (c is DRAVEVIO.Robotics.Tps.Windows.Forms.GTPUMessageBox && matches((string)Field(c, "_text")))
+				return c;
+			foreach (Control child in c.Controls)
+			{
+				Control box = Find(child, matches);
+				if (box != null)
+					return box;
+			}
+			return null;
 		}
 
 		public static void Call(object o, string method, params object[] args)

@@ -8,6 +8,7 @@ using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
 using DRAVEVIO.Robotics.Tps.Taf;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using static DRAVEVIO.Robotics.Processes.Tests.ViewDriver;
 using TpsViewIntPLC;
 using View = TpsViewIntPLC.TpsViewIntPLC;
 using TabControl = System.Windows.Forms.TabControl;
@@ -75,52 +76,6 @@ namespace TpsViewIntPLC.Tests
 		private static float Get(string name)
 		{
 			return Io.GetSignal(name).Value;
-		}
-
-		private static void Pump(int ms)
-		{
-			DateTime end = DateTime.Now.AddMilliseconds(ms);
-			while (DateTime.Now < end)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(10);
-			}
-		}
-
-		private static bool Until(Func<bool> done)
-		{
-			DateTime end = DateTime.Now.AddSeconds(3);
-			while (!done() && DateTime.Now < end)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(10);
-			}
-			return done();
-		}
-
-		private static object Field(object o, string name)
-		{
-			for (Type t = o.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-				if (f != null)
-					return f.GetValue(o);
-			}
-			throw new MissingFieldException(name);
-		}
-
-		private static void Call(object o, string method, params object[] args)
-		{
-			for (Type t = o.GetType(); t != null; t = t.BaseType)
-			{
-				MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
-				if (m != null)
-				{
-					m.Invoke(o, args);
-					return;
-				}
-			}
-			throw new MissingMethodException(method);
 		}
 
 		private TabControl Tabs { get { return (TabControl)Field(_view, "tabView"); } }
