@@ -23,7 +23,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		private MenuItem _actionItem;
 		private MenuItem _cancelItem;
 		private MainMenu _menu;
-		private bool _commands;
 
 		public GTPUMasterDialog()
 		{
@@ -159,10 +158,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		private void OnMenuChanged(object sender, EventArgs e)
 		{
-			if(HasCommands() != _commands)
-			{
-				Arrange();
-			}
+			Arrange();
 		}
 
 		/// <summary>
@@ -207,8 +203,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			_icon.Bounds = new Rectangle(2, 2, TitleHeight - 4, TitleHeight - 4);
 			_title.Text = (_icon.Image != null ? "      " : string.Empty) + Text;
 			int top = TitleHeight;
-			_commands = HasCommands();
-			_mainPanel.Bounds = new Rectangle(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top - (_commands ? BarHeight : 0)));
+			_mainPanel.Bounds = new Rectangle(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top - (HasCommands() ? BarHeight : 0)));
 		}
 	}
 
