@@ -419,7 +419,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 		public View View { get { return _view; } set { _view = value; Invalidate(); } }
 		public bool ShowSelection { get { return _showSelection; } set { _showSelection = value; Invalidate(); } }
 		/// <summary>
-		/// Whether rows under the scroll buttons can be tapped as well.
+		/// Stored for the callers that set it. Rows stop short of the scroll buttons, so a tap on a drawn
+		/// button scrolls either way.
 		/// </summary>
 		public bool SelectionEnabledOverScrollbuttons { get { return _selectionOverScrollButtons; } set { _selectionOverScrollButtons = value; } }
 		/// <summary>
@@ -646,11 +647,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 			if(Overflows && e.X >= Width - _borderSize - ScrollButtonWidth)
 			{
 				int mid = HeaderHeight + (Height - HeaderHeight) / 2;
-				if(!_selectionOverScrollButtons || e.Y < HeaderHeight)
-				{
-					if(e.Y < mid) ScrollUp(VisibleRows); else ScrollDown(VisibleRows);
-					return;
-				}
+				if(e.Y < mid) ScrollUp(VisibleRows); else ScrollDown(VisibleRows);
+				return;
 			}
 			int index = IndexAt(e.Y);
 			if(index >= 0 && _items[index].Enabled)
