@@ -88,8 +88,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 
 		private void BuildSignalRows()
 		{
-			_grpFlows.Controls.Clear();
-			_grpGuns.Controls.Clear();
+			DisposeRows(_grpFlows);
+			DisposeRows(_grpGuns);
 			_flowLabels.Clear();
 			_gunLamps.Clear();
 			GuiConfig_Equipment conf = _currentEquipment.GuiConfig;
@@ -123,6 +123,14 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 				y += 36;
 			}
 			DisplaySignals();
+		}
+
+		private static void DisposeRows(TpsCtrlGroupBox group)
+		{
+			while(group.Controls.Count > 0)
+			{
+				group.Controls[0].Dispose();
+			}
 		}
 
 		/// <summary>

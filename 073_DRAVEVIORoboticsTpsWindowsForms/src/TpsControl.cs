@@ -6,8 +6,9 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 	/// <summary>
 	/// Base of the pendant's controls. Its window handle is created at construction, so that a control
 	/// can Invoke onto the GUI thread before it is shown. Added to a parent that has no handle yet, it
-	/// keeps its handle and makes it again under the parent once the parent has one, as Mono does not
-	/// move a handle made earlier into the parent's window.
+	/// keeps its handle and is added to the parent again once the parent has one, as Mono does not
+	/// move a handle made earlier into the parent's window. Adding moves the handle and its children's;
+	/// making it again would leave the children's old windows behind in the new one.
 	/// </summary>
 	public class TpsControl : UserControl
 	{
@@ -38,9 +39,11 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
 		private void OnParentHandleCreated(object sender, EventArgs e)
 		{
-			_waitedParent.HandleCreated -= new EventHandler(OnParentHandleCreated);
-			_waitedParent = null;
-			RecreateHandle();
+			Control parent = _waitedParent;
+			int index = parent.Controls.GetChildIndex(this);
+			parent.Controls.Remove(this);
+			parent.Controls.Add(this);
+			parent.Controls.SetChildIndex(this, index);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -44,6 +45,24 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms.Tests
 		}
 
 		[TestMethod]
+		public void RowsOfAGroupAddedBeforeItsParentHasAHandleKeepTheirWindows()
+		{
+			// The Dispense process signals: rows in a group that is added to the view before the view is shown.
+			// Were their windows made again, the old ones would stay on screen after the rows are removed.
+			using (Form form = new Form())
+			{
+				TpsControl group = new TpsControl();
+				Label row = new Label();
+				group.Controls.Add(row);
+				IntPtr window = row.Handle;
+				form.Controls.Add(group);
+				form.Show();
+				Assert.AreEqual(window, row.Handle);
+				Assert.AreEqual(form.PointToScreen(group.Location), group.PointToScreen(Point.Empty));
+			}
+		}
+
+		[TestMethod]
 		public void ListRowsHeaderAndSelection()
 		{
 			ListView list = new ListView();
@@ -63,6 +82,31 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms.Tests
 			list.SelectedIndex = 1;
 			Assert.AreEqual(-1, list.SelectedIndex);
 			list.Dispose();
+		}
+
+		private class TappedList : ListView
+		{
+			public void Tap(int x, int y)
+			{
+				OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+				OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+			}
+		}
+
+		[TestMethod]
+		public void TheLowerScrollButtonScrollsAListThatAllowsSelectionOverIt()
+		{
+			// System Info's tree list sets the flag; with its groups expanded the rows overflow.
+			using (TappedList list = new TappedList())
+			{
+				list.SelectionEnabledOverScrollbuttons = true;
+				list.Bounds = new Rectangle(0, 0, 200, 100);
+				for (int i = 0; i < 10; i++)
+					list.Items.Add(new ListViewItem("row " + i));
+				list.Tap(list.Width - 5, list.Height - 5);
+				Assert.IsTrue(list.CurrentScrollIndex > 0);
+				Assert.AreEqual(-1, list.SelectedIndex);
+			}
 		}
 
 		[TestMethod]
