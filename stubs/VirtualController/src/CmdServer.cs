@@ -198,7 +198,13 @@ namespace DRAVEVIO.Robotics.VirtualController
 		private static double[] Scale(double[] a, double s) { return new double[] { a[0] * s, a[1] * s, a[2] * s }; }
 		private static double Dot(double[] a, double[] b) { return a[0] * b[0] + a[1] * b[1] + a[2] * b[2]; }
 		private static double Len(double[] a) { return Math.Sqrt(Dot(a, a)); }
-		private static double[] Norm(double[] a) { return Scale(a, 1 / Len(a)); }
+		private static double[] Norm(double[] a)
+		{
+			double len = Len(a);
+			if (len < 1e-9)
+				throw new ArgumentException("Calib: the points do not determine a result");
+			return Scale(a, 1 / len);
+		}
 		private static double[] Cross(double[] a, double[] b)
 		{
 			return new double[] { a[1] * b[2] - a[2] * b[1], a[2] * b[0] - a[0] * b[2], a[0] * b[1] - a[1] * b[0] };
