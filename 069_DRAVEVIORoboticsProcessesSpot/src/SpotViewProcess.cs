@@ -126,9 +126,10 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			
 			_curCmdBarItemHandlers= new EventHandler[2];
 																
-			// Components must exist before Subscribe, since the signal handlers write into the
-			// panels and Subscribe sets the simulated icon.
+			// Components and the handle must exist before Subscribe, since the signal handlers
+			// write into the panels through Invoke and Subscribe sets the simulated icon.
 			InitializeComponent();
+			CreateHandle();
 			Subscribe();
 		}
 			

@@ -112,6 +112,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 		public void EquipmentViewSetsOutputAndGroupOutput()
 		{
 			SpotViewProcess view = EquipmentView("Water and air");
+			Assert.IsFalse(BoxShown(Rm.GetString("SPOT_MSGBOX_TXT_WATERANDAIRSIGNALCHANGEERROR")));
 			ListView outputs = (ListView)Field(Field(view, "_spotOutputSignals"), "_listViewOutputSignals");
 			Select(outputs, "G1_water_start");
 			Call(Field(view, "_spotOutputSignals"), "_onIOSignalItemClick", outputs, EventArgs.Empty);
