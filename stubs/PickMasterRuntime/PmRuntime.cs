@@ -514,8 +514,10 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				}
 				f.State = PMRC_FLOW_STATE.Running;
 				f.StopOption = PMRC_STOP_OPTION.NoOption;
-				SendFlow(f, 0);
+				// The project's new state goes before the flow's reply: a client settles its menus on
+				// the state, and answers the reply with its offer to restart the robot program.
 				UpdateIdle();
+				SendFlow(f, 0);
 			});
 		}
 

@@ -296,10 +296,24 @@ namespace TpsViewPmViewMain.Tests
 			restart.ItemOK.PerformClick();
 			Assert.AreEqual(PmProject.FlowInfo.StopState.StopWithInfo, p.FlowStopInfo[0].State);
 
+			// The robot is off its path with RAPID stopped: the restart offers a regain, and Yes applies
+			// to Restart program.
+			foreach (VcItem t in VcModel.Root.Items("Task"))
+				VcModel.Set(t, "executionState", "Stopped");
+			VcModel.Set(VcModel.Controller, "state", "MotorsOn");
+			VcModel.Set(VcModel.Controller, "offPath", "true");
 			Call(prod, "StartFlow_Click", null, EventArgs.Empty);
 			Answer(prod, "Workareas in error: PalletA", DialogResult.OK);
+			Answer(Application.OpenForms[0], Res.GetString("VIEWRCO_TXT_REGAINMSG2"), DialogResult.Yes);
 			Pump(() => p.CurrentState == StateID.Running && FlowState(prod, 0, 1) == "Running");
 			Assert.IsFalse(p.FlowStopInfo[0].Stop);
+			DateTime settled = DateTime.Now.AddMilliseconds(300);
+			Pump(() => DateTime.Now > settled);
+			Assert.IsTrue(Get<MenuItem>(prod, "_mitemRestartRapid").Enabled);
+			Get<MenuItem>(prod, "_mitemRestartRapid").PerformClick();
+			Assert.IsFalse(VcModel.Controller.Flag("offPath"));
+			Assert.IsFalse(Get<MenuItem>(prod, "_mitemRestartRapid").Enabled);
+			Assert.IsTrue(new DRAVEVIO.Robotics.Controllers.Controller().Rapid.GetTasks().Any(t => t.ExecutionState == DRAVEVIO.Robotics.Controllers.RapidDomain.ExecutionState.Running));
 		}
 
 		/// <summary>M3: an error raised before Messages is first opened is listed there.</summary>
@@ -313,19 +327,6 @@ namespace TpsViewPmViewMain.Tests
 			p.RequestJobStart("A", 1, 0, 0);
 			ListView messages = Get<ListView>(Get<PmViewErrorMessages>(prod, "_errMsg"), "_lviewMessages");
 			Pump(() => messages.Items.Count > 0);
-		}
-
-		/// <summary>M3: the RAPID program is restarted from the project menu.</summary>
-		[TestMethod]
-		public void RestartProgramStartsRapid()
-		{
-			PmProject p = Started("Pal");
-			PmViewProduction prod = Production(p, 0);
-			VcModel.Set(VcModel.Controller, "state", "MotorsOn");
-			Get<MenuItem>(prod, "_mitemRestartRapid").Enabled = true;
-			Get<MenuItem>(prod, "_mitemRestartRapid").PerformClick();
-			Assert.IsFalse(Get<MenuItem>(prod, "_mitemRestartRapid").Enabled);
-			Assert.IsTrue(new DRAVEVIO.Robotics.Controllers.Controller().Rapid.GetTasks().Any(t => t.ExecutionState == DRAVEVIO.Robotics.Controllers.RapidDomain.ExecutionState.Running));
 		}
 
 		/// <summary>M3: the project is stopped after confirmation and started again from the menu.</summary>
