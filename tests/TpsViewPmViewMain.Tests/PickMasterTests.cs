@@ -298,8 +298,8 @@ namespace TpsViewPmViewMain.Tests
 
 			// The robot is off its path with RAPID stopped: the restart offers a regain, and Yes applies
 			// to Restart program.
-			foreach (VcItem t in VcModel.Root.Items("Task"))
-				VcModel.Set(t, "executionState", "Stopped");
+			using (DRAVEVIO.Robotics.Dcl.Rapid.Rapid rapid = new DRAVEVIO.Robotics.Dcl.Rapid.Rapid())
+				rapid.Stop(DRAVEVIO.Robotics.Dcl.Rapid.StopMode.Instruction, DRAVEVIO.Robotics.Dcl.Rapid.RobUseTSPState.No);
 			VcModel.Set(VcModel.Controller, "state", "MotorsOn");
 			VcModel.Set(VcModel.Controller, "offPath", "true");
 			Call(prod, "StartFlow_Click", null, EventArgs.Empty);
