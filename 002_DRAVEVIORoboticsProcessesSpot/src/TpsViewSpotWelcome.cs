@@ -723,6 +723,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
         protected override void Dispose(
         bool disposing)
         {
+            TpsResourceManager rm = this._tpsRm;
             try
             {
                 // Makes a second Dispose a no-op, and base.Dispose runs only once.
@@ -831,7 +832,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
             catch (Exception e)
             {
                 GTPUMessageBox.Show(
-                    this.Parent.Parent, (MessageBoxEventHandler)null, _tpsRm.GetString("SPOT_MSGBOX_TXT_CLOSINGDOWN") + e.Message, this._tpsRm.GetString("SPOT_MSGBOX_CAPTION_APPLICATIONERROR"),
+                    this.Parent.Parent, (MessageBoxEventHandler)null, rm.GetString("SPOT_MSGBOX_TXT_CLOSINGDOWN") + e.Message, rm.GetString("SPOT_MSGBOX_CAPTION_APPLICATIONERROR"),
                     MessageBoxIcon.Hand,
                     MessageBoxButtons.OK);
             }
