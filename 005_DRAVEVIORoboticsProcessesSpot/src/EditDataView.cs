@@ -1005,10 +1005,9 @@ namespace DRAVEVIO.Robotics.Processes.Spot
             {
                 if (_valueChanged)
                 {
-                    // TagInfo is updated before the controller write. Undo reloads from TagInfo,
+                    // TagInfo is updated once the controller write succeeds. Undo reloads from TagInfo,
                     // so after OK it restores the written values, not the ones the dialog opened
                     // with.
-                    SpotData.TagInfo = CurrentRapidData;
                     rapidData = controller.Rapid.GetRapidData(_selectedTask, _moduleName, _instanceName);
                     IRapidData data = rapidData.Value;
                     // For an array only the element at _index is read, filled and written back. A
@@ -1024,11 +1023,19 @@ namespace DRAVEVIO.Robotics.Processes.Spot
                         data.FillFromString(CurrentRapidData);
                         rapidData.Value = data;
                     }
+                    SpotData.TagInfo = CurrentRapidData;
                    
                 }
             }
-            catch (System.Exception)
-            { }
+            catch (System.Exception ex)
+            {
+                GTPUMessageBox.Show(this, null,
+                    ex.Message,
+                    _tpsRm.GetString("SPOT_MSGBOX_CAPTION_UNEXPECTED"),
+                    MessageBoxIcon.Error,
+                    MessageBoxButtons.OK);
+                return;
+            }
             finally
             {
                 if (rapidData != null)

@@ -173,6 +173,31 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.AreEqual("[1,4500,2,0.5]", Value("spot10"));
 		}
 
+		// S6: a write that the controller refuses is reported, and Undo brings back the stored record.
+		[TestMethod]
+		public void EditReportsARefusedWrite()
+		{
+			object edit = Edit("spot10");
+			EnterValue(edit, "tip_force :=", "4500");
+			VcItem data = VcModel.Find("Data", "spot10");
+			int index = data.Parent.Children.IndexOf(data);
+			data.Parent.Children.Remove(data);
+			try
+			{
+				Call(edit, "ActionItem_Click", this, EventArgs.Empty);
+			}
+			finally
+			{
+				data.Parent.Children.Insert(index, data);
+			}
+			Control box = Box(t => t.Contains("spot10"));
+			Assert.IsNotNull(box);
+			_open.Add(box);
+			Press(box, Rm.GetString("COMMON_TXT_OK"));
+			Call(edit, "OnUndoClick", this, EventArgs.Empty);
+			Assert.AreEqual("[1,2000,2,0.5]", Field(edit, "_changedRapidValues"));
+		}
+
 		// S6: a value above MAX_TIP_FORCE is refused by the keypad and the record stays.
 		[TestMethod]
 		public void EditRefusesValueAboveLimit()
