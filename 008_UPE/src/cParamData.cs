@@ -709,7 +709,7 @@ namespace UPE
 					}
 				case "udt":
 					//Nominel Wert
-					UInt64 nMaxVal = System.Convert.ToUInt64(
+					UInt64 nMaxVal = zParameter.nBitLength >= 64 ? UInt64.MaxValue : System.Convert.ToUInt64(
 						Math.Pow( 2, Convert.ToDouble( zParameter.nBitLength )));
 
 					regEx = new Regex(@"^[0-9]+,{1}[0]*$");
@@ -728,7 +728,7 @@ namespace UPE
 							nActualVal = System.Convert.ToUInt64(sActualValue);
 							// Apart from the comma cut, the udt value is not rewritten, so leading
 							// zeros stay in sActualValue.
-							if(nActualVal < nMaxVal)
+							if(nActualVal < nMaxVal || zParameter.nBitLength >= 64)
 								return false;
 							else
 							{
@@ -1107,16 +1107,11 @@ namespace UPE
 					}
 					else
 					{
-						UInt64 nUdtTest = nUdtMinValue;
-						// Walks the grid min, min+step, … up to max. With min 2, step 3 and max
+						UInt64 nUdtTest = nUdtActualVal - nUdtMinValue;
+						// Accepts the grid min, min+step, … up to max. With min 2, step 3 and max
 						// 11, the values 2, 5, 8 and 11 pass and 7 fails.
-						while(nUdtTest <= nUdtMaxValue)
-						{
-							if (nUdtTest == nUdtActualVal)
-								return false;
-							else
-								nUdtTest = nUdtTest + nUdtStepValue;
-						}
+						if (nUdtTest == 0 || (nUdtStepValue != 0 && nUdtTest % nUdtStepValue == 0))
+							return false;
 						sFailureInfo = "rangeFailure";
 						return true;
 					}
@@ -1673,21 +1668,15 @@ namespace UPE
 					}
 					else
 					{
-						UInt64 nUdtTest = nUdtMinValue;
-						while(nUdtTest <= nUdtMaxValue)
+						UInt64 nUdtTest = nUdtActualVal - nUdtMinValue;
+						if (nUdtTest == 0 || (nUdtStepValue != 0 && nUdtTest % nUdtStepValue == 0))
 						{
-							if (nUdtTest == nUdtActualVal)
-							{
-								rangeTest = false;
-								break;
-							}
-							else
-							{
-								sFailureInfo = "rangeFailure";
-								nUdtTest = nUdtTest + nUdtStepValue;
-								rangeTest = true;
-
-							}
+							rangeTest = false;
+						}
+						else
+						{
+							sFailureInfo = "rangeFailure";
+							rangeTest = true;
 						}
 					}
 

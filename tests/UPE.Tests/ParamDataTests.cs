@@ -98,5 +98,16 @@ namespace UPE.Tests
             Assert.AreEqual("LIMIT", related);
             Assert.IsTrue(data.checkRangeRelation("lt", "nothing", "400", "integer16", "1000", "0", "10", out related, out failure), "an unknown related parameter rejects");
         }
+
+        [TestMethod, Timeout(10000)]
+        public void UdtChecksEndForAStepOfZeroAndSixtyFourBits()
+        {
+            var data = new cParamData { Parameter = new[] { Param("limit", "udt", "9") } };
+            string failure, related, v = "5";
+            Assert.IsTrue(data.checkRangeRelation("7", "udt", "11", "2", "0", out failure), "off the grid with step 0");
+            Assert.IsTrue(data.checkRangeRelation("gt", "limit", "7", "udt", "11", "2", "0", out related, out failure));
+            Assert.IsFalse(data.checkRangeRelation("8", "udt", "11", "2", "3", out failure), "on the grid");
+            Assert.IsFalse(data.checkEnteredDatatypeRange(ref v, WithBits(Param("a", "udt", null), 64), out failure));
+        }
     }
 }
