@@ -123,6 +123,7 @@ namespace PNIOStartupParameterBroker
                 // For example, "P#E#10" splits into "E" and "10", giving "000E0010".
                 output = addresses[0].PadLeft(4,'0').ToUpper();
                 output += addresses[1].PadLeft(4,'0').ToUpper();
+                Console.WriteLine( output );
             }
         }
         #endregion
