@@ -131,7 +131,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 			{
 				// This control is added to MainPanel, so Parent.Parent is the control that holds
 				// MainPanel.
-				GTPUMessageBox.Show( Parent.Parent, null, String.Format(_tpsRm.GetString("OPTGLD_ERROR_TXT_READDATA"), 
+				// Before it is added (during construction) Parent is null, so no owner is given.
+				GTPUMessageBox.Show( Parent != null ? Parent.Parent : null, null, String.Format(_tpsRm.GetString("OPTGLD_ERROR_TXT_READDATA"), 
 					exception.Message), 
 					_tpsRm.GetString("OPTGLD_MANUAL_TXT_ERROR"), System.Windows.Forms.MessageBoxIcon.Stop, System.Windows.Forms.MessageBoxButtons.OK);				
 			}						
