@@ -366,7 +366,10 @@ namespace DRAVEVIO.Robotics.Tps.Views
 				bool bIsAuto = mode.OperatingMode == Controller.OperatingModeType.Auto;
 				if (bIsAuto)
 				{
-					_internalState = InternalState.Auto;
+					if (_internalState != InternalState.SystemFailure)
+					{
+						_internalState = InternalState.Auto;
+					}
 
 					// close the open control panel item
 					//
@@ -380,8 +383,7 @@ namespace DRAVEVIO.Robotics.Tps.Views
 					return;
 				}
 
-				// Leaving Auto never clears SystemFailure. Only a later switch into Auto replaces
-				// it.
+				// Neither entering nor leaving Auto clears SystemFailure.
 				if (_internalState != InternalState.SystemFailure)
 				{
 					_internalState = InternalState.Normal;

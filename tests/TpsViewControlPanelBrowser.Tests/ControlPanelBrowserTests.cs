@@ -68,6 +68,12 @@ namespace DRAVEVIO.Robotics.Tps.Views.Tests
 				Assert.IsFalse(List(browser).Items.Cast<ListViewItem>().Any(i => i.Enabled), "in system failure the panels are shown disabled");
 				Open(browser, "Safety Controller");
 				Assert.IsNull(ActivePanel(browser));
+				foreach (string mode in new[] { "ManualReduced", "Auto", "ManualReduced" })
+				{
+					VcModel.Set(VcModel.Controller, "operatingMode", mode);
+					System.Threading.Thread.Sleep(300);
+				}
+				Assert.AreEqual(2, (int)Pendant.Get(browser, "_internalState"), "the key to Auto and back keeps the system failure");
 			}
 		}
 	}
