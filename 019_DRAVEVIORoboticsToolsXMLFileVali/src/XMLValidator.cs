@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Tools.XMLFileValidator
 				fileName = xmlFileName;
 			}
 
-			if((pathName != string.Empty) && (fileName != string.Empty))
+			if((pathName != string.Empty) && (fileName != string.Empty) && Directory.Exists(pathName))
 			{
 				// A pattern matching nothing gives an empty array, so nothing is printed for it.
 				allXmlFiles = Directory.GetFiles(pathName, fileName);
