@@ -70,10 +70,24 @@ namespace RenbeTo.Beltetix.CBus.Broker
                     sValue = RenbeTo.Beltetix.Misc.IniFileAccess.GetIniFileString(this.downloadConfigFilePath, "Online", key, "");
                     if (value.CompareTo(sValue) == 0)
                     {
-                        // Writing null is used to remove the key. This leaves a gap that the next
-                        // create call fills.
-                        RenbeTo.Beltetix.Misc.IniFileAccess.WritePrivateProfileString("Online", key, null, this.downloadConfigFilePath);
+                        // Later entries are moved down one slot, and writing null removes the
+                        // last key, so no gap is left.
+                        int next = count;
+                        string gapKey = key;
+                        string nextKey = String.Format(downloadType + "_{0:d3}", next++);
+                        string nextValue = RenbeTo.Beltetix.Misc.IniFileAccess.GetIniFileString(this.downloadConfigFilePath, "Online", nextKey, "");
+                        while ((nextValue != null) && (nextValue != ""))
+                        {
+                            RenbeTo.Beltetix.Misc.IniFileAccess.WritePrivateProfileString("Online", gapKey, nextValue, this.downloadConfigFilePath);
+                            gapKey = nextKey;
+                            nextKey = String.Format(downloadType + "_{0:d3}", next++);
+                            nextValue = RenbeTo.Beltetix.Misc.IniFileAccess.GetIniFileString(this.downloadConfigFilePath, "Online", nextKey, "");
+                        }
+                        RenbeTo.Beltetix.Misc.IniFileAccess.WritePrivateProfileString("Online", gapKey, null, this.downloadConfigFilePath);
                         logger.Info("DeleteDownloadConfigFileEntry: " + key + " in " + this.downloadConfigFilePath);
+                        // The same key now holds the next entry and is checked again.
+                        count--;
+                        sValue = RenbeTo.Beltetix.Misc.IniFileAccess.GetIniFileString(this.downloadConfigFilePath, "Online", key, "");
                     }
                 }
                 while ((sValue != null) && (sValue != ""));
