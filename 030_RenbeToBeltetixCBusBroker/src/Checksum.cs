@@ -24,7 +24,7 @@ namespace RenbeTo.Beltetix.CBus.Broker
 
             HMACMD5 checksumObj = new HMACMD5(key);
 
-            FileStream objStrm = new System.IO.FileStream(fileNameWithPath, FileMode.Open);
+            FileStream objStrm = new System.IO.FileStream(fileNameWithPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             byte[] calcChecksumBytes = checksumObj.ComputeHash(objStrm);
             objStrm.Close();
 
