@@ -60,6 +60,7 @@ namespace CDEXStubExcel
                 if (this.IsBookOpen(strFilePath) == true)
                 {
                     this.sActiveFilePath = strFilePath;
+                    this.oActiveSheet = (_Worksheet)this.oExcelApp.ActiveWorkbook.ActiveSheet;
                     this.oActiveSheet.Activate();
                     return true;
                 }
