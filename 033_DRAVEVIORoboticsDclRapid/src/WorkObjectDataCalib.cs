@@ -101,7 +101,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
                     _ufProg = (String.Compare(bufs[1].Text, "TRUE", true) == 0);
                     _ufMec = bufs[2].Text;
                     //Remove '\' ...
-                    if (_ufMec.Length > 2) _ufMec = _ufMec.Substring(1, _ufMec.Length - 2);
+                    if (_ufMec.Length >= 2) _ufMec = _ufMec.Substring(1, _ufMec.Length - 2);
                 }
 
                 _ufMecInfo = null;
@@ -490,7 +490,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
                     MethodParameter p = method.Parameters.GetParamItem("UFrameMethod");
                     Method mOF = ((Method)p.Value);
 
-                    if (mOF.Name != "NoChange")
+                    if (mOF.Name != "NoChange" && !Moveable)
                     {
                         // This relies on the run having added a "User" entry; GetParamItem returns
                         // null when it is absent.
