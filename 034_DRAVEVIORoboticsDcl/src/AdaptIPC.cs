@@ -131,7 +131,7 @@ namespace DRAVEVIO.Robotics.Dcl
 
 				result = GetIpcSlots( client, ref refData, ref count, ref size );
 
-				if ( result >= 0 && refData.ToInt32() != 0 )
+				if ( result >= 0 && refData != IntPtr.Zero )
 				{
 					slots = new IPCSlot[count];
 
@@ -181,7 +181,7 @@ namespace DRAVEVIO.Robotics.Dcl
 				result = GetSlotName( client, slotID, out buff );
 				if ( result >= 0 )
 				{
-					if ( buff.ToInt32() != 0 )
+					if ( buff != IntPtr.Zero )
 					{
 						// The string is copied before FreeString releases the native buffer.
 						slotName = Marshal.PtrToStringUni( buff );
@@ -218,7 +218,7 @@ namespace DRAVEVIO.Robotics.Dcl
 				int size = 0;
 				IntPtr temp;
 				result = Receive( client, slotId, timeout, out temp, ref size );
-				if ( result >= 0 && temp.ToInt32() != 0  &&  temp.ToInt32() != 0 )
+				if ( result >= 0 && temp != IntPtr.Zero )
 				{
 					RobIPCOutParams outParams = (RobIPCOutParams)Marshal.PtrToStructure( temp, typeof (RobIPCOutParams) );
 					msg.MsgType = outParams.msgType;
@@ -232,7 +232,7 @@ namespace DRAVEVIO.Robotics.Dcl
 					// payload pointer, msg gets a zero-filled buffer of that length. Attach
 					// replaces the message's array, so Capacity then follows the received size.
 					byte[] buffer = new byte[size];
-					if (outParams.refData.ToInt32() != 0)
+					if (outParams.refData != IntPtr.Zero)
 					{
 						Marshal.Copy( outParams.refData, buffer, 0, size );
 					}
