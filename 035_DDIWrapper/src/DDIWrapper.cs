@@ -112,11 +112,15 @@ namespace DDIWrapper
 		public void Dispose()
 		{
             Debug(GetType(), System.Reflection.MethodBase.GetCurrentMethod());
-			// Closes the driver handle directly. No offline event is raised and the listener flag
-			// is left as it is.
-			if (hHandle != 0)
+			// Closes the driver handle directly. No offline event is raised; a running listener
+			// reports the lost connection once on its next check.
+			lock (monitorObj)
 			{
-				DDI_DevCloseNode(hHandle);
+				if (hHandle != 0)
+				{
+					DDI_DevCloseNode(hHandle);
+					hHandle = 0;
+				}
 			}
 		}
 
@@ -199,7 +203,11 @@ namespace DDIWrapper
                     // This only clears the listener flag. A worker that is asleep still runs one
                     // more check after it wakes.
                     StopConnectionListener();
-                    iRetCode = DDI_DevCloseNode(hHandle);
+                    lock (monitorObj)
+                    {
+                        iRetCode = DDI_DevCloseNode(hHandle);
+                        hHandle = 0;
+                    }
                 }
                 // The handle is forgotten even when the driver reports a close error, so a later
                 // OpenNode is not refused.
@@ -572,7 +580,7 @@ namespace DDIWrapper
                 // SendMessage never alters request, so request[0] stays 0x0351 and this fires
                 // whenever retCode is nonzero. Listening then stops and the no-connection event is
                 // raised once.
-                if (request[0] != 0x8351 && retCode != 0)
+                if (blnListen && request[0] != 0x8351 && retCode != 0)
                 {
                     blnListen = false;
                     if (g != null)
@@ -623,7 +631,7 @@ namespace DDIWrapper
                     var retCode = SendMessage(request, ref rcvMsg);
                     // Word 0 must be reply code 0x8081 and word 6 must be zero, or the reply is
                     // not used.
-                    if (rcvMsg != null && rcvMsg[6] == 0 && rcvMsg[0] == 0x8081)
+                    if (retCode == (int)DDIErr.ERR_OK && rcvMsg != null && rcvMsg[6] == 0 && rcvMsg[0] == 0x8081)
                     {
                         var configBytes = GetBytesFromWords(rcvMsg);
                         switch (parameters[i])
@@ -731,7 +739,7 @@ namespace DDIWrapper
                 {
                     var request = new[] { (ushort)0x0081, (ushort)0x0004, slotNumber, (ushort)0x0000, parameters[i], (ushort)0x0000 };
                     var retCode = SendMessage(request, ref rcvMsg);
-                    if (rcvMsg != null && rcvMsg[6] == 0 && rcvMsg[0] == 0x8081)
+                    if (retCode == (int)DDIErr.ERR_OK && rcvMsg != null && rcvMsg[6] == 0 && rcvMsg[0] == 0x8081)
                     {
                         var configBytes = GetBytesFromWords(rcvMsg);
                         switch (parameters[i])
