@@ -88,8 +88,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         }
 
         /// <summary>
-        /// One task: any equipment with a nonzero signal gives Active, otherwise _status is left
-        /// unchanged. More tasks: CurrentEq is reread first, then only the matching equipment
+        /// One task: any equipment with a nonzero signal gives Active, otherwise NonActive.
+        /// More tasks: CurrentEq is reread first, then only the matching equipment
         /// decides. No match leaves _status unchanged.
         /// </summary>
         private void GetActiveStatus()
@@ -97,6 +97,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             // if eq count is 1 then do the Dispensing update without checking for current equipment
             if (_dispenseSystem.NoOfDpTasks < 2)
             {
+                _status = Status.NonActive;
                 foreach (Equipment eq in _dispenseSystem.Equipments)
                 {
                     // The only visible status we're interested in is ACTIVE or NON ACTIVE
