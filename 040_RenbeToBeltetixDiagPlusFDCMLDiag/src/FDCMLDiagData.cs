@@ -45,6 +45,7 @@ namespace RenbeTo.Beltetix.DiagPlus.FDCMLDiagData
 			}
 			catch (Exception)
 			{
+				return false;
 			}
 
 			return true;

@@ -51,7 +51,7 @@ namespace RenbeTo.Beltetix.DiagPlus.FDCMLDiagData.Tests
             var diag = new clsFDCMLDiagData();
             string file = "no-such-device.xml", code = "0x0A01", en = "en";
             short type = 1;
-            Assert.IsTrue(diag.SetFDCMLFile(ref file, ref type));
+            Assert.IsFalse(diag.SetFDCMLFile(ref file, ref type));
             Assert.AreEqual("", diag.GetDiagText(ref code, ref en));
         }
     }
