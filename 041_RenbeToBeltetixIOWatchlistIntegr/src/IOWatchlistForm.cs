@@ -40,6 +40,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.Integration {
             if(ioWatchlistControl.ReadWindowPositionFromSettingsFile(out left, out top, out width, out height)) {
                 if(Screen.PrimaryScreen.Bounds.Width > left) {
                     if(Screen.PrimaryScreen.Bounds.Height > top) {
+                        this.StartPosition = FormStartPosition.Manual;
                         this.Left = left;
                         this.Top = top;
                         this.Width = width;
