@@ -152,9 +152,8 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
                 numOfBytesToCopy++;
             }
 
-            // Swap handles spans of 1, 2, 4 or 8 bytes; a 3, 5, 6 or 7 byte span turns value into
-            // 0.
-            value = Swap(value, numOfBytesToCopy);
+            // The item's own bytes are reversed, whatever the span they fall in.
+            value = SwapBytes(value, (dataLengthBits + 7) / 8);
 
             // 
             // Array Filling
@@ -254,6 +253,15 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
             }
         }
 
+        private static ulong SwapBytes(ulong data, int numOfBytes)
+        {
+            ulong result = 0;
+            for (int i = 0; i < numOfBytes && i < 8; i++) {
+                result = (result << 8) | (data >> (8 * i) & 0xFF);
+            }
+            return result;
+        }
+
         private static ulong SwapQWord(ulong data)
         {
             return (data << 0x38)
@@ -293,7 +301,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
 
             value = BitShifting.Shift(value, (sbyte)(64 - dataLengthBits));
             // byte order swapping is necessary
-            value = Swap(value, numOfBytes);
+            value = SwapBytes(value, (dataLengthBits + 7) / 8);
 
             // Always true; failures surface only as exceptions.
             return true;
@@ -319,7 +327,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         /// </summary>
         public static bool ReadMPM(CTRLCONNLib.Controller controller, ushort totalDataLengthBytes, ushort currentOffsetByte, ushort bufferSizeByte, ref byte[] targetData, ushort targetDataOffset, ref bool exit)
         {
-            if (currentOffsetByte + bufferSizeByte > totalDataLengthBytes) {
+            if (currentOffsetByte + bufferSizeByte >= totalDataLengthBytes) {
                 bufferSizeByte = (ushort)(totalDataLengthBytes - currentOffsetByte);
                 // exit is passed by ref so the enclosing levels stop looping after the trimmed
                 // last chunk.
@@ -403,11 +411,12 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
                 // image value.
                 if (byteOffset % 2 == 0) {
                     newData.CopyTo(tmp, 0);
-                    tmp[tmp.Length - 1] = data[byteOffset + 1];
+                    tmp[tmp.Length - 1] = data[byteOffset + newData.Length];
                 }
                 else {
                     newData.CopyTo(tmp, 1);
                     tmp[0] = data[byteOffset - 1];
+                    byteOffset--;
                 }
                 newData = tmp;
             }

@@ -129,6 +129,10 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess.Tests
             CollectionAssert.AreEqual(new byte[] { 0xBE, 0xEF }, patched);
             IBPDIAccess.SetValueBits(0, 4, 4, 0xF, new byte[] { 0x01 }, out patched);
             CollectionAssert.AreEqual(new byte[] { 0xF1 }, patched);
+            IBPDIAccess.SetValueBits(0, 8, 16, 0xABCD, new byte[] { 1, 2, 3 }, out patched);
+            CollectionAssert.AreEqual(new byte[] { 1, 0xAB, 0xCD }, patched, "a word that spans three bytes");
+            IBPDIAccess.FindData(patched, 0, 8, 16, out value);
+            Assert.AreEqual(0xABCDUL, value);
         }
     }
 }
