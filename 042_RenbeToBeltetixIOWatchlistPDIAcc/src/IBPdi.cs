@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using CTRLCONNLib;
 using RenbeTo.Beltetix.Misc;
 
@@ -16,11 +17,16 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
     {
 
         /// <summary>
-        /// The process images are static, so every IBPdi shares one input and one output snapshot,
-        /// refreshed by whichever item is the manager's FirstReadDataItem.
+        /// The process images are kept per manager, so every IBPdi of a manager shares one input and
+        /// one output snapshot, refreshed by whichever item is the manager's FirstReadDataItem.
         /// </summary>
-        private static byte[] InData;
-        private static byte[] OutData;
+        private class ProcessImages
+        {
+            public byte[] InData;
+            public byte[] OutData;
+        }
+        private static readonly ConditionalWeakTable<PDIManager, ProcessImages> imagesByManager = new ConditionalWeakTable<PDIManager, ProcessImages>();
+        private readonly ProcessImages images;
         private bool isDefaultPDI = false;
         /// <summary>
         /// Position fields start at 0xFFFF until set through PDIndex, BytePos and BitPos; the Read
@@ -31,10 +37,11 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         private ushort bitPos = 0xFFFF;
         public IBPdi(PDIManager pdiManager, TerminalImpl parent, string id, string[] labels, byte dataLength, DataDirection dataDirection, bool readOnly) : base(pdiManager, parent, id, labels, dataLength, dataDirection, readOnly)
         {
-            // Creating any IBPdi clears the shared images, so WriteValue returns false until a
+            // Creating any IBPdi clears its manager's shared images, so WriteValue returns false until a
             // read has refreshed OutData.
-            InData = null;
-            OutData = null;
+            this.images = imagesByManager.GetOrCreateValue(pdiManager);
+            this.images.InData = null;
+            this.images.OutData = null;
         }
 
         /// <summary>
@@ -96,11 +103,11 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
                                     // bits. Outputs use consistency 4096, inputs 0, both from
                                     // offset 0; either failure aborts the read with the localized
                                     // message.
-                                    if (totalOutputLength > 0 && !IBPDIAccess.ReadDTI(this.pdiManager.GetController().CtrlConnController, 0, (ushort)(8 * totalOutputLength), 4096, out OutData)) {
+                                    if (totalOutputLength > 0 && !IBPDIAccess.ReadDTI(this.pdiManager.GetController().CtrlConnController, 0, (ushort)(8 * totalOutputLength), 4096, out this.images.OutData)) {
                                         errorMessage = LanguageText.GetString("ReadDTIErrorMessage");
                                         return false;
                                     }
-                                    if (totalInputLength > 0 && !IBPDIAccess.ReadDTI(this.pdiManager.GetController().CtrlConnController, 0, (ushort)(8 * totalInputLength), 0, out InData)) {
+                                    if (totalInputLength > 0 && !IBPDIAccess.ReadDTI(this.pdiManager.GetController().CtrlConnController, 0, (ushort)(8 * totalInputLength), 0, out this.images.InData)) {
                                         errorMessage = LanguageText.GetString("ReadDTIErrorMessage");
                                         return false;
                                     }
@@ -113,14 +120,14 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
                                     ushort dataSegmentSize = 502;
                                     // The output buffer and its read range are one byte longer
                                     // than the output image.
-                                    OutData = new byte[totalOutputLength + 1];
-                                    InData = new byte[totalInputLength];
-                                    if (totalOutputLength > 0 && !IBPDIAccess.ReadMPM(this.pdiManager.GetController().CtrlConnController, (ushort)(this.pdiManager.OutDataOffset + totalOutputLength + 1), this.pdiManager.OutDataOffset, dataSegmentSize, ref OutData, 0)) {
+                                    this.images.OutData = new byte[totalOutputLength + 1];
+                                    this.images.InData = new byte[totalInputLength];
+                                    if (totalOutputLength > 0 && !IBPDIAccess.ReadMPM(this.pdiManager.GetController().CtrlConnController, (ushort)(this.pdiManager.OutDataOffset + totalOutputLength + 1), this.pdiManager.OutDataOffset, dataSegmentSize, ref this.images.OutData, 0)) {
                                         errorMessage = LanguageText.GetString("ReadDTIErrorMessage");
                                         return false;
                                     }
 
-                                    if (totalInputLength > 0 && !IBPDIAccess.ReadMPM(this.pdiManager.GetController().CtrlConnController, (ushort)(this.pdiManager.InDataOffset + totalInputLength), this.pdiManager.InDataOffset, dataSegmentSize, ref InData, 0)) {
+                                    if (totalInputLength > 0 && !IBPDIAccess.ReadMPM(this.pdiManager.GetController().CtrlConnController, (ushort)(this.pdiManager.InDataOffset + totalInputLength), this.pdiManager.InDataOffset, dataSegmentSize, ref this.images.InData, 0)) {
                                         errorMessage = LanguageText.GetString("ReadDTIErrorMessage");
                                         return false;
                                     }
@@ -133,13 +140,13 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
                     // byteOffset 20 with InDataOffset 16 gives index 4. Only INPUT items use the
                     // input image; OUTPUT and INPUT_OUTPUT read the output image.
                     if (this.dataDirection == DataDirection.INPUT) {
-                        if (!IBPDIAccess.FindData(InData, (ushort)(this.byteOffset - this.pdiManager.InDataOffset), this.bitOffset, this.dataLength, out value)) {
+                        if (!IBPDIAccess.FindData(this.images.InData, (ushort)(this.byteOffset - this.pdiManager.InDataOffset), this.bitOffset, this.dataLength, out value)) {
                             return false;
                         }
                         return true;
                     }
                     else {
-                        if (!IBPDIAccess.FindData(OutData, (ushort)(this.byteOffset - this.pdiManager.OutDataOffset), this.bitOffset, this.dataLength, out value)) {
+                        if (!IBPDIAccess.FindData(this.images.OutData, (ushort)(this.byteOffset - this.pdiManager.OutDataOffset), this.bitOffset, this.dataLength, out value)) {
                             return false;
                         }
                         return true;
@@ -166,19 +173,19 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
                     return WriteTestValue(value, out errorMessage);
                 }
 
-                if (OutData == null) {
+                if (this.images.OutData == null) {
                     return false;
                 }
 
                 switch (this.pdiManager.BrokerType) {
                     case PDIManager.BROKER_TYPE.FC:
-                        if (IBPDIAccess.WriteDTI(this.pdiManager.GetController().CtrlConnController, byteOffset, bitOffset, dataLength, value, OutData)) {
+                        if (IBPDIAccess.WriteDTI(this.pdiManager.GetController().CtrlConnController, byteOffset, bitOffset, dataLength, value, this.images.OutData)) {
                             return true;
                         }
                         break;
 
                     case PDIManager.BROKER_TYPE.SC:
-                        if (IBPDIAccess.WriteMPM(this.pdiManager.GetController().CtrlConnController, byteOffset, bitOffset, dataLength, value, OutData)) {
+                        if (IBPDIAccess.WriteMPM(this.pdiManager.GetController().CtrlConnController, byteOffset, bitOffset, dataLength, value, this.images.OutData)) {
                             return true;
                         }
                         break;
