@@ -1631,10 +1631,28 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
                 if (userData == Convert.ToInt32(StateID.Running))
                 {
                     SetupFlowList();
+                    // Continue with the rebuilt row for this flow, keeping the state just shown.
+                    foreach (ListViewItem newItem in _lviewProject.Items)
+                    {
+                        if (newItem.Text == flowName)
+                        {
+                            newItem.SubItems[LISTVIEW_INDEX_STATE].Text = item.SubItems[LISTVIEW_INDEX_STATE].Text;
+                            newItem.Enabled = item.Enabled;
+                            item = newItem;
+                            break;
+                        }
+                    }
                     if (stopOption == PmFlow.StopOptions.Custom)
                     {
-                        // Find selected flow in global list and set the stop flag
-                        _pmProject.FlowStopInfo[_lviewProject.SelectedItem.Index].Stop = true;
+                        // Find the flow in global list and set the stop flag
+                        for (var i = 0; i < _pmProject.FlowStopInfo.Length; i++)
+                        {
+                            if (_pmProject.FlowStopInfo[i].FlowName == flowName)
+                            {
+                                _pmProject.FlowStopInfo[i].Stop = true;
+                                break;
+                            }
+                        }
                     }
                 }
 
