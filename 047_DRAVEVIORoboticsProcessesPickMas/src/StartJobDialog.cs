@@ -394,8 +394,8 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 
     private void ListOfArguments_ItemActivate(object sender, System.EventArgs e)
     {
-      // Edit is enabled only with a selected row, because mitemEdit_Click reads SelectedItem
-      // without a null check.
+      // Edit is enabled only with a selected row, because mitemEdit_Click needs a selected row
+      // to edit.
       _mItemEdit.Enabled = (this._lviewListOfArguments.SelectedItem != null);
     }
 
@@ -457,8 +457,11 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
         }
 
         // Get numbers of start layers and products
-        LayerCount = Convert.ToInt32(this._lviewListOfArguments.Items[_LayerCountIndex].SubItems[1].Text);
-        ProductCount = Convert.ToInt32(this._lviewListOfArguments.Items[_ProductCountIndex].SubItems[1].Text);
+        if (!int.TryParse(this._lviewListOfArguments.Items[_LayerCountIndex].SubItems[1].Text, out LayerCount) ||
+            !int.TryParse(this._lviewListOfArguments.Items[_ProductCountIndex].SubItems[1].Text, out ProductCount))
+        {
+          return;
+        }
 
         // OperSetId stays -1 when the flow or the selected name is not found, and it is passed on
         // unchanged.
@@ -482,6 +485,10 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
     {
       
 
+      if (this._lviewListOfArguments.SelectedItem == null)
+      {
+        return;
+      }
       Rectangle r = this._lviewListOfArguments.SelectedItem.Bounds;
       // The y offset adds the list's top (UP_LISTBOX + 210) and a 3 pixel margin to the row top;
       // with UP_LISTBOX 30 and a row at Top 20 that gives 30 + 210 + 20 + 3 = 263.

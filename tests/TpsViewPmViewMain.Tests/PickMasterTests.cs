@@ -265,6 +265,10 @@ namespace TpsViewPmViewMain.Tests
 			ListView args = Get<ListView>(dlg, "_lviewListOfArguments");
 			args.SelectedIndex = 0;
 			Call(dlg, "mitemEdit_Click", null, EventArgs.Empty);
+			Keys(Get<TpsCtrlNumPadWrapper>(dlg, "_NumPad"), "<-", "9", "9", "9", "9", "9", "9", "9", "9", "9", "9", "OK");
+			// A count beyond a whole number starts nothing and leaves the dialog to edit it.
+			Call(dlg, "mitemStart_Click", null, EventArgs.Empty);
+			Call(dlg, "mitemEdit_Click", null, EventArgs.Empty);
 			Keys(Get<TpsCtrlNumPadWrapper>(dlg, "_NumPad"), "<-", "2", "OK");
 			Assert.AreEqual("2", args.Items[0].SubItems[1].Text);
 			Call(dlg, "mitemStart_Click", null, EventArgs.Empty);
