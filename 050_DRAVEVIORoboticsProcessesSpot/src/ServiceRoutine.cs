@@ -373,6 +373,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
             if (_activRoutineMsg != null) _activRoutineMsg.Dispose();
             _activRoutineMsg = null;
             _tpsRm = null;
+            base.Dispose(disposing);
         }
 
         #endregion
