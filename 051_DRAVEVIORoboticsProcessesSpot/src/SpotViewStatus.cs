@@ -54,6 +54,9 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 		private	static	int				_activeGuns = 1;
 		private static ArrayList		_numOfActiveGuns;
 
+		// Number of dialogs constructed and not yet disposed
+		private static int				_openInstances = 0;
+
 		// Subscription status
 		private bool				_isSubscribing;
 
@@ -139,6 +142,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			InitializeComponent();
 			UpdateCheckedTask(_selectedTask);
 			Subscribe();
+			_openInstances++;
 		}
 		#endregion
 
@@ -211,13 +215,20 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 							_mainMenu = null;
 						}
 
-						// This clears the gun list shared by all instances and leaves it null.
-						_numOfActiveGuns.Clear();
-						_numOfActiveGuns = null;
+						_openInstances--;
+						if (_openInstances == 0)
+						{
+							// When the last dialog closes, this clears the gun list shared by all instances and leaves it null.
+							_numOfActiveGuns.Clear();
+							_numOfActiveGuns = null;
+						}
 						_spotSystem = null;
 						_tpsRm = null;
 						// The selected task name stays stored, so the next dialog can reuse it.
-						_selectedSpotTask = null;
+						if (_openInstances == 0)
+						{
+							_selectedSpotTask = null;
+						}
 					}
 					base.Dispose(disposing);
 				}
