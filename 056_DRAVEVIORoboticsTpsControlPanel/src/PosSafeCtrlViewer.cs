@@ -364,8 +364,8 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel
                     NodeElement parentNode = null;
 
                     //root node
-                    reader.Read();
-                    // The first node the reader returns becomes the root, with ID "0". Its
+                    reader.MoveToContent();
+                    // The first element the reader reaches becomes the root, with ID "0". Its
                     // attributes are read here because the loop below only looks at later nodes.
                     node = new NodeElement(reader.Name, reader.Depth);
                     node.ID = "0";
