@@ -278,18 +278,16 @@ namespace DRAVEVIO.Robotics.Tps.ControlPanel {
                     tmpFile = fileName;
                 }
                 else {
-                    // On Windows CE the file is copied to /temp once. An existing local copy is
-                    // reused as is, without checking it against the controller's file.
+                    // On Windows CE the file is copied to /temp. An existing local copy is
+                    // removed first, so the controller's current file is fetched each time.
                     string localFile = string.Format("/temp/psc_user_{0}.xml", unitNo);
                     if (System.IO.File.Exists(localFile)) {
-                        tmpFile = localFile;
+                        System.IO.File.Delete(localFile);
                     }
-                    else {
-                        using (DRAVEVIO.Robotics.Controllers.FileSystemDomain.FileSystem fileSys = _controller.FileSystem) {
-                            if (fileSys.Exists(fileName)) {
-                                fileSys.GetFile(fileName, localFile);
-                                tmpFile = localFile;
-                            }
+                    using (DRAVEVIO.Robotics.Controllers.FileSystemDomain.FileSystem fileSys = _controller.FileSystem) {
+                        if (fileSys.Exists(fileName)) {
+                            fileSys.GetFile(fileName, localFile);
+                            tmpFile = localFile;
                         }
                     }
                 }
