@@ -431,12 +431,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
-				// Only coordination-state changes trigger a refresh, and they go through the same
-				// UI handler as a unit change. That handler reapplies the icon and then
-				// reevaluates the frame.
+				// Only coordination-state changes trigger a refresh. The UI handler reevaluates
+				// the frame whether or not the selection panel has been created.
 				if( args.Reason == MechanicalUnitDataChangeReason.CoordinationStateChange )
 				{
-					_guiControl.Invoke(new EventHandler(_Jogging_ActiveMechUnitChanged), new object[] { null, null });
+					_guiControl.Invoke(new EventHandler(_Jogging_ActiveMechUnitDataChanged), new object[] { null, null });
 				}
 			}
 			catch(Exception ex)
