@@ -838,6 +838,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 if (disposing)
                 {
                     // free managed resources
+                    foreach (TpsCtrlToolBarButton button in _buttons)
+                        button.Dispose();
                     _buttons.Clear();
                 }
 
