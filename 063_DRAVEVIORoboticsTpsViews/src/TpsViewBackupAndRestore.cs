@@ -928,7 +928,15 @@ namespace DRAVEVIO.Robotics.Tps.Views
                                 {
 
                                     _dclController.RequestMaster(MastershipResource.MotionSystem);
-                                    _dclController.RequestMaster(MastershipResource.ControllerConfiguration);
+                                    try
+                                    {
+                                        _dclController.RequestMaster(MastershipResource.ControllerConfiguration);
+                                    }
+                                    catch (GeneralException)
+                                    {
+                                        _dclController.ReleaseMaster(MastershipResource.MotionSystem);
+                                        throw;
+                                    }
                                     // Set only after both RequestMaster calls have returned. The
                                     // finally block releases both resources only in that case, and
                                     // then clears the flag again.
@@ -977,7 +985,15 @@ namespace DRAVEVIO.Robotics.Tps.Views
                                 try 
                                 {
                                     _dclController.RequestMaster(MastershipResource.MotionSystem);
-                                    _dclController.RequestMaster(MastershipResource.ControllerConfiguration);
+                                    try
+                                    {
+                                        _dclController.RequestMaster(MastershipResource.ControllerConfiguration);
+                                    }
+                                    catch (GeneralException)
+                                    {
+                                        _dclController.ReleaseMaster(MastershipResource.MotionSystem);
+                                        throw;
+                                    }
                                     _masterTakenByRestore = true;
                                     _dclController.Restore(restorePath, _restore_include_filter, _restore_ignore_filter, false);
                                 } 
