@@ -93,6 +93,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         // add panel to master dialog
         this.Controls.Add(_introPanel);
         _introPanel.BringToFront();
+        return;
       }
 
       try
