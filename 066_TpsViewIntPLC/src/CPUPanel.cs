@@ -805,11 +805,13 @@ namespace TpsViewIntPLC
 			}
 		}
 		/// <summary>
-		/// Needs a grandparent control. It is also reached from Dispose and OnPaint.
+		/// Uses the grandparent control as owner when there is one, else none. It is also
+		/// reached from Dispose and OnPaint.
 		/// </summary>
 		private void HandleException(object obj, string method, Exception ex)
 		{
-			GTPUMessageBox.Show(base.Parent.Parent, null, string.Format("A fatal exception has occured in {0} of {1}, {2})", method, obj.GetType().ToString(), ex.Message), new object[0]);
+			Control owner = (base.Parent != null && base.Parent.Parent != null) ? base.Parent.Parent : null;
+			GTPUMessageBox.Show(owner, null, string.Format("A fatal exception has occured in {0} of {1}, {2})", method, obj.GetType().ToString(), ex.Message), new object[0]);
 		}
 		private void OnLoadChanged(EventArgs args)
 		{
