@@ -315,7 +315,9 @@ namespace TpsViewIntPLC {
             int page = this.tabView.SelectedIndex;
 
             if (page == 0) {
-                this.cpuPanel.EventsEnabled = true;
+                if (this.cpuPanel != null) {
+                    this.cpuPanel.EventsEnabled = true;
+                }
                 foreach (IOPanel panel in this.ioPanels) {
                     panel.EventsEnabled = false;
                 }
@@ -323,15 +325,23 @@ namespace TpsViewIntPLC {
                 return;
             }
 
-            // A tab beyond the panels that were created has nothing to show. The selection goes
-            // back to the last accepted tab, e.g. with 2 panels, choosing tab 3 reverts.
-            if (page > ioPanels.Count) {
+            // A tab with no panel behind it has nothing to show. The selection goes back to the
+            // last accepted tab, e.g. with slot 3 empty, choosing tab 3 reverts.
+            bool found = false;
+            foreach (IOPanel panel in this.ioPanels) {
+                if ((int)panel.Slot == page) {
+                    found = true;
+                }
+            }
+            if (!found) {
                 this.tabView.SelectedIndex = _tabSelect;
                 return;
             }
-            cpuPanel.EventsEnabled = false;
-            for (int i = 0; i < this.ioPanels.Count; i++) {
-                this.ioPanels[i].EventsEnabled = (i == (page - 1));
+            if (cpuPanel != null) {
+                cpuPanel.EventsEnabled = false;
+            }
+            foreach (IOPanel panel in this.ioPanels) {
+                panel.EventsEnabled = ((int)panel.Slot == page);
             }
             _tabSelect = page;
         }
@@ -471,13 +481,13 @@ namespace TpsViewIntPLC {
                 }
             }
 
-            // The first Count slot tabs are enabled and the rest disabled, e.g. 2 panels enable
-            // tabs 1 and 2 and disable tab 3.
-            for (int i = 1; i <= this.ioPanels.Count; i++) {
-                this.tabView.TabPages[i].Enabled = true;
-            }
-            for (int i = this.ioPanels.Count + 1; i <= TpsViewIntPLC.MaxIOModules; i++) {
+            // Slot tabs with a panel are enabled and the rest disabled, e.g. panels in slots 2
+            // and 3 enable tabs 2 and 3 and disable tab 1.
+            for (int i = 1; i <= TpsViewIntPLC.MaxIOModules; i++) {
                 this.tabView.TabPages[i].Enabled = false;
+            }
+            foreach (IOPanel panel in this.ioPanels) {
+                this.tabView.TabPages[(int)panel.Slot].Enabled = true;
             }
         }
 
@@ -502,9 +512,13 @@ namespace TpsViewIntPLC {
 
         void ITpsViewActivation.Deactivate() {
             // Stops updates from every panel while the view is not shown.
-            this.cpuPanel.EventsEnabled = false;
-            foreach (IOPanel panel in this.ioPanels) {
-                panel.EventsEnabled = false;
+            if (this.cpuPanel != null) {
+                this.cpuPanel.EventsEnabled = false;
+            }
+            if (this.ioPanels != null) {
+                foreach (IOPanel panel in this.ioPanels) {
+                    panel.EventsEnabled = false;
+                }
             }
         }
 
@@ -512,11 +526,13 @@ namespace TpsViewIntPLC {
             // Turns events back on only for the panel on the selected tab, as the tab change
             // handler does.
             if (this.tabView.SelectedIndex == 0) {
-                this.cpuPanel.EventsEnabled = true;
+                if (this.cpuPanel != null) {
+                    this.cpuPanel.EventsEnabled = true;
+                }
                 return;
             }
-            for (int i = 0; i < this.ioPanels.Count; i++) {
-                this.ioPanels[i].EventsEnabled = (i == (this.tabView.SelectedIndex - 1));
+            foreach (IOPanel panel in this.ioPanels) {
+                panel.EventsEnabled = ((int)panel.Slot == this.tabView.SelectedIndex);
             }
         }
 

@@ -277,6 +277,18 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
+		public void AnEmptySlotDisablesItsOwnTab()
+		{
+			Set("PLC_SYSSIG_IN_ModuleSlot1", 0);
+			Pump(100);
+			Show(2);
+			Assert.IsFalse(Tabs.TabPages[1].Enabled);
+			Assert.IsTrue(Tabs.TabPages[3].Enabled);
+			Assert.AreEqual(2, Tabs.SelectedIndex, "the slot 2 tab is kept");
+			Assert.IsTrue(((IOPanel)Tabs.TabPages[2].Controls[1]).EventsEnabled);
+		}
+
+		[TestMethod]
 		public void TheAnalogSlotShowsItsWarning()
 		{
 			Show(3);
