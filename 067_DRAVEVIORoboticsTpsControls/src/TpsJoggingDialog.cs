@@ -491,6 +491,19 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
+				// Detach the handlers attached by an earlier run before attaching them again
+				_cmdBarAddItem.Click -= new System.EventHandler(uas_ListView_Click);
+				_cmdBarAddItem.Click -= new System.EventHandler(this.Add_CmdBarItemPressed);
+				_miChangeDeclaration.Click -= new System.EventHandler(uas_ListView_Click);
+				_miChangeDeclaration.Click -= new System.EventHandler(this.On__miChangeDeclarationClick);
+				_miChangeValue.Click -= new System.EventHandler(uas_ListView_Click);
+				_miChangeValue.Click -= new System.EventHandler(this.On_miChangeValueClick);
+				_miDelete.Click -= new System.EventHandler(uas_ListView_Click);
+				_miDelete.Click -= new System.EventHandler(this.On_miDeleteClick);
+				_miDefine.Click -= new System.EventHandler(uas_ListView_Click);
+				_miDefine.Click -= new System.EventHandler(this.On_miDefineClick);
+				_cmdBarDataItem.PopUp -= new System.EventHandler(this._onContextMenuPopup);
+
 				// Get the UAS View Level
 				_uasViewLevel = fpSystemSetting.GetProperty("UASViewLevel", "level");
 
@@ -952,6 +965,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					// sets the first listed item, or keeps the dialog open if that item is
 					// invalid.
 					_listView.SelectedIndex = 0;
+					this.ListView_Click(null, null);
 					this.ActionItem_Click (sender, e);
 				}
 				else
@@ -1028,10 +1042,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
-				RapidDataInfo info = (RapidDataInfo)_listView.SelectedItem.Tag;
-				string completeUrl = info.CompleteUrl;
+				RapidDataInfo info = _listView.SelectedItem != null ? (RapidDataInfo)_listView.SelectedItem.Tag : null;
+				string completeUrl = info != null ? info.CompleteUrl : string.Empty;
 				string[] urlPath = completeUrl.Trim(new char[] {'/'}).Split(new char[] {'/'});
-				if (!info.IsBuiltIn && urlPath.Length >= 4)
+				if (info != null && !info.IsBuiltIn && urlPath.Length >= 4)
 				{
 					string moduleUrl = string.Format("/{0}/{1}/{2}/{3}", urlPath[0], urlPath[1], urlPath[2], urlPath[3]);
 
