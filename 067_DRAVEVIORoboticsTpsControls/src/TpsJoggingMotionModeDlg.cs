@@ -346,7 +346,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
 
         /// <summary>
-        /// Enables, deselects and unpresses every button except sender. Sender is disabled so the
+        /// Enables (unless blocked by calibration), deselects and unpresses every button except
+        /// sender. Sender is disabled so the
         /// chosen mode cannot be pressed twice.
         /// </summary>
         private void UnPressAllButtons(object sender)
@@ -359,7 +360,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     jb = _jpBrowser.TpsJoggingPropertyBrowserItems[i];
                     if (!jb.Equals(sender))
                     {
-                        jb.Enabled = true;
+                        MotionModeType jbMode = (MotionModeType)jb.Tag;
+                        jb.Enabled = !(_activeMechUnitNotCalibrated &&
+                            (jbMode == MotionModeType.Off || jbMode == MotionModeType.Reorient || jbMode == MotionModeType.Arm));
                         jb.Selected = false;
                         jb.Pressed = false;
                     }

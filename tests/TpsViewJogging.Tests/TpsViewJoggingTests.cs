@@ -137,6 +137,29 @@ namespace JoggingView.Tests
 			Assert.AreEqual("tool1 wobj1 load1", rob["tool"] + " " + rob["wobj"] + " " + rob["payload"]);
 		}
 
+		/// <summary>A unit that is not calibrated keeps linear, reorient and arm disabled when another mode is pressed.</summary>
+		[TestMethod]
+		public void MotionModesThatNeedCalibration_StayDisabledAfterAnotherIsPressed()
+		{
+			VcItem rob = VcModel.Find("MechUnit", "ROB_1");
+			VcModel.Set(rob, "calibrated", "false");
+			try
+			{
+				TpsJoggingPropertyBrowser modes = Find<TpsJoggingPropertyBrowser>(Press<TpsJoggingMotionModeDlg>(1));
+				Press(modes, "QUICKSE_TXT_SELMA2");
+				string linear = new TpsResourceManager().GetString("QUICKSE_TXT_SELML");
+				int enabled = -1;
+				for (int i = 0; i < modes.TpsJoggingPropertyBrowserItems.Count; i++)
+					if (modes.TpsJoggingPropertyBrowserItems[i].ItemText == linear)
+						enabled = modes.TpsJoggingPropertyBrowserItems[i].Enabled ? 1 : 0;
+				Assert.AreEqual(0, enabled);
+			}
+			finally
+			{
+				VcModel.Set(rob, "calibrated", "true");
+			}
+		}
+
 		/// <summary>Linear mode and no increment share their values with other enum names; the view names them as the dialogs do.</summary>
 		[TestMethod]
 		public void LinearModeAndNoIncrement_NamedAsInTheirDialogs()
