@@ -63,13 +63,13 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 				// covers the main panel with an error panel. XmlException must stay ahead of
 				// Exception, since the general catch would otherwise take it.
 				GTPUMessageBox.Show(this, new MessageBoxEventHandler(StartUpFailure), string.Format("{0}", xe.Message),
-					_ResMan.GetString("OPTPM_COMMON_APPERROR"), MessageBoxIcon.Error, MessageBoxButtons.OK);
+					_ResMan != null ? _ResMan.GetString("OPTPM_COMMON_APPERROR") : string.Empty, MessageBoxIcon.Error, MessageBoxButtons.OK);
 			}
 			// Unexpeceted exception during load of PickMaster
 			catch (Exception e)
 			{
 				GTPUMessageBox.Show(this, new MessageBoxEventHandler(StartUpFailure), string.Format("{0}", e.Message),
-					_ResMan.GetString("OPTPM_COMMON_APPERROR"), MessageBoxIcon.Error, MessageBoxButtons.OK);
+					_ResMan != null ? _ResMan.GetString("OPTPM_COMMON_APPERROR") : string.Empty, MessageBoxIcon.Error, MessageBoxButtons.OK);
 			}
     }
 
@@ -278,7 +278,10 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 			label.Location = new System.Drawing.Point(50,100);
 			label.Font = TpsFont.Font16b;
 			label.TextAlign = ContentAlignment.TopCenter;
-			label.Text = string.Format("{0}\n{1}", _ResMan.GetString("OPTPM_COMMON_PM"), _ResMan.GetString("OPTPM_MAIN_UNEXERROR"));
+			if (_ResMan != null)
+			{
+				label.Text = string.Format("{0}\n{1}", _ResMan.GetString("OPTPM_COMMON_PM"), _ResMan.GetString("OPTPM_MAIN_UNEXERROR"));
+			}
 			_errorPanel = new Panel();
 			_errorPanel.Size = new System.Drawing.Size(640,390);
 			_errorPanel.Location = new System.Drawing.Point(0,0);
@@ -423,6 +426,9 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		/// </summary>
         void ITacActivation.Deactivate()
         {
+			// Without a project (its start failed) there is nothing to subscribe to.
+			if (_pmProject == null)
+				return;
 			_pmProject.StateChanged -= new StateUpdateEventHandler(this.PmProject_ProjectStateChanged);
 			_pmProject.ProjectStateRequestFailed -= new Robotics.Processes.PickMaster.ProjectRequestFailedEventHandler(PmProject_ProjectStateRequestFailed);
 		}
@@ -432,6 +438,9 @@ namespace DRAVEVIO.Robotics.Processes.PickMaster
 		/// </summary>
 		void ITacActivation.Activate()
 		{
+			// Without a project (its start failed) there is nothing to subscribe to.
+			if (_pmProject == null)
+				return;
 			// Activate and Deactivate must stay paired. Each Activate adds one more subscription,
 			// so a missing Deactivate would make the handlers run twice.
 			_pmProject.StateChanged += new StateUpdateEventHandler(this.PmProject_ProjectStateChanged);
