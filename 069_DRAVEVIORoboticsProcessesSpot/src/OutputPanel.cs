@@ -213,7 +213,8 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 				// attached does nothing in .NET.
 				bool autoMode = SpotViewProcess.AutoAppearance;
 				if(autoMode)
-				{ this._listViewOutputSignals.ItemActivate += new System.EventHandler(this._onIOSignalItemClick); }
+				{ this._listViewOutputSignals.ItemActivate -= new System.EventHandler(this._onIOSignalItemClick);
+				  this._listViewOutputSignals.ItemActivate += new System.EventHandler(this._onIOSignalItemClick); }
 				else
 				{ _listViewOutputSignals.ItemActivate -= new System.EventHandler(this._onIOSignalItemClick);}
 				this._listViewOutputSignals.ShowSelection = autoMode;
