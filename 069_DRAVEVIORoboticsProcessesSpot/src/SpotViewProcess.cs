@@ -741,6 +741,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 					_curEquipment= (Equipment)_spotSystem.Equipments[_selectedEqIndex];
 					ActivateEquipmentsSubscriptionsInController();
 					UpdateSelectedGun(CurrentEquipment.GunName);
+					_lblActiveGunTypeValue.Text = GetGunTypeName(CurrentEquipment.GunNumber);
 					UpdateAppearance();
 				}
 			}
