@@ -227,9 +227,8 @@ namespace TpsViewIntPLC
 
     protected void HandleException(object obj, string method, Exception ex)
     {
-      // The message box is owned by the grandparent control, so the panel must sit inside a
-      // container that has a parent for this call to work.
-      GTPUMessageBox.Show(Parent.Parent, null,
+      // The message box is owned by the grandparent control when there is one, else by none.
+      GTPUMessageBox.Show((Parent != null && Parent.Parent != null) ? Parent.Parent : null, null,
         string.Format("A fatal exception has occured in {0} of {1}, {2})",
         method, obj.GetType().ToString(), ex.Message));
     }
