@@ -568,20 +568,22 @@ namespace DRAVEVIO.Robotics.Tps.Calibration
 			{
 				if(mode.OperatingMode == Controller.OperatingModeType.AUTO)
 				{
-					_internalState = InternalState.Auto;
+					if(_internalState != InternalState.SystemFailure)
+						_internalState = InternalState.Auto;
 					
 					this.Invoke(new EventHandler(inAuto), new object[2]);
 				}
 				else if (mode.OperatingMode == Controller.OperatingModeType.MANUAL)
 				{
-					_internalState = InternalState.ManualFullSpeed;
+					if(_internalState != InternalState.SystemFailure)
+						_internalState = InternalState.ManualFullSpeed;
 
 					this.Invoke(new EventHandler(inManualFullSpeed), new object[2]);
 				}
 				else
 				{
 					// Leaving Auto or Manual returns to Normal, except after a system failure. No
-					// handler here leaves SystemFailure once it is set.
+					// mode change here leaves SystemFailure once it is set.
 					if(_internalState != InternalState.SystemFailure)
 					{
 						_internalState = InternalState.Normal;
