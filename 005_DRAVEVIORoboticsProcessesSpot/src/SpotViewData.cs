@@ -54,6 +54,8 @@ namespace DRAVEVIO.Robotics.Processes.Spot
         /// </summary>
         private static string _selectedTask;
         private static SpotTask _selectedSpotTask;
+        // Number of dialogs constructed and not yet disposed
+        private static int _openInstances = 0;
         private bool _isSubscribing;
         private CtrlOperatingMode _opMode;
         private static bool _autoAppearance = false;
@@ -140,6 +142,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
             // Subscribe comes last so that mode and simulation events only reach the dialog once
             // its controls exist.
             Subscribe();
+            _openInstances++;
         }
 
         /// <summary>
@@ -866,9 +869,12 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 
                 // Remove references.
                 _spotSystem = null;
-                // Clearing this static field also clears SelectedSpotTask for every reader. The
-                // next constructor sets it again from the task list.
-                _selectedSpotTask = null;
+                // When the last dialog closes, clearing this static field also clears
+                // SelectedSpotTask for every reader. The next constructor sets it again from the
+                // task list.
+                _openInstances--;
+                if (_openInstances == 0)
+                    _selectedSpotTask = null;
                 _tpsRm = null;
             }
 

@@ -55,6 +55,8 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 		private	bool					_isSubscribing = false;									
 		private static string			_selectedTask = null;
 		private static SpotTask			_selectedSpotTask = null;		
+		// Number of views constructed and not yet disposed
+		private static int				_openInstances = 0;
 		
 		/// <summary>
 		/// selected view string
@@ -131,6 +133,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 			InitializeComponent();
 			CreateHandle();
 			Subscribe();
+			_openInstances++;
 		}
 			
 		#region Internal Private Methods
@@ -1133,12 +1136,16 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 						_mainMenu.Dispose();
 						_mainMenu = null;
 					}
-					// Clears only these statics. The next constructor reassigns _curEquipment from
-					// the remembered index.
-					_curEquipment = null;
+					// When the last view closes, this clears only these statics. The next constructor
+					// reassigns _curEquipment from the remembered index.
+					_openInstances--;
+					if (_openInstances == 0)
+					{
+						_curEquipment = null;
+						_selectedSpotTask = null;
+					}
 					_spotSystem = null;
 					_tpsRm = null;
-					_selectedSpotTask = null;
 				}
 				base.Dispose(disposing);
 			}
