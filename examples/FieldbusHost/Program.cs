@@ -1,4 +1,4 @@
-// Does the engineering host's part for the fieldbus plug-ins (jobs F1-F6) on the topology files in
+// Does the engineering host's part for the fieldbus plug-ins on the topology files in
 // FieldbusHost/ beside the program, and prints what the plug-ins wrote.
 // Usage: FieldbusHost.exe [F1 F2 F3 F4 F5 F6]   (no argument: all jobs)
 using System;

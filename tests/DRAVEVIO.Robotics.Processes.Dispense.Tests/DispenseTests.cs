@@ -53,7 +53,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Pump(100);
 		}
 
-		// D1: the desktop offers manual actions in manual mode and greys them when the key turns to Auto.
+		// The desktop offers manual actions in manual mode and greys them when the key turns to Auto.
 		[TestMethod]
 		public void DesktopGreysManualActionsInAuto()
 		{
@@ -65,7 +65,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsTrue(Until(() => !manual.Enabled));
 		}
 
-		// D2: the status view names the current equipment by its number (3 is the second one shown)
+		// The status view names the current equipment by its number (3 is the second one shown)
 		// and follows the bead.
 		[TestMethod]
 		public void StatusFollowsEquipmentAndBead()
@@ -83,7 +83,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsTrue(Until(() => bead.Text == "bead2"));
 		}
 
-		// D2: the equipment's flow correction 105 is shown with its warning; the global 100 without.
+		// The equipment's flow correction 105 is shown with its warning; the global 100 without.
 		[TestMethod]
 		public void StatusWarnsOfEquipmentCorrection()
 		{
@@ -94,7 +94,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsFalse(((Control)Field(corr, "_picWarning2")).Visible);
 		}
 
-		// D2: the Task menu switches the status view to another dispensing task and back.
+		// The Task menu switches the status view to another dispensing task and back.
 		[TestMethod]
 		public void TaskMenuSwitchesStatusTask()
 		{
@@ -122,7 +122,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			}
 		}
 
-		// D3: the bead shortcut of the status view edits the current bead and OK writes it.
+		// The bead shortcut of the status view edits the current bead and OK writes it.
 		[TestMethod]
 		public void BeadShortcutWritesBead()
 		{
@@ -136,7 +136,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.AreEqual("[90,100,0,0]", Value("bead1"));
 		}
 
-		// D4: the process-signals view toggles the Active output on and off.
+		// The process-signals view toggles the Active output on and off.
 		[TestMethod]
 		public void ProcessSignalsToggleActiveOutput()
 		{
@@ -151,7 +151,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsTrue(Until(() => Io.GetSignal("doEqu1Active").Value == 0));
 		}
 
-		// D4: in Auto the status signals are lamps; no button is there to write with.
+		// In Auto the status signals are lamps; no button is there to write with.
 		[TestMethod]
 		public void ProcessSignalsAreLampsInAuto()
 		{
@@ -163,7 +163,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsTrue(group.Controls.Contains((Control)Field(signals, "_active")));
 		}
 
-		// D4: a user without UAS_IO_WRITE is told access is denied and the output stays.
+		// A user without UAS_IO_WRITE is told access is denied and the output stays.
 		[TestMethod]
 		public void ProcessSignalsRefuseUserWithoutIoWrite()
 		{
@@ -183,7 +183,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			}
 		}
 
-		// D5: the process-data view lists the task's beads and equipments.
+		// The process-data view lists the task's beads and equipments.
 		[TestMethod]
 		public void ProcessDataListsBeadsAndEquipments()
 		{
@@ -194,7 +194,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			CollectionAssert.AreEqual(new[] { "bead1", "bead2", "equ1", "equ3" }, names);
 		}
 
-		// D6: flow correction steps and dry mode are written when the manual view closes.
+		// Flow correction steps and dry mode are written when the manual view closes.
 		[TestMethod]
 		public void ManualActionsWriteCorrectionsAndDryOnClose()
 		{
@@ -216,7 +216,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.AreEqual("TRUE", Value("dp_dry_run"));
 		}
 
-		// D6: a correction above DP_MAX_FL_CORR is refused: nothing is written and the view stays open.
+		// A correction above DP_MAX_FL_CORR is refused: nothing is written and the view stays open.
 		[TestMethod]
 		public void ManualActionsRefuseCorrectionAboveLimit()
 		{
@@ -231,7 +231,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsTrue(Until(() => BoxShown(string.Format(Rm.GetString("OPTGLD_ERROR_TXT_WRITEDATA"), ""))));
 		}
 
-		// D6: with dp_fl_corr_en FALSE at start the correction buttons are disabled.
+		// With dp_fl_corr_en FALSE at start the correction buttons are disabled.
 		[TestMethod]
 		public void ManualCorrectionDisabledWhenNotEnabled()
 		{
@@ -242,7 +242,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.IsFalse(((Control)Field(Field(manual, "_dispenseFlowCorr"), "_groupBoxFlowCorr")).Enabled);
 		}
 
-		// D6: the manual view closes itself without writing when the key turns to Auto.
+		// The manual view closes itself without writing when the key turns to Auto.
 		[TestMethod]
 		public void ManualActionsCloseWithoutWritingInAuto()
 		{
@@ -255,7 +255,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense.Tests
 			Assert.AreEqual("100", Value("dp_glob_fl1_corr"));
 		}
 
-		// D7: a deactivated desktop leaves the status view as it was; Activate reads the controller again.
+		// A deactivated desktop leaves the status view as it was; Activate reads the controller again.
 		[TestMethod]
 		public void ActivateRereadsStatus()
 		{

@@ -56,7 +56,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Pump(100);
 		}
 
-		// S1: the desktop offers manual actions in manual mode and greys them when the key turns to Auto.
+		// The desktop offers manual actions in manual mode and greys them when the key turns to Auto.
 		[TestMethod]
 		public void DesktopGreysManualActionsInAuto()
 		{
@@ -71,7 +71,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsTrue(Until(() => !manual.Enabled));
 		}
 
-		// S2: the status view follows curr_spot_name and the gun's status signals.
+		// The status view follows curr_spot_name and the gun's status signals.
 		[TestMethod]
 		public void StatusFollowsSpotDataAndStatusSignals()
 		{
@@ -88,7 +88,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsTrue(Until(() => airOk.Image == Rm.GetImage("SWdigital_0.gif")));
 		}
 
-		// S3: the spot shortcut of the status view opens the data view on spotdata, and the status
+		// The spot shortcut of the status view opens the data view on spotdata, and the status
 		// view keeps following its task after that view has closed.
 		[TestMethod]
 		public void SpotShortcutOpensSpotDataAndStatusKeepsItsTask()
@@ -106,7 +106,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsTrue(Until(() => spotName.Text == "spot20"));
 		}
 
-		// S4: in the equipment view a digital output is set with "1" and a group output written with the
+		// In the equipment view a digital output is set with "1" and a group output written with the
 		// keypad.
 		[TestMethod]
 		public void EquipmentViewSetsOutputAndGroupOutput()
@@ -130,7 +130,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsTrue(Until(() => ((GroupSignal)Io.GetSignal("G1_prog_no")).GroupValue == 12));
 		}
 
-		// S4: in Auto the equipment view writes nothing.
+		// In Auto the equipment view writes nothing.
 		[TestMethod]
 		public void EquipmentViewRefusesOutputInAuto()
 		{
@@ -146,7 +146,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.AreEqual(0f, Io.GetSignal("G1_water_start").Value);
 		}
 
-		// S5: the data view lists the task's spotdata with the module of each.
+		// The data view lists the task's spotdata with the module of each.
 		[TestMethod]
 		public void DataViewListsSpotData()
 		{
@@ -158,7 +158,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			CollectionAssert.IsSubsetOf(new[] { "spot10 SpotUser", "spot20 SpotUser" }, rows);
 		}
 
-		// S6: a spotdata field is edited within MAX_TIP_FORCE, undone, edited again and written with OK.
+		// A spotdata field is edited within MAX_TIP_FORCE, undone, edited again and written with OK.
 		[TestMethod]
 		public void EditWritesFieldWithinLimitAfterUndo()
 		{
@@ -173,7 +173,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.AreEqual("[1,4500,2,0.5]", Value("spot10"));
 		}
 
-		// S6: a write that the controller refuses is reported, and Undo brings back the stored record.
+		// A write that the controller refuses is reported, and Undo brings back the stored record.
 		[TestMethod]
 		public void EditReportsARefusedWrite()
 		{
@@ -198,7 +198,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.AreEqual("[1,2000,2,0.5]", Field(edit, "_changedRapidValues"));
 		}
 
-		// S6: a value above MAX_TIP_FORCE is refused by the keypad and the record stays.
+		// A value above MAX_TIP_FORCE is refused by the keypad and the record stays.
 		[TestMethod]
 		public void EditRefusesValueAboveLimit()
 		{
@@ -208,7 +208,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.AreEqual("[1,2000,2,0.5]", Field(edit, "_changedRapidValues"));
 		}
 
-		// S6: a record in a NoStepin module (SPOTBASE) opens with its fields disabled.
+		// A record in a NoStepin module (SPOTBASE) opens with its fields disabled.
 		[TestMethod]
 		public void EditIsRefusedInProtectedModule()
 		{
@@ -218,7 +218,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsFalse(rows.Items[1].Enabled);
 		}
 
-		// S7: a manual action of the gun panel calls its service routine; with the motors off it is refused.
+		// A manual action of the gun panel calls its service routine; with the motors off it is refused.
 		[TestMethod]
 		public void ManualActionRunsServiceRoutineOnlyWithMotorsOn()
 		{
@@ -236,7 +236,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsTrue(Until(() => BoxShown(Rm.GetString("COMMON_TXT_STATEMOFF"))));
 		}
 
-		// S7: off its path, a manual action asks how to regain it, and Yes runs the routine with a regain.
+		// Off its path, a manual action asks how to regain it, and Yes runs the routine with a regain.
 		[TestMethod]
 		public void ManualActionOffPathRunsRoutineAfterRegainAnswer()
 		{
@@ -253,7 +253,7 @@ namespace DRAVEVIO.Robotics.Processes.Spot.Tests
 			Assert.IsFalse(VcModel.Controller.Flag("offPath"));
 		}
 
-		// S8: a routine running forward is reported when manual actions open; No cancels it.
+		// A routine running forward is reported when manual actions open; No cancels it.
 		[TestMethod]
 		public void RunningRoutineIsOfferedAndCancelledWithNo()
 		{

@@ -80,7 +80,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			VcModel.Set(VcModel.Controller, "state", state);
 		}
 
-		/// <summary>P7: key 1 toggles its output; key 2 sets its output while held.</summary>
+		/// <summary>Key 1 toggles its output; key 2 sets its output while held.</summary>
 		[TestMethod]
 		public void ProgrammableKeysWriteTheirOutputs()
 		{
@@ -131,7 +131,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			});
 		}
 
-		/// <summary>P6: in Auto with the motors on, Start runs the program and Stop stops it.</summary>
+		/// <summary>In Auto with the motors on, Start runs the program and Stop stops it.</summary>
 		[TestMethod]
 		public void StartRunsAndStopStopsInAuto()
 		{

@@ -29,7 +29,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			menu.GetType().GetMethod("ListView_ItemActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { list, EventArgs.Empty });
 		}
 
-		/// <summary>P2: the panel offers the start panel views of the host; a picked one is launched.</summary>
+		/// <summary>The panel offers the start panel views of the host; a picked one is launched.</summary>
 		[TestMethod]
 		public void MenuOffersTheStartPanelViewsAndLaunchesThePickedOne()
 		{

@@ -85,7 +85,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			return null;
 		}
 
-		/// <summary>P13: a picked language confirmed with Yes is set and the program is closed to restart.</summary>
+		/// <summary>A picked language confirmed with Yes is set and the program is closed to restart.</summary>
 		[TestMethod]
 		public void PickedLanguageIsSetAndTheProgramRestarts()
 		{
@@ -99,7 +99,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			Assert.AreEqual("en", PickGerman("Operator", "operator", "Access denied", "OK"));
 		}
 
-		/// <summary>P17: the system info tree expands and shows the controller; devices are listed only on
+		/// <summary>The system info tree expands and shows the controller; devices are listed only on
 		/// the pendant's own platform (Windows CE).</summary>
 		[TestMethod]
 		public void SystemInfoShowsControllerAndNoDevicesOffWindowsCE()

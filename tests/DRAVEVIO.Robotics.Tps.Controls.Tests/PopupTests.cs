@@ -23,7 +23,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 	[TestClass]
 	public class PopupTests
 	{
-		/// <summary>P8: the first press opens the form under the button, the second closes it; each is announced.</summary>
+		/// <summary>The first press opens the form under the button, the second closes it; each is announced.</summary>
 		[TestMethod]
 		public void FirstPressOpensTheFormSecondClosesIt()
 		{
@@ -42,7 +42,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			CollectionAssert.AreEqual(new object[] { "True", "False" }, notes);
 		}
 
-		/// <summary>P23: a button removed by its key leaves the toolbar and the others close up.</summary>
+		/// <summary>A button removed by its key leaves the toolbar and the others close up.</summary>
 		[TestMethod]
 		public void RemovedToolBarButtonLeavesTheBar()
 		{

@@ -11,7 +11,7 @@ using TopologyLib;
 
 namespace RenbeTo.Beltetix.CBusBroker.Tests
 {
-    /// <summary>The CBus assistant (F3) and the CBus broker (F4).</summary>
+    /// <summary>The CBus assistant and the CBus broker.</summary>
     [TestClass]
     public class CBusTests
     {

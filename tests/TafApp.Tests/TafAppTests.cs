@@ -161,7 +161,7 @@ namespace Taf.Tests
 			Assert.IsTrue(((ITafSite)engine.Site).IsCurrentApp_A_TestApp("Taf.Tests.OtherView"));
 		}
 
-		// P5: the root TAC closes the items before it logs off; only the root TAC stays, so nothing is offered.
+		// The root TAC closes the items before it logs off; only the root TAC stays, so nothing is offered.
 		[TestMethod]
 		public void LogOffClosesEverySystemItemButTheRootTac()
 		{

@@ -60,7 +60,7 @@ namespace CalibrationView.Tests
 		}
 
 		[TestMethod]
-		public void P21_EachUnitIsListedWithItsStatus()
+		public void EachUnitIsListedWithItsStatus()
 		{
 			Assert.AreEqual(2, List.Items.Count);
 			Assert.AreEqual("ROB_1", List.Items[0].Text);
@@ -70,7 +70,7 @@ namespace CalibrationView.Tests
 		}
 
 		[TestMethod]
-		public void P21_CalibratingAnUncalibratedUnitChangesItsStatus()
+		public void CalibratingAnUncalibratedUnitChangesItsStatus()
 		{
 			Form host = new Form();
 			host.Controls.Add(_view);

@@ -64,7 +64,7 @@ namespace TpsViewFileExplorer.Tests
 		}
 
 		[TestMethod]
-		public void P20_FirstStartListsHomeAndCopyPasteNamesTheCopies()
+		public void FirstStartListsHomeAndCopyPasteNamesTheCopies()
 		{
 			Assert.AreEqual(1, List.Items.Count, "the home folder is listed without a stored path");
 			Select("user.mod");
@@ -77,7 +77,7 @@ namespace TpsViewFileExplorer.Tests
 		}
 
 		[TestMethod]
-		public void P20_NewFolderAndPropertiesOfAModule()
+		public void NewFolderAndPropertiesOfAModule()
 		{
 			Call("_createDirectory", "PROGS");
 			Assert.IsTrue(Directory.Exists(Path.Combine(_homeDir, "PROGS")));
@@ -89,7 +89,7 @@ namespace TpsViewFileExplorer.Tests
 		}
 
 		[TestMethod]
-		public void P20_ANewFolderOrRenameOntoAnExistingNameShowsTheExistsMessage()
+		public void ANewFolderOrRenameOntoAnExistingNameShowsTheExistsMessage()
 		{
 			Call("_createDirectory", "PROGS");
 			Assert.IsTrue(EnterName("NewFolder", "PROGS"), "the pad stays open");

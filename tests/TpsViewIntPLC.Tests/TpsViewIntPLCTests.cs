@@ -106,7 +106,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I1_OneTabPerModuleAfterTheCpuTab()
+		public void OneTabPerModuleAfterTheCpuTab()
 		{
 			Show(0);
 			Assert.AreEqual("PM571 CPU", Tabs.TabPages[0].Text);
@@ -116,7 +116,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I2_CpuMonitorFollowsItsSignals()
+		public void CpuMonitorFollowsItsSignals()
 		{
 			Show(0);
 			Assert.AreEqual(" StoP ", Lcd);
@@ -131,7 +131,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I3_RunButtonPulsesStartWhenStoppedAndStopWhenRunning()
+		public void RunButtonPulsesStartWhenStoppedAndStopWhenRunning()
 		{
 			Show(0);
 			CollectionAssert.Contains(Watch("PLC_SYSSIG_OUT_ProgStart", () => Click("RunButton_Click")), 1f);
@@ -144,7 +144,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I4_WarmAndColdResetPulse()
+		public void WarmAndColdResetPulse()
 		{
 			Show(0);
 			CollectionAssert.Contains(Watch("PLC_SYSSIG_OUT_ResetWarm", () => Click("ValueButton_Click")), 1f);
@@ -152,7 +152,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I5_DiagnosisStepsThroughTheErrorAndOkAcknowledges()
+		public void DiagnosisStepsThroughTheErrorAndOkAcknowledges()
 		{
 			Show(0);
 			Click("DiagButton_Click");
@@ -179,7 +179,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I6_RoleIsReadFromAndWrittenToIsMaster()
+		public void RoleIsReadFromAndWrittenToIsMaster()
 		{
 			Set("PLC_SYSSIG_OUT_IsMaster", 0);
 			Pump(100);
@@ -193,7 +193,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I7_DigitalOutputToggledAndItsLedFollowsTheFeedback()
+		public void DigitalOutputToggledAndItsLedFollowsTheFeedback()
 		{
 			Show(1);
 			Tap(1, 196, 20);
@@ -207,7 +207,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I7_WithoutTheIoWriteGrantATapOnAnOutputShowsTheRefusal()
+		public void WithoutTheIoWriteGrantATapOnAnOutputShowsTheRefusal()
 		{
 			DRAVEVIO.Robotics.Dcl.Controller c = new DRAVEVIO.Robotics.Dcl.Controller();
 			c.Logon("Operator", "operator");
@@ -235,7 +235,7 @@ namespace TpsViewIntPLC.Tests
 		}
 
 		[TestMethod]
-		public void I8_AnalogOutputSteppedUpDownAndZeroed()
+		public void AnalogOutputSteppedUpDownAndZeroed()
 		{
 			Show(3);
 			AnalogSignal ao = (AnalogSignal)Io.GetSignal("PLC_FWDSIG_OUT_Slot3_AO1");

@@ -23,7 +23,7 @@ using MenuItem = DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem;
 namespace TpsViewPmViewMain.Tests
 {
 	/// <summary>
-	/// The PickMaster jobs M1-M6 through the view's own code, on the PickMaster runtime stand-in seeded
+	/// The PickMaster jobs through the view's own code, on the PickMaster runtime stand-in seeded
 	/// with PickMasterTest.xml.
 	/// </summary>
 	[TestClass]
@@ -144,7 +144,7 @@ namespace TpsViewPmViewMain.Tests
 			return Get<ListView>(prod, "_lviewProject").Items[row].SubItems[column].Text;
 		}
 
-		/// <summary>M1: the pendant program offers PickMaster on its start panel and opens its desktop as the DRAVEVIO menu does.</summary>
+		/// <summary>The pendant program offers PickMaster on its start panel and opens its desktop as the DRAVEVIO menu does.</summary>
 		[TestMethod]
 		public void PickMasterOpensFromTheStartPanelOfThePendantProgram()
 		{
@@ -184,7 +184,7 @@ namespace TpsViewPmViewMain.Tests
 			return root.Controls.OfType<T>().FirstOrDefault() ?? root.Controls.Cast<Control>().Select(c => Find<T>(c)).FirstOrDefault(c => c != null);
 		}
 
-		/// <summary>M1: the desktop offers Open only without a running project, the others with an open one.</summary>
+		/// <summary>The desktop offers Open only without a running project, the others with an open one.</summary>
 		[TestMethod]
 		public void DesktopButtonsFollowTheProjectState()
 		{
@@ -203,7 +203,7 @@ namespace TpsViewPmViewMain.Tests
 			Pump(() => enabled() == "1111");
 		}
 
-		/// <summary>M2: the projects are listed, an old version is refused, a project opens and its info is shown.</summary>
+		/// <summary>The projects are listed, an old version is refused, a project opens and its info is shown.</summary>
 		[TestMethod]
 		public void OpenProjectChecksTheVersion()
 		{
@@ -228,7 +228,7 @@ namespace TpsViewPmViewMain.Tests
 			Assert.AreEqual(9, rows.Items.Count);
 		}
 
-		/// <summary>M3: one flow and then all flows start and stop.</summary>
+		/// <summary>One flow and then all flows start and stop.</summary>
 		[TestMethod]
 		public void FlowsStartAndStop()
 		{
@@ -247,7 +247,7 @@ namespace TpsViewPmViewMain.Tests
 			Pump(() => FlowState(prod, 0, 1) == "Stopped" && Get<Button>(prod, "_picStartAllFlows").Enabled);
 		}
 
-		/// <summary>M3: a job is started with counts typed on the keypad, runs and is stopped.</summary>
+		/// <summary>A job is started with counts typed on the keypad, runs and is stopped.</summary>
 		[TestMethod]
 		public void JobStartsFromTheDialogAndStops()
 		{
@@ -279,7 +279,7 @@ namespace TpsViewPmViewMain.Tests
 		}
 
 		/// <summary>
-		/// M3: a workarea error stops the flow and leaves the project idle; the restart dialog's choice
+		/// A workarea error stops the flow and leaves the project idle; the restart dialog's choice
 		/// is confirmed and the flow restarts; the RAPID program is restarted in idle.
 		/// </summary>
 		[TestMethod]
@@ -320,7 +320,7 @@ namespace TpsViewPmViewMain.Tests
 			Assert.IsTrue(new DRAVEVIO.Robotics.Controllers.Controller().Rapid.GetTasks().Any(t => t.ExecutionState == DRAVEVIO.Robotics.Controllers.RapidDomain.ExecutionState.Running));
 		}
 
-		/// <summary>M3: an error raised before Messages is first opened is listed there.</summary>
+		/// <summary>An error raised before Messages is first opened is listed there.</summary>
 		[TestMethod]
 		public void AnErrorBeforeMessagesIsOpenedIsListed()
 		{
@@ -333,7 +333,7 @@ namespace TpsViewPmViewMain.Tests
 			Pump(() => messages.Items.Count > 0);
 		}
 
-		/// <summary>M3: the project is stopped after confirmation and started again from the menu.</summary>
+		/// <summary>The project is stopped after confirmation and started again from the menu.</summary>
 		[TestMethod]
 		public void ProjectStopsAndStartsFromTheProductionMenu()
 		{
@@ -347,7 +347,7 @@ namespace TpsViewPmViewMain.Tests
 			Pump(() => p.CurrentState == StateID.Running && Get<MenuItem>(prod, "_mitemStopProject").Enabled);
 		}
 
-		/// <summary>M4: a project without flows is run from the run-project view, whose buttons follow its state.</summary>
+		/// <summary>A project without flows is run from the run-project view, whose buttons follow its state.</summary>
 		[TestMethod]
 		public void RunProjectStartsAndShowsTheWorkareas()
 		{
@@ -369,7 +369,7 @@ namespace TpsViewPmViewMain.Tests
 			Pump(() => start.Enabled && !stop.Enabled && list.Items[1].SubItems[1].Text == "Stopped");
 		}
 
-		/// <summary>M5: the I/O view lists the project's signals; the tune view writes a height to the runtime.</summary>
+		/// <summary>The I/O view lists the project's signals; the tune view writes a height to the runtime.</summary>
 		[TestMethod]
 		public void IOAndTuneViews()
 		{
@@ -390,7 +390,7 @@ namespace TpsViewPmViewMain.Tests
 			Assert.AreEqual("15", Get<ListView>(tune, "_lviewWorkareas").Items[1].SubItems[1].Text);
 		}
 
-		/// <summary>M5: the keys typed over a tune value replace it, and the runtime gets what was typed.</summary>
+		/// <summary>The keys typed over a tune value replace it, and the runtime gets what was typed.</summary>
 		[TestMethod]
 		public void TuneValueTypedOverTheOldOneIsWritten()
 		{
@@ -404,7 +404,7 @@ namespace TpsViewPmViewMain.Tests
 			Assert.AreEqual(20, p.GetTune(2));
 		}
 
-		/// <summary>M6: the test view is reached from tune and switches lists.</summary>
+		/// <summary>The test view is reached from tune and switches lists.</summary>
 		[TestMethod]
 		public void TestViewFromTuneSwitchesLists()
 		{

@@ -7,7 +7,7 @@ namespace XMLFileValidator.Tests
 	[TestClass]
 	public class XMLValidatorTest
 	{
-		// F14: the program validates every file matching an absolute pattern against the schema.
+		// The program validates every file matching an absolute pattern against the schema.
 		[TestMethod]
 		public void ValidatesEachFileOfAnAbsolutePattern()
 		{
