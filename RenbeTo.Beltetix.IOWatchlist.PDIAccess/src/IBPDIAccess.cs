@@ -152,8 +152,9 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
                 numOfBytesToCopy++;
             }
 
-            // The item's own bytes are reversed, whatever the span they fall in.
-            value = SwapBytes(value, (dataLengthBits + 7) / 8);
+            // The item's own bytes are reversed, whatever the span they fall in; the supported
+            // lengths (1 to 64 bits in powers of two) give 1, 2, 4 or 8 bytes.
+            value = Swap(value, (dataLengthBits + 7) / 8);
 
             // 
             // Array Filling
@@ -253,15 +254,6 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
             }
         }
 
-        private static ulong SwapBytes(ulong data, int numOfBytes)
-        {
-            ulong result = 0;
-            for (int i = 0; i < numOfBytes && i < 8; i++) {
-                result = (result << 8) | (data >> (8 * i) & 0xFF);
-            }
-            return result;
-        }
-
         private static ulong SwapQWord(ulong data)
         {
             return (data << 0x38)
@@ -282,12 +274,6 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
         {
             value = 0;
 
-            // division with ceiling function and adding +8 for bitshifting without error
-            ushort numOfBytes = (ushort)((bitOffset + dataLengthBits) / 8);
-            if ((bitOffset + dataLengthBits) % 8 != 0) {
-                numOfBytes++;
-            }
-
             // ToUInt64 needs 8 bytes from byteOffset; a shorter buffer is copied into one 8 bytes
             // longer with zero padding, leaving the caller's array untouched.
             byte[] newArrayData = data;
@@ -301,7 +287,7 @@ namespace RenbeTo.Beltetix.IOWatchlist.PDIAccess
 
             value = BitShifting.Shift(value, (sbyte)(64 - dataLengthBits));
             // byte order swapping is necessary
-            value = SwapBytes(value, (dataLengthBits + 7) / 8);
+            value = Swap(value, (dataLengthBits + 7) / 8);
 
             // Always true; failures surface only as exceptions.
             return true;
