@@ -409,6 +409,24 @@ namespace DRAVEVIO.Robotics.Tps.Views
         return retVal;
     }
 
+    /// <summary>
+    /// Takes the motion system and then the controller configuration for a restore. When the
+    /// second is refused, the first is released again before the refusal is passed on.
+    /// </summary>
+    private void RequestRestoreMastership()
+    {
+        _dclController.RequestMaster(MastershipResource.MotionSystem);
+        try
+        {
+            _dclController.RequestMaster(MastershipResource.ControllerConfiguration);
+        }
+        catch (GeneralException)
+        {
+            _dclController.ReleaseMaster(MastershipResource.MotionSystem);
+            throw;
+        }
+    }
+
     #region Methods controlled by Rapid
 
 		/// <summary>
@@ -927,16 +945,7 @@ namespace DRAVEVIO.Robotics.Tps.Views
                                 try 
                                 {
 
-                                    _dclController.RequestMaster(MastershipResource.MotionSystem);
-                                    try
-                                    {
-                                        _dclController.RequestMaster(MastershipResource.ControllerConfiguration);
-                                    }
-                                    catch (GeneralException)
-                                    {
-                                        _dclController.ReleaseMaster(MastershipResource.MotionSystem);
-                                        throw;
-                                    }
+                                    RequestRestoreMastership();
                                     // Set only after both RequestMaster calls have returned. The
                                     // finally block releases both resources only in that case, and
                                     // then clears the flag again.
@@ -984,16 +993,7 @@ namespace DRAVEVIO.Robotics.Tps.Views
                             {
                                 try 
                                 {
-                                    _dclController.RequestMaster(MastershipResource.MotionSystem);
-                                    try
-                                    {
-                                        _dclController.RequestMaster(MastershipResource.ControllerConfiguration);
-                                    }
-                                    catch (GeneralException)
-                                    {
-                                        _dclController.ReleaseMaster(MastershipResource.MotionSystem);
-                                        throw;
-                                    }
+                                    RequestRestoreMastership();
                                     _masterTakenByRestore = true;
                                     _dclController.Restore(restorePath, _restore_include_filter, _restore_ignore_filter, false);
                                 } 
