@@ -215,18 +215,15 @@ namespace DRAVEVIO.Robotics.Processes.Spot
 							_mainMenu = null;
 						}
 
+						_spotSystem = null;
+						_tpsRm = null;
 						_openInstances--;
 						if (_openInstances == 0)
 						{
-							// When the last dialog closes, this clears the gun list shared by all instances and leaves it null.
+							// When the last dialog closes, this clears the gun list shared by all instances and
+							// leaves it null. The selected task name stays stored, so the next dialog can reuse it.
 							_numOfActiveGuns.Clear();
 							_numOfActiveGuns = null;
-						}
-						_spotSystem = null;
-						_tpsRm = null;
-						// The selected task name stays stored, so the next dialog can reuse it.
-						if (_openInstances == 0)
-						{
 							_selectedSpotTask = null;
 						}
 					}
