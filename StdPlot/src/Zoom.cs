@@ -62,18 +62,18 @@ namespace StdPlot
             double top = getYCordinate(zoomTop);
             double bottom = getYCordinate(zoomBottom);
 
-            if (bottom - top > _globalScale.maxYmax - _globalScale.minYmin)
+            if (top - bottom > _globalScale.maxYmax - _globalScale.minYmin)
             {
                 zoomHeight = (int)((_globalScale.maxYmax - _globalScale.minYmin) / _globalScale.Yscale);
                 zoomTop = getYPoint((_globalScale.minYmin + _globalScale.maxYmax) / 2) - zoomHeight / 2;
             }
-            else if (top < _globalScale.minYmin)
+            else if (bottom < _globalScale.minYmin)
             {
                 // Screen Y grows downward, so the bottom data bound's pixel is the window's
                 // bottom. Its top is that pixel minus the height.
                 zoomTop = getYPoint(_globalScale.minYmin) - zoomHeight;
             }
-            else if (bottom > _globalScale.maxYmax)
+            else if (top > _globalScale.maxYmax)
             {
                 zoomTop = getYPoint(_globalScale.maxYmax);
             }

@@ -66,6 +66,11 @@ namespace StdPlot.Tests
             Mouse(p, "OnMouseUp", MouseButtons.Right, p.Width / 2, p.Height / 2);
             Assert.AreEqual(100, dock.Xmax - dock.Xmin, 1.5);
             Assert.AreEqual(25, dock.Ymax - dock.Ymin, 0.5);
+            Mouse(p, "OnMouseDown", MouseButtons.Left, p.Width / 2, 0);
+            Mouse(p, "OnMouseUp", MouseButtons.Left, p.Width / 2, 0);
+            Assert.AreEqual(12.5, dock.Ymax - dock.Ymin, 0.5);
+            Mouse(p, "OnMouseUp", MouseButtons.Right, p.Width / 2, 0);
+            Assert.AreEqual(25, dock.Ymax - dock.Ymin, 0.5, "zoom out at the top edge doubles the height too");
         }
 
         [TestMethod]
