@@ -1610,7 +1610,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 {
                     _startTasks = RobUseTSPState.No;        // MotorsOff: always task with same color as program
                 }
-                _dclRapid.Stop(StopMode.ResetProgramPointer, _startTasks);
+                _dclRapid.Stop(StopMode.Instruction, _startTasks);
 
                 StopHold2Run();
             }

@@ -131,7 +131,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 			});
 		}
 
-		/// <summary>In Auto with the motors on, Start runs the program and Stop stops it.</summary>
+		/// <summary>In Auto with the motors on, Start runs the program and Stop stops it where it is.</summary>
 		[TestMethod]
 		public void StartRunsAndStopStopsInAuto()
 		{
@@ -140,8 +140,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls.Tests
 				Mode("Auto", "MotorsOn");
 				DeviceServer.Press("KeyStart");
 				Assert.IsTrue(WaitFor(() => VcModel.Controller["executionState"] == "Running"));
+				VcModel.Set(VcModel.Find("Task", "T_ROB1"), "programPointer", "routine1");
 				DeviceServer.Press("KeyStop");
 				Assert.IsTrue(WaitFor(() => VcModel.Controller["executionState"] == "Stopped"));
+				Assert.AreEqual("routine1", VcModel.Find("Task", "T_ROB1")["programPointer"], "Stop keeps the program pointer");
 			});
 		}
 
