@@ -296,8 +296,9 @@ namespace DRAVEVIO.Robotics.Dcl
 				{
 					throw new ArgumentNullException( "Msg" );
 				}
-			    // The sender and destination slots come from Msg.Sender and Msg.Destination, and
-			    // the byte count comes from Msg.Size.
+			    // SlotId is the sending slot, as Receive's slotId is the receiving one (both are the
+			    // native call's sid). The destination comes from Msg.Destination, the byte count from Msg.Size.
+			    Msg.Sender = SlotId;
 			    AdaptIPC.Send(_clientID , Msg);
 			}
 			catch (GeneralException ex)
